@@ -1,0 +1,171 @@
+using UnityEngine;
+
+public class Camera_Con_Y : MonoBehaviour
+{
+    public enum Zoom
+    {
+        MoreZoomIn,
+        ZoomIn,
+        Normal,
+        ZoomOut,
+        MoreZoomOut
+    }
+
+    public Zoom ZoomLevel;
+    public Zoom ZoomBeforeLevel = Zoom.Normal;
+    public bool DownIsOriginSize;
+    private GM _GM;
+
+    private bool Enteranced;
+
+    public Camera_Con_Y[] Other_Entrance;
+
+    void OnEnable()
+    {
+        _GM = GameObject.Find("GM").GetComponent<GM>();
+    }
+
+    void ControlCameraZoon(int cameraLevel, bool isEnter)
+    {
+        _GM.Camera_Level = cameraLevel;
+        Enteranced = isEnter;
+
+        for (int i = 0; i < Other_Entrance.Length; i++)
+        {
+            Other_Entrance[i].Enteranced = isEnter;
+        }
+    }
+
+    void OnTriggerExit2D(Collider2D other)
+    {
+        if (other.gameObject.layer.Equals(LayerMask.NameToLayer("Default"))
+        && !other.gameObject.name.Equals("GroundCheck"))
+        {
+            if (ZoomLevel == Zoom.MoreZoomIn)
+            {
+                if (DownIsOriginSize)
+                {
+                    if (other.transform.position.y + 1.3f > transform.position.y && !Enteranced)
+                    {
+                        ControlCameraZoon((int)ZoomLevel, true);
+                    }
+                    else if (other.transform.position.y + 1.3f < transform.position.y && Enteranced)
+                    {
+                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                    }
+                }
+                else
+                {
+                    if (other.transform.position.y + 1.3f < transform.position.y && !Enteranced)
+                    {
+                        ControlCameraZoon((int)ZoomLevel, true);
+                    }
+                    else if (other.transform.position.y + 1.3f > transform.position.y && Enteranced)
+                    {
+                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                    }
+                }
+            }
+            else if (ZoomLevel == Zoom.ZoomIn)
+            {
+                if (DownIsOriginSize)
+                {
+                    if (other.transform.position.y + 1.3f > transform.position.y && !Enteranced)
+                    {
+                        ControlCameraZoon((int)ZoomLevel, true);
+                    }
+                    else if (other.transform.position.y + 1.3f < transform.position.y && Enteranced)
+                    {
+                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                    }
+                }
+                else
+                {
+                    if (other.transform.position.y + 1.3f < transform.position.y && !Enteranced)
+                    {
+                        ControlCameraZoon((int)ZoomLevel, true);
+                    }
+                    else if (other.transform.position.y + 1.3f > transform.position.y && Enteranced)
+                    {
+                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                    }
+                }
+            }
+            else if (ZoomLevel == Zoom.Normal)
+            {
+                if (DownIsOriginSize)
+                {
+                    if (other.transform.position.y + 1.3f > transform.position.y && !Enteranced)
+                    {
+                        ControlCameraZoon((int)ZoomLevel, true);
+                    }
+                    else if (other.transform.position.y + 1.3f < transform.position.y && Enteranced)
+                    {
+                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                    }
+                }
+                else
+                {
+                    if (other.transform.position.y + 1.3f < transform.position.y && !Enteranced)
+                    {
+                        ControlCameraZoon((int)ZoomLevel, true);
+                    }
+                    else if (other.transform.position.y + 1.3f > transform.position.y && Enteranced)
+                    {
+                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                    }
+                }
+            }
+            else if (ZoomLevel == Zoom.ZoomOut)
+            {
+                if (DownIsOriginSize)
+                {
+                    if (other.transform.position.y + 1.3f > transform.position.y && !Enteranced)
+                    {
+                        ControlCameraZoon((int)ZoomLevel, true);
+                    }
+                    else if (other.transform.position.y + 1.3f < transform.position.y && Enteranced)
+                    {
+                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                    }
+                }
+                else
+                {
+                    if (other.transform.position.y + 1.3f < transform.position.y && !Enteranced)
+                    {
+                        ControlCameraZoon((int)ZoomLevel, true);
+                    }
+                    else if (other.transform.position.y + 1.3f > transform.position.y && Enteranced)
+                    {
+                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                    }
+                }
+            }
+            else if (ZoomLevel == Zoom.MoreZoomOut)
+            {
+                if (DownIsOriginSize)
+                {
+                    if (other.transform.position.y + 1.3f > transform.position.y && !Enteranced)
+                    {
+                        ControlCameraZoon((int)ZoomLevel, true);
+                    }
+                    else if (other.transform.position.y + 1.3f < transform.position.y && Enteranced)
+                    {
+                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                    }
+                }
+                else
+                {
+                    if (other.transform.position.y + 1.3f < transform.position.y && !Enteranced)
+                    {
+                        ControlCameraZoon((int)ZoomLevel, true);
+                    }
+                    else if (other.transform.position.y + 1.3f > transform.position.y && Enteranced)
+                    {
+                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                    }
+                }
+            }
+        }
+    }
+}

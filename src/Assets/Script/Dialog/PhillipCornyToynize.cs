@@ -1,0 +1,71 @@
+using System.Collections;
+using UnityEngine;
+
+public class PhillipCornyToynize : NPC {
+    public Toy _toy;
+    public GameObject _arrow;
+    public int _indexOfQuest;
+    protected GameObject _highlight;
+
+	protected override void OnEnable() {
+        base.OnEnable();
+
+		_highlight = GameObject.Find("Talking Button").transform.FindChild("Highlight").gameObject;
+    }
+
+    protected override IEnumerator Talking() {
+        while(true) {
+            _gm.ChangeTutorialImage(_localization.GetLocalizationText(_index), true, _speakerState[_index]);
+            if(_auto[_index]) {
+                _pressButtonInTutorial.SetActive(false);
+            } else {
+                _pressButtonInTutorial.SetActive(true);
+            }
+            if(Input.anyKeyDown && _isPlayingTutorial && !_auto[_index] && _index != _indexOfQuest) {
+                _index++;
+                yield return null;
+            } else if(_auto[_index] && _isPlayingTutorial && _index != _indexOfQuest) {
+                _index++;
+                yield return new WaitForSeconds(_time);
+            } else {
+
+                if (_index == _indexOfQuest && Quest()) {
+                    _index++;
+                    _gm.ChangeTutorialImage(null, false, Speaker.Jack);
+                    StartCoroutine("EndTalking");
+                    yield break;
+                }
+
+                yield return null;
+            }
+        }
+    }
+
+    protected override bool Quest() {
+
+        if (_toy._state.Equals(Toy.State.Possession))
+        {
+            if (_toy.gameObject.layer.Equals(LayerMask.NameToLayer("Pet")) && _corny._state.Equals(CornyController.State.ToolPos)) {
+                _arrow.SetActive(false);
+				_highlight.SetActive(false);
+
+				_gm.transform.FindChild("UI").FindChild("UI Canvas").gameObject.GetComponent<Animator>().SetBool("Hide", true);
+				return true;
+            }
+        }
+
+        if(!_arrow.activeSelf) {
+            _arrow.SetActive(true);
+        }
+
+		if(!_highlight.activeSelf) {
+            _player._state = _prevState;
+			_gm.transform.FindChild("UI").FindChild("UI Canvas").gameObject.GetComponent<Animator>().SetBool("Hide", false);
+			_highlight.SetActive(true);
+		}
+			
+		_gm.ChangeTutorialImage(null, false, Speaker.Jack);
+
+        return false;
+    }
+}

@@ -1,0 +1,60 @@
+using System.Collections;
+using UnityEngine;
+
+public class PhillipReward : NPC {
+    public Switch[] _switches;
+    public GameObject[] _arrows;
+    public int _indexOfQuest;
+
+    protected override IEnumerator Talking() {
+        while(true) {
+            _gm.ChangeTutorialImage(_localization.GetLocalizationText(_index), true, _speakerState[_index]);
+
+            if(_auto[_index]) {
+                _pressButtonInTutorial.SetActive(false);
+            } else {
+                _pressButtonInTutorial.SetActive(true);
+            }
+
+            if(Input.anyKeyDown && _isPlayingTutorial && !_auto[_index] && _index != _indexOfQuest) {
+                _index++;
+                yield return null;
+            } else if(_auto[_index] && _isPlayingTutorial && _index != _indexOfQuest) {
+                _index++;
+                yield return new WaitForSeconds(_time);
+            } else {
+
+                if (_index == _indexOfQuest && Quest()) {
+                    _index++;
+                    _gm.ChangeTutorialImage(null, false, Speaker.Jack);
+                    StartCoroutine("EndTalking");
+                    yield break;
+                }
+
+                yield return null;
+            }
+        }
+    }
+    
+    protected override bool Quest() {
+        for(int i=0; i<_switches.Length; i++) {
+            if(_switches[i].SwitchOn) {
+                for(int j=0; j<_arrows.Length; j++) {
+                    _arrows[j].SetActive(false);
+                }
+                
+                return true;
+            }
+
+            if(!_arrows[i].activeSelf) {
+                _player._state = _prevState;
+                _arrows[i].SetActive(true);
+            }
+        }
+
+		_gm.ChangeTutorialImage(null, false, Speaker.Jack);
+		_gm.transform.FindChild("UI").FindChild("UI Canvas").gameObject.GetComponent<Animator>().SetBool("Hide", false);
+
+		return false;
+    }
+}

@@ -1,0 +1,67 @@
+using UnityEngine;
+using System.Collections;
+
+public class PhillipCameraMove : Phillip 
+{
+	public Transform[] _points;
+	private int _cameraIndex;
+	private bool _goToPlace;
+	private bool _goToPlayer;
+
+	private void Update()
+	{
+		if(_goToPlace)
+		{
+			Vector3 pos = new Vector3(
+				_points[_cameraIndex].position.x,
+				_points[_cameraIndex].position.y + 2.5f,
+				-12);
+			if(Vector2.Distance(Camera.main.transform.position, pos) > 0)
+			{
+				Camera.main.transform.position = Vector3.MoveTowards(Camera.main.transform.position,
+               		                                                 pos, 
+	                        		                                 10 * Time.deltaTime);
+			}
+			else
+			{
+				_cameraIndex++;
+				if(_cameraIndex == _points.Length)
+				{
+					_goToPlace = false;
+					_goToPlayer = true;
+				}
+				else
+				{
+					pos = new Vector2(_points[_cameraIndex].position.x,
+					                                        _points[_cameraIndex].position.y + 2.5f);
+					Camera.main.transform.position = Vector3.MoveTowards(Camera.main.transform.position,
+						                                                 pos,
+						                                                 10 * Time.deltaTime);
+				}
+			}
+		}
+		else if(_goToPlayer)
+		{
+			Vector2 cameraPos = Camera.main.transform.position;
+			Vector2 dir = (new Vector2(_player.transform.position.x,_player.transform.position.y + 2.5f) - new Vector2(cameraPos.x,cameraPos.y)).normalized;
+			if(Vector2.Distance(Camera.main.transform.position, new Vector2(_player.transform.position.x,_player.transform.position.y + 2.5f)) >= 0.1f)
+			{
+				Camera.main.transform.position = new Vector3(cameraPos.x + dir.x * Time.deltaTime * 10f, cameraPos.y + dir.y * Time.deltaTime * 10f, -12);
+			}
+			else
+			{
+				Camera.main.transform.position = new Vector3(_player.transform.position.x, _player.transform.position.y + 2.5f, -12);
+				_goToPlayer = false;
+				Camera.main.GetComponent<MainCamera>().SetPlaying(false);
+			}
+		}
+	}
+
+	public override IEnumerator StartTalking()
+	{
+		_goToPlace = true;
+		Camera.main.GetComponent<MainCamera>().SetPlaying(true);
+		yield return new WaitForSeconds(9);
+		yield return base.StartTalking();
+	}
+}
