@@ -522,7 +522,7 @@ public class Player : Character
 		}
 	}
 
-	public void Move(float direction, float direction2, bool jump)
+	public void Move(float direction, float direction2, bool jump = false)
 	{
 		//다치면 직후에는 움직이지 못함
 		if(_isDamaged)

@@ -27,7 +27,7 @@ public class ToyGroundCheck : MonoBehaviour
 
     protected void OnTriggerStay2D(Collider2D collider)
     {
-        if (_tool._state == Toy.State.Idle)
+        if (_tool._state == Toy.State.Normal)
             return;
 
         if (!_isCart && _tool._anim.GetBool("Jump")) return;
@@ -65,7 +65,7 @@ public class ToyGroundCheck : MonoBehaviour
 
     protected void OnTriggerExit2D(Collider2D collider)
     {
-        if (_tool._state == Toy.State.Idle)
+        if (_tool._state == Toy.State.Normal)
             return;
 
 

@@ -126,7 +126,7 @@ public class TestTrigger : MonoBehaviour
         else if (other.gameObject.layer.Equals(LayerMask.NameToLayer("Toy")) && !Pos_Con && !other.name.Equals("Platform"))
         {
             Toy _toy = other.gameObject.GetComponent<Toy>();
-            if (!_toy.BorderCheck() && _toy._state.Equals(Toy.State.Idle))
+            if (!_toy.BorderCheck() && _toy._state.Equals(Toy.State.Normal))
             {
                 _toy.BorderOn();
                 AddToy(other.gameObject);

@@ -425,7 +425,7 @@ public class GM : MonoBehaviour
         _mainCamera.transform.FindChild("FadeOutAlpha").gameObject.GetComponent<Animation>().Play();
     }
 
-    public void ChangeTutorialImage(string text, bool check, NPC.Speaker speaker)
+    public void ChangeTutorialImage(string text, bool check, NPC.Speaker speaker = default(NPC.Speaker))
     {
         if (check)
         {

@@ -216,7 +216,7 @@ public class NPC : Character
 				 _player.transform.GetChild(2).GetComponent<Toy>().PlayGreetingAudio();
 		}
 
-		if(_greeting && _corny != null && (_corny._state== CornyController.State.Ground))
+		if(_greeting && _corny != null && (_corny._state== CornyController.State.Idle))
 		{
 			StartCoroutine(_corny.gameObject.transform.GetChild(0).GetComponent<Corny>().PlayGreeting());
 		}

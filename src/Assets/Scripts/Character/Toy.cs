@@ -910,7 +910,7 @@ public class Toy : Character {
         }
     }
 
-    public virtual void Move(float direction, float direction2, bool jump, bool fire)
+    public virtual void Move(float direction, float direction2, bool jump, bool fire = false)
     {
         if (_isDamaged) return;
 

@@ -23,7 +23,7 @@ public class MainCamera : MonoBehaviour
         {            
             if (SceneManager.GetActiveScene().name.Equals("EpisodeSelection"))
             {
-                if (_player._state == PlayerController.State.Fight ||
+                if (_player._state == PlayerController.State.Idle ||
                     (_player._state == PlayerController.State.Wait && _player.transform.GetChild(0).GetComponent<Player>()._isGrounded))
                 {
                     transform.position = _player.transform.position + new Vector3(0, 6, -12);

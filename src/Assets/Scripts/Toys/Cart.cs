@@ -292,7 +292,7 @@ public class Cart : Toy
 
     protected override void ReturnOriginRotation()
     {
-        if (_state == Toy.State.NonControlled)
+        if (_state == Toy.State.Normal)
         {
             CartN_Control = true;
             _CartN.GetComponent<CartNonToynize>().Move();

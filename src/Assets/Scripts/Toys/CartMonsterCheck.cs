@@ -12,7 +12,7 @@ public class CartMonsterCheck : MonoBehaviour
 
     private void OnTriggerStay2D(Collider2D collision)
     {   // CART의 MONSTERTEST
-        if (_cart._state == Toy.State.NonControlled)
+        if (_cart._state == Toy.State.Normal)
         {
             return;
         }

@@ -275,6 +275,11 @@ public class IntroUIManager : MonoBehaviour
         OpenCanvas2();
     }
 
+    void Delay_Load_Instruction()
+    {
+        _Canvas3.SetActive(true);
+    }
+
     void Delay_Load_CreditBack()
     {
         _Canvas2.SetActive(false);

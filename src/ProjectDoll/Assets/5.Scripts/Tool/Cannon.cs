@@ -25,7 +25,7 @@ public class Cannon : MonoBehaviour
 		{
          _spriteRenderer.enabled = true;
 		}
-		else if (Tenny._anim.GetCurrentAnimatorStateInfo(0).IsName("Tenny_Shoot") || Tenny._state != TennyState.Normal) 
+		else if (Tenny._anim.GetCurrentAnimatorStateInfo(0).IsName("Tenny_Shoot") || Tenny._state != Toy.State.Normal) 
 		{
          _spriteRenderer.enabled = true;
 		} 
