@@ -74,11 +74,10 @@ public class LTDescr
             Apply(a + (b - a) * k);
             if (k < 1f) return true;
             if (loopCount == 0) return false;
-            if (loopCount > 0) loopCount--;
-            if (loopCount == 0 && _time <= 0) return false;
+            if (loopCount > 0 && --loopCount == 0) return false;
             _passed -= _time;
             _back = !_back;
-            if (_time <= 0) return loopCount != 0;
+            if (_time <= 0) return true;
         }
     }
 }

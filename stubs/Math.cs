@@ -120,7 +120,7 @@ namespace UnityEngine
             double d = radians * 180.0 / Math.PI;
             d = Math.Round(d, 4) % 360.0;
             if (d < 0) d += 360.0;
-            if (d >= 360.0) d -= 360.0;
+            if (d >= 360.0 || d == 0) d = 0;
             return (float)d;
         }
 
