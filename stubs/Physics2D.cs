@@ -112,11 +112,13 @@ namespace UnityEngine
     public class Collision2D
     {
         internal Collider2D _collider;
+        internal Rigidbody2D _rigidbody;
         internal ContactPoint2D[] _contacts;
         public Collider2D collider { get { return _collider; } }
         public ContactPoint2D[] contacts { get { return _contacts; } }
-        public GameObject gameObject { get { return _collider.gameObject; } }
-        public Transform transform { get { return _collider.transform; } }
+        // The other body's object when the other collider has one (a child collider reports its body), else the collider's.
+        public GameObject gameObject { get { return _rigidbody != null ? _rigidbody.gameObject : _collider.gameObject; } }
+        public Transform transform { get { return gameObject.transform; } }
     }
 
     public struct RaycastHit2D
@@ -273,6 +275,7 @@ namespace UnityEngine
                 arg = new Collision2D
                 {
                     _collider = other,
+                    _rigidbody = owner.TryGetValue(other, out var body) ? body : other.attachedRigidbody,
                     _contacts = new[] { new ContactPoint2D { _collider = other, _point = point, _normal = normal } },
                 };
             }
