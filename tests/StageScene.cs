@@ -46,7 +46,7 @@ public static class StageScene
 {
     /// <summary>
     /// Starts as the game does: Intro (which keeps PreLoadPlayer, PreLoadPet and BGM_Controller), then the stage
-    /// <paramref name="scene"/>, and steps one frame so the stage's objects have started. <paramref name="build"/>
+    /// <paramref name="scene"/>; returns once it is loaded (GM.OnEnable done; Start comes with the next frame). <paramref name="build"/>
     /// runs inside the stage's builder, after the standard pieces, to add toys, monsters, gimmicks (under
     /// stage.Map / stage.Tools / stage.Monsters), set GM.tools, move stage.Locate... The ground's top is y = 0.
     /// </summary>
