@@ -23,6 +23,10 @@ public static class PreLoad
         Scenes.Make<AudioSource>("Voice", jack.transform);
         Scenes.Make<SpriteRenderer>("JackSprite", jack.transform);
         Check<PlayerGroundCheck>("GroundCheck", jack.transform, new Vector2(0, -0.05f), new Vector2(0.6f, 0.2f), "Ignore Raycast");
+        // The check's point lies below his feet, as Damaged casts down to it from 0.4 under his origin; its box stays at the feet.
+        var groundCheck = jack.transform.Find("GroundCheck");
+        groundCheck.localPosition = new Vector3(0, -0.5f, 0);
+        groundCheck.GetComponent<BoxCollider2D>().offset = new Vector2(0, 0.45f);
         Scenes.Make("CeilingCheck", jack.transform).transform.localPosition = new Vector3(0, 2.3f, 0);
         Scenes.Make("Center", jack.transform).transform.localPosition = new Vector3(0, 1.2f, 0);
         Check<PlayerStomp>("Stomp", jack.transform, new Vector2(0, 0.05f), new Vector2(0.9f, 0.3f), "Stomp");

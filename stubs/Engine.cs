@@ -89,6 +89,9 @@ namespace UnityEngine
             {
                 c._enabledCalled = false;
                 Messages.Send(c, "OnDisable");
+                // An Animator whose object goes inactive starts afresh when it comes back: parameters and state at their defaults.
+                var animator = c as Animator;
+                if (!live && animator != null) { animator._parameters.Clear(); animator._state = string.Empty; }
             }
             if (!live) StopAllCoroutines(c as MonoBehaviour);
         }
