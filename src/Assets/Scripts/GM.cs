@@ -318,8 +318,7 @@ public class GM : MonoBehaviour
         int stage = str[str.Length - 1] - 48;
         if (stage == 0)
         {
-            SceneManager.LoadScene("StageSelect");
-            return;
+            stage = 10;
         }
         int ep = str[2] - 48;
         StartCoroutine(Loading(ep, stage));
