@@ -212,6 +212,8 @@ namespace StandIn
             return clip;
         }
         public static string CurrentState(Animator animator) { return animator._state; }
+        /// <summary>A renderer came into the camera's view: OnBecameVisible to the scripts on its object.</summary>
+        public static void BecameVisible(GameObject go) { foreach (var c in go.GetComponents<MonoBehaviour>()) Messages.Send(c, "OnBecameVisible"); }
         public static void SetSpriteSize(Sprite sprite, Vector2 size) { sprite._size = size; }
         public static void AddLanguage(Lean.Localization.LeanLocalization localization, string language, params string[] lines)
         {

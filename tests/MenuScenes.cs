@@ -66,7 +66,7 @@ public static class MenuScenes
         Sound(canvas);
     }
 
-    static void BuildStageSelect()
+    public static void BuildStageSelect()
     {
         Stage = Scenes.Make<StageUIManager>("UIManager");
         Stage._episode = 1;
