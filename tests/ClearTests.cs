@@ -9,7 +9,7 @@ using Xunit;
 public class ClearTests
 {
     // A piece of the stage with its trigger area, its sound and its hidden effects, as the prefabs hold them.
-    static T Piece<T>(string name, Transform parent, Vector2 at, Vector2 size) where T : Component
+    internal static T Piece<T>(string name, Transform parent, Vector2 at, Vector2 size) where T : Component
     {
         var go = Scenes.Make(name, parent);
         go.transform.position = at;
@@ -230,6 +230,74 @@ public class StageClearTests
             Assert.True(MenuScenes.Stage._stages[1].Find("Open").gameObject.activeSelf);
         }
         else Assert.Equal(new Vector3(0, 0, 0), At(s.Find()));
+    }
+
+    // The tally's rules: C up to 30000, B up to 50000, A above; a fourth bulb lights no slot and counts no more.
+    // A key skips each count to its end.
+    [Theory]
+    [InlineData(1f, 2, 0, "C_2")]
+    [InlineData(1f, 2, 1, "B_2")]
+    [InlineData(1f, 2, 50, "B_2")]
+    [InlineData(1f, 2, 51, "A_2")]
+    [InlineData(0.5f, 4, 0, "C_3")]
+    public void TheTallyRanksTheStage(float hp, int bulbs, int jellies, string saved)
+    {
+        Host.Reset();
+        StageClear board = null;
+        var s = StageScene.Load(build: st => board = ClearTests.Board(st, 20));
+        for (int i = 0; i < bulbs; i++) s.GM.UpdateBulb();
+        for (int i = 0; i < jellies; i++) s.GM.UpdateJelly();
+        s.GM._sliderHealth.value = hp;
+        var slots = s.GM._bulbCollection.transform;
+        Assert.Equal(Math.Min(bulbs, 3), Enumerable.Range(0, 3).Count(i => slots.GetChild(i).GetComponent<Image>().sprite != null));
+
+        s.GM.CallStageClear();                       // as Jack's walk to the board ends
+        ClearTests.RunUntil(() => { Host.Tap("OK"); return board._clearWindow.activeSelf; }, 6f);
+
+        Assert.Equal(saved, PlayerPrefs.GetString("Ep1_stage1"));
+        Assert.Equal(saved.Substring(0, 1), board._rank.GetComponent<SpriteRenderer>().sprite.name);
+        Assert.Equal(Math.Min(bulbs, 3), board._bulbs.Count(b => b.activeSelf));
+        Assert.Equal((jellies * 400 + (int)(hp * 20000) + Math.Min(bulbs, 3) * 5000).ToString("00000"), Digits(board, "Total Score"));
+        Assert.Equal(jellies, PlayerPrefs.GetInt("TotalJelly"));
+    }
+
+    // A checkpoint reached is where a retried stage starts; the clear forgets it.
+    [Fact]
+    public void ARetryStartsAtTheCheckpointUntilTheStageIsCleared()
+    {
+        Host.Reset();
+        StageClear board = null;
+        var s = StageScene.Load(build: st =>
+        {
+            board = ClearTests.Board(st, 20);
+            ClearTests.Piece<CheckPoint>("CheckPoint", st.Map, new Vector2(3, 0), new Vector2(0.5f, 4));
+            ClearTests.Piece<Deadzone>("Deadzone", st.Map, new Vector2(-4, 0), new Vector2(1, 4));
+            st.GM._gameoverWindow.AddComponent<GameOverUIManager>()._loadingWindow = st.GM._loadingWindow;
+        });
+        Host.SetAxis("Horizontal", 1);
+        Host.Run(0.5f);
+        Assert.Equal(new Vector3(3, 0, 0), GM._checkPointPosition);
+        Host.SetAxis("Horizontal", -1);              // back into the dead zone, and the game is over
+        ClearTests.RunUntil(() => s.GM._gameoverWindow.activeSelf, 6f);
+        Host.SetAxis("Horizontal", 0);
+        s.GM._gameoverWindow.GetComponent<GameOverUIManager>().OnRetryBtnClick();
+        var gm = s.GM;
+        ClearTests.RunUntil(() => gm == null, 3f);
+
+        Assert.Equal(3f, At(s).x, 3);
+        Assert.Equal(3f, s.Find().Pet.transform.position.x, 3);
+        Assert.Equal(new Vector3(3, 0, 0), GM._checkPointPosition);
+
+        Host.SetAxis("Horizontal", 1);
+        ClearTests.RunUntil(() => s.Controller._state == PlayerController.State.Wait, 2f);
+        Host.SetAxis("Horizontal", 0);
+        ClearTests.RunUntil(() => { Host.Tap("OK"); return board._clearWindow.activeSelf; }, 6f);
+        Assert.Equal(Vector3.zero, GM._checkPointPosition);
+        board.OnRetryBtnClick();
+        gm = s.GM;
+        ClearTests.RunUntil(() => gm == null, 8f);
+
+        Assert.Equal(0f, At(s).x, 3);
     }
 
     static Vector3 At(StageParts s) { return s.Controller.transform.position; }

@@ -53,6 +53,7 @@ public static class StageScene
     public static StageParts Load(string scene = "Ep1_stage1", Action<StageParts> build = null)
     {
         Host.RegisterScene("Intro", () => Scenes.BuildIntro());
+        GM._checkPointPosition = Vector3.zero;      // a new game has reached no checkpoint (static, kept like a process's)
         var stage = Register(scene, build);
         Host.LoadFirstScene("Intro");
         Host.Step();

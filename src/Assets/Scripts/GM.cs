@@ -70,6 +70,8 @@ public class GM : MonoBehaviour
         AdsManager.Instance.OffBannerAds();
 
         Transform lp = GameObject.Find("LocatePlayer").transform;
+        if (_checkPointPosition != Vector3.zero)
+            lp.position = _checkPointPosition;
 
         GameObject preload_Player = GameObject.Find("PreLoadPlayer").transform.FindChild("Player").gameObject;
         GameObject preload_Trigger = GameObject.Find("PreLoadPlayer").transform.FindChild("Toynize Trigger").gameObject;
