@@ -149,7 +149,7 @@ public class ClearTests
 // J16: at the board Jack walks up alone, the tally is shown and saved, and the clear window's buttons lead on.
 public class StageClearTests
 {
-    internal static string Digits(StageClear board, string score)
+    static string Digits(StageClear board, string score)
     {
         var row = board._stageClearWindow.transform.Find(score);
         return string.Concat(Enumerable.Range(0, row.childCount).Reverse().Select(i => row.GetChild(i).GetComponent<Text>().text));
@@ -301,4 +301,68 @@ public class StageClearTests
     }
 
     static Vector3 At(StageParts s) { return s.Controller.transform.position; }
+}
+
+// J18: the camera follows Jack, shakes when he is hit and zooms while he toynizes; the zones set its view, which
+// GM eases to; a checkpoint records where he passed.
+public class CameraTests
+{
+    static Vector3 Follow(StageParts s) { return s.Controller.transform.position + new Vector3(0, 2.5f, -12); }
+
+    [Fact]
+    public void TheCameraFollowsShakesZoomsAndTheZonesSetItsView()
+    {
+        Host.Reset();
+        var s = StageScene.Load(build: st =>
+        {
+            st.GM.Camera_Origin_Size = new[] { 40, 50, 60, 70, 80 };    // one per zoom level
+            st.Locate.position = new Vector3(0, 8, 0);
+            var y = ClearTests.Piece<Camera_Con_Y>("Camera_Con_Y", st.Map, new Vector2(0, 5), new Vector2(4, 0.5f));
+            y.ZoomLevel = Camera_Con_Y.Zoom.ZoomIn;                       // below it
+            y.Other_Entrance = new Camera_Con_Y[0];
+            var x = ClearTests.Piece<Camera_Con_X>("Camera_Con_X", st.Map, new Vector2(4, 2), new Vector2(0.5f, 4));
+            x.ZoomLevel = Camera_Con_X.Zoom.ZoomOut;                      // right of it
+            x.LeftIsOriginSize = true;
+            x.Other_Entrance = new Camera_Con_X[0];
+            ClearTests.Piece<CheckPoint>("CheckPoint", st.Map, new Vector2(6, 0), new Vector2(0.5f, 4));
+            StageScene.Box("Monster", new Vector2(10, 1), new Vector2(1, 2), "Monster", st.Monsters);
+        });
+        var camera = Camera.main;
+        Assert.Equal(2, s.GM.Camera_Level);
+        Assert.Equal(60f, camera.fieldOfView);
+
+        Host.Run(1.5f);                              // he drops through the lower zone and lands
+        Assert.Equal(1, s.GM.Camera_Level);
+        Assert.Equal(50f, camera.fieldOfView, 0);
+        Assert.Equal(Follow(s), camera.transform.position);
+
+        Host.SetAxis("Horizontal", 1);               // past the side zone and the checkpoint, into the monster
+        ClearTests.RunUntil(() => s.GM._sliderHealth.value < 1f, 2f);
+        Host.SetAxis("Horizontal", 0);
+        Assert.Equal(3, s.GM.Camera_Level);
+        Assert.Equal(new Vector3(6, 0, 0), GM._checkPointPosition);
+        Assert.True(s.Camera.GetPlaying());
+        Host.Step();
+        float off = Vector3.Distance(Follow(s), camera.transform.position);
+        Assert.InRange(off, 0.001f, 0.3f);
+        Host.Run(0.4f);
+        Assert.False(s.Camera.GetPlaying());
+        Assert.Equal(Follow(s), camera.transform.position);
+        Host.Run(0.5f);
+        Assert.Equal(70f, camera.fieldOfView, 0);
+
+        s.Camera.ToynizeZoomCamera();                // as PlayerController calls it midway through a toynize (J10)
+        float least = 70f;
+        ClearTests.RunUntil(() =>
+        {
+            least = Math.Min(least, camera.fieldOfView);
+            Assert.Equal(Follow(s), camera.transform.position);
+            return !s.Camera.GetPlaying();
+        }, 1f);
+        Assert.InRange(least, 48f, 50f);
+        Assert.Equal(70f, camera.fieldOfView, 0);   // back where it was (GM's 0.3 steps hover about the level's size)
+
+        Host.SetAxis("Horizontal", -1);              // back left past the side zone: the view it had before
+        ClearTests.RunUntil(() => s.GM.Camera_Level == 2, 1.5f);
+    }
 }
