@@ -1,0 +1,151 @@
+// The host's part for the toys a stage holds, laid out as their prefabs are (as Toy.cs, PlatformToy.cs and the
+// controllers look them up). Build them inside a stage's builder, then list the toys in GM.tools.
+using StandIn;
+using UnityEngine;
+
+public static class Toys
+{
+    /// <summary>
+    /// A toy of type <typeparamref name="T"/> standing on the ground point <paramref name="at"/>, under its mother
+    /// ("Tool_mother", under <paramref name="parent"/>). Its origin is the centre of its feet' circle, ground_distance
+    /// (0.5) above the ground; the box rises to 1.5 above the ground. Children: 0 "Sprite" (SpriteRenderer, Animator;
+    /// under it "Face", GroundCheck, CeilingCheck, Stomp), MonsterizedCheck, Center, Border, Cure Effect; with
+    /// <paramref name="platform"/>, also the "Platform" child and its GroundedTool (a Platform beside the mother).
+    /// </summary>
+    public static T Make<T>(string name, Vector2 at, Transform parent = null, bool platform = false) where T : Toy
+    {
+        var mother = Scenes.Make("Tool_mother", parent);
+        mother.transform.position = at + Vector2.up * 0.5f;
+        var go = Scenes.Make(name, mother.transform);
+        go.layer = LayerMask.NameToLayer("Toy");
+        var toy = go.AddComponent<T>();
+        Host.SetRadius(go.AddComponent<CircleCollider2D>(), 0.5f);
+        var box = go.AddComponent<BoxCollider2D>();
+        box.isTrigger = true;
+        box.size = new Vector2(1.5f, 1.5f);
+        box.offset = new Vector2(0, 0.25f);
+        toy.box_size_depos_x = toy.box_size_pos_x = 1.5f;
+        toy.box_size_depos_y = toy.box_size_pos_y = 1.5f;
+        toy.ground_distance = 0.5f;
+        toy._walkSpeed = 5f;
+        toy._audioSource = go.AddComponent<AudioSource>();
+        Clips(toy);
+        toy._fixedToySprite = new Sprite();
+
+        var sprite = Scenes.Make<SpriteRenderer>("Sprite", go.transform);
+        sprite.sprite = new Sprite();
+        sprite.gameObject.AddComponent<Animator>();
+        Scenes.Make<SpriteRenderer>("Face", sprite.transform);
+        Check<ToyGroundCheck>("GroundCheck", sprite.transform, new Vector2(0, -0.55f), new Vector2(0.8f, 0.2f), "Default");
+        Scenes.Make("CeilingCheck", sprite.transform).transform.localPosition = new Vector3(0, 1.2f, 0);
+        Check<ToyStomp>("Stomp", sprite.transform, new Vector2(0, -0.45f), new Vector2(1.2f, 0.3f), "Stomp").SetActive(false);
+        toy._monsterizedCheck = Check<MonsterizedCheck>("MonsterizedCheck", go.transform, new Vector2(0, 0.25f),
+            new Vector2(1.6f, 1.6f), "MonsterizedCheck").GetComponent<MonsterizedCheck>();
+        toy._monsterizedCheck._parent = toy;
+
+        Scenes.Make("Center", go.transform).transform.localPosition = new Vector3(0, 0.25f, 0);
+        toy.Border = Scenes.Make<SpriteRenderer>("Border", go.transform).gameObject;
+        toy.Border.GetComponent<SpriteRenderer>().enabled = false;
+        CureEffect(go.transform);
+
+        if (platform)
+        {
+            var origin = Scenes.Make<BoxCollider2D>("Platform", go.transform);
+            origin.gameObject.layer = go.layer;
+            origin.isTrigger = true;
+            origin.offset = new Vector2(0, 1.05f);
+            origin.size = new Vector2(1.5f, 0.1f);
+            var grounded = Scenes.Make<Platform>("GroundedTool", parent);
+            grounded.gameObject.layer = LayerMask.NameToLayer("MonsterPlatform");
+            grounded.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+            grounded.GroundedTool_Origin = origin.gameObject;
+            toy.GroundedTool = grounded;
+        }
+        return toy;
+    }
+
+    public static Toy Make(string name, Vector2 at, Transform parent = null)
+    {
+        return Make<Toy>(name, at, parent);
+    }
+
+    /// <summary>A Tenny with its cannon (pivot, target, front and back marks) and an empty ball pool.</summary>
+    public static Tenny Tenny(Vector2 at, Transform parent = null)
+    {
+        var tenny = Make<Tenny>("Tenny", at, parent);
+        tenny.Cannon_Pivot = Scenes.Make("Cannon_Pivot", tenny.transform).transform;
+        tenny.Cannon_Pivot.localPosition = new Vector3(0, 0.8f, 0);
+        var cannon = Scenes.Make<SpriteRenderer>("Cannon", tenny.Cannon_Pivot);
+        cannon.gameObject.AddComponent<Animator>();
+        tenny.Cannon = cannon.transform;
+        tenny.Cannon_Target = Scenes.Make("Cannon_Target", tenny.Cannon_Pivot).transform;
+        tenny.Front = Scenes.Make("Front", tenny.Cannon).transform;
+        tenny.Front.localPosition = new Vector3(-0.6f, 0.3f, 0);
+        tenny.Back = Scenes.Make("Back", tenny.Cannon).transform;
+        tenny.BallPool = Scenes.Make("BallPool", parent).transform;
+        return tenny;
+    }
+
+    /// <summary>
+    /// A drone (the PlatformToy Dron) flying along the line from <paramref name="from"/> to <paramref name="to"/>
+    /// (same height), starting at <paramref name="from"/>: group / "Map_mother" / "Dron" (tag and layer
+    /// PlatformToy, a 2 x 0.5 box) with Sprite, Border and Cure Effect, and the two end points.
+    /// </summary>
+    public static Dron Drone(Vector2 from, Vector2 to, Transform parent = null)
+    {
+        var group = Scenes.Make("Dron Group", parent).transform;
+        var mother = Scenes.Make("Map_mother", group);
+        mother.transform.position = from;
+        var go = Scenes.Make("Dron", mother.transform);
+        go.tag = "PlatformToy";
+        go.layer = LayerMask.NameToLayer("PlatformToy");
+        go.AddComponent<BoxCollider2D>().size = new Vector2(2f, 0.5f);
+        var dron = go.AddComponent<Dron>();
+        dron._audioSource = go.AddComponent<AudioSource>();
+        Clips(dron);
+        dron._lineSprite = new Sprite();
+        dron._fixedToySprite = new Sprite();
+        var sprite = Scenes.Make<SpriteRenderer>("Sprite", go.transform);
+        sprite.sprite = new Sprite();
+        sprite.gameObject.AddComponent<Animator>();
+        dron.Border = Scenes.Make<SpriteRenderer>("Border", go.transform).gameObject;
+        dron.Border.GetComponent<SpriteRenderer>().enabled = false;
+        CureEffect(go.transform);
+        dron.currentPoint1 = Point("Point1", from, group);
+        dron.currentPoint2 = Point("Point2", to, group);
+        return dron;
+    }
+
+    static Transform Point(string name, Vector2 at, Transform group)
+    {
+        var point = Scenes.Make(name, group).transform;
+        point.position = at;
+        Scenes.Make("Pivot", point);
+        return point;
+    }
+
+    static GameObject Check<T>(string name, Transform parent, Vector2 at, Vector2 size, string layer) where T : Component
+    {
+        var go = Scenes.Make(name, parent);
+        go.layer = LayerMask.NameToLayer(layer);
+        go.transform.localPosition = at;
+        var box = go.AddComponent<BoxCollider2D>();
+        box.isTrigger = true;
+        box.size = size;
+        go.AddComponent<T>();
+        return go;
+    }
+
+    static void CureEffect(Transform toy)
+    {
+        var cure = Scenes.Make<AudioSource>("Cure Effect", toy);
+        Scenes.Make<ParticleSystem>("Sparkle", cure.transform);
+    }
+
+    // Every sound the prefab's inspector names.
+    static void Clips(Component c)
+    {
+        foreach (var f in c.GetType().GetFields())
+            if (f.FieldType == typeof(AudioClip)) f.SetValue(c, Scenes.Clip(f.Name));
+    }
+}
