@@ -39,6 +39,9 @@ public static class PreLoad
         area.isTrigger = true;
         area.offset = Vector2.up;
         area.size = new Vector2(1, 3);
+        // Kinematic: the toys have no body of their own (they take the controller's when toynized), and Unity
+        // sends trigger messages only where one of the pair has a Rigidbody2D.
+        trigger.AddComponent<Rigidbody2D>().isKinematic = true;
         controller._toynizeTrigger = trigger.AddComponent<TestTrigger>();
         controller._toynizeTrigger._player = body.transform;
         return root;

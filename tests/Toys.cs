@@ -15,7 +15,6 @@ public static class Toys
     public static T Make<T>(string name, Vector2 at, Transform parent = null, bool platform = false) where T : Toy
     {
         var mother = Scenes.Make("Tool_mother", parent);
-        mother.transform.position = at + Vector2.up * 0.5f;
         var go = Scenes.Make(name, mother.transform);
         go.layer = LayerMask.NameToLayer("Toy");
         var toy = go.AddComponent<T>();
@@ -61,6 +60,7 @@ public static class Toys
             grounded.GroundedTool_Origin = origin.gameObject;
             toy.GroundedTool = grounded;
         }
+        mother.transform.position = at + Vector2.up * 0.5f;     // the children, made at the origin, come along
         return toy;
     }
 
@@ -72,30 +72,32 @@ public static class Toys
     /// <summary>A Tenny with its cannon (pivot, target, front and back marks) and an empty ball pool.</summary>
     public static Tenny Tenny(Vector2 at, Transform parent = null)
     {
-        var tenny = Make<Tenny>("Tenny", at, parent);
+        var tenny = Make<Tenny>("Tenny", Vector2.zero, parent);
         tenny.Cannon_Pivot = Scenes.Make("Cannon_Pivot", tenny.transform).transform;
         tenny.Cannon_Pivot.localPosition = new Vector3(0, 0.8f, 0);
-        var cannon = Scenes.Make<SpriteRenderer>("Cannon", tenny.Cannon_Pivot);
-        cannon.gameObject.AddComponent<Animator>();
-        tenny.Cannon = cannon.transform;
-        tenny.Cannon_Target = Scenes.Make("Cannon_Target", tenny.Cannon_Pivot).transform;
+        tenny.Cannon = Scenes.Make("Cannon", tenny.Cannon_Pivot).transform;
+        tenny.Cannon.localPosition = Vector3.zero;
+        tenny.Cannon.gameObject.AddComponent<SpriteRenderer>();
+        tenny.Cannon.gameObject.AddComponent<Animator>();
+        tenny.Cannon_Target = Scenes.Make("Cannon_Target", tenny.Cannon).transform;
         tenny.Front = Scenes.Make("Front", tenny.Cannon).transform;
         tenny.Front.localPosition = new Vector3(-0.6f, 0.3f, 0);
         tenny.Back = Scenes.Make("Back", tenny.Cannon).transform;
+        tenny.Back.localPosition = new Vector3(0, 0.3f, 0);
         tenny.BallPool = Scenes.Make("BallPool", parent).transform;
+        tenny.transform.parent.position = at + Vector2.up * 0.5f;
         return tenny;
     }
 
     /// <summary>
-    /// A drone (the PlatformToy Dron) flying along the line from <paramref name="from"/> to <paramref name="to"/>
-    /// (same height), starting at <paramref name="from"/>: group / "Map_mother" / "Dron" (tag and layer
-    /// PlatformToy, a 2 x 0.5 box) with Sprite, Border and Cure Effect, and the two end points.
+    /// A drone (the PlatformToy Dron) at <paramref name="at"/>, flying between x = <paramref name="left"/> and
+    /// <paramref name="right"/> at that height: group / "Map_mother" / "Dron" (tag and layer PlatformToy, a 2 x 0.5
+    /// box) with Sprite, Border and Cure Effect, and the two end points.
     /// </summary>
-    public static Dron Drone(Vector2 from, Vector2 to, Transform parent = null)
+    public static Dron Drone(Vector2 at, float left, float right, Transform parent = null)
     {
         var group = Scenes.Make("Dron Group", parent).transform;
         var mother = Scenes.Make("Map_mother", group);
-        mother.transform.position = from;
         var go = Scenes.Make("Dron", mother.transform);
         go.tag = "PlatformToy";
         go.layer = LayerMask.NameToLayer("PlatformToy");
@@ -111,16 +113,17 @@ public static class Toys
         dron.Border = Scenes.Make<SpriteRenderer>("Border", go.transform).gameObject;
         dron.Border.GetComponent<SpriteRenderer>().enabled = false;
         CureEffect(go.transform);
-        dron.currentPoint1 = Point("Point1", from, group);
-        dron.currentPoint2 = Point("Point2", to, group);
+        mother.transform.position = at;
+        dron.currentPoint1 = Point("Point1", new Vector2(left, at.y), group);
+        dron.currentPoint2 = Point("Point2", new Vector2(right, at.y), group);
         return dron;
     }
 
     static Transform Point(string name, Vector2 at, Transform group)
     {
         var point = Scenes.Make(name, group).transform;
-        point.position = at;
         Scenes.Make("Pivot", point);
+        point.position = at;
         return point;
     }
 

@@ -56,12 +56,12 @@ public class TestTrigger : MonoBehaviour
         }
 
         /* left right */
-        if (axis_horizontal < 0 || _joystick.GetVerticalAxis() < 0)
+        if (axis_horizontal < 0 || _joystick.GetHorizontalAxis() < 0)
         {
             key_left = true;
             key_right = false;
         }
-        else if (axis_horizontal > 0 || _joystick.GetVerticalAxis() > 0)
+        else if (axis_horizontal > 0 || _joystick.GetHorizontalAxis() > 0)
         {
             key_left = false;
             key_right = true;
