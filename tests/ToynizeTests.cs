@@ -87,7 +87,7 @@ public class ToynizeTests
         Assert.False(jackState.gameObject.activeSelf);
 
         // A finger on the pad's Right: Jack walks past the block up to the drone; the block is the toy within
-        // reach, but while the arrow points at the drone, the drone is the one.
+        // reach, but while the arrow points at the drone, the drone is the one (TestTrigger reads the pad for it).
         s.PadDown("Right");
         Host.Run(0.4f);
         Assert.Contains(block.gameObject, s.Trigger._toys);
