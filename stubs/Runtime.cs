@@ -215,6 +215,8 @@ namespace StandIn
         /// <summary>A renderer came into the camera's view: OnBecameVisible to the scripts on its object.</summary>
         public static void BecameVisible(GameObject go) { foreach (var c in go.GetComponents<MonoBehaviour>()) Messages.Send(c, "OnBecameVisible"); }
         public static void SetSpriteSize(Sprite sprite, Vector2 size) { sprite._size = size; }
+        /// <summary>A sprite whose pivot is off its middle: <paramref name="center"/> is its bounds' centre from the pivot.</summary>
+        public static void SetSpriteSize(Sprite sprite, Vector2 size, Vector2 center) { sprite._size = size; sprite._center = center; }
         public static void AddLanguage(Lean.Localization.LeanLocalization localization, string language, params string[] lines)
         {
             localization._languages[language] = lines;
