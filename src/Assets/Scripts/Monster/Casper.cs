@@ -346,7 +346,7 @@ public class Casper : Monster
                 float checkX = _spriteRenderer.bounds.size.x / 2f + targetSprite.bounds.size.x / 2f;
                 float checkY = _spriteRenderer.bounds.size.y / 2f + targetSprite.bounds.size.y / 2f;
 
-                _direction = new Vector2(_direction.x, _direction.y + targetSprite.bounds.size.y / 2f);
+                _direction = new Vector2(target.transform.position.x - _transform.position.x, target.transform.position.y + targetSprite.bounds.size.y / 2f - _transform.position.y).normalized;
 
                 if (_direction.x < 0f && !_facingLeft)
                 {
