@@ -350,4 +350,35 @@ public class MonsterTests
         Assert.Equal(3f, Mathf.Abs(casper.GetComponent<Rigidbody2D>().velocity.x));
         Assert.Equal(3f, At(drone).y, 3);
     }
+
+    // Jack, in a toy, jumps and comes down on a dog: the toy's own stomp (ToyStomp) kills it and it drops its jelly.
+    [Fact]
+    public void AToyJackDrivesStompsADogToo()
+    {
+        Host.Reset();
+        Toy toy = null;
+        MonsterController dog = null;
+        StageScene.Load(build: st =>
+        {
+            toy = Toys.Make("Block", new Vector2(0.5f, 0), st.Tools);
+            st.GM.tools = new[] { toy.gameObject };
+            dog = Monsters.Make<Dog>("Dog", new Vector2(-2, 0), st.Monsters, 0.5f, 0.1f, 0.1f);
+            Monsters.Jellies(1);
+        });
+        var body = dog.Body<Dog>();
+        Host.Run(0.2f);
+        Host.Tap("Possession");
+        Host.Run(0.4f);
+        Host.Press("Jump");
+        Host.Run(0.2f);
+        Host.SetAxis("Horizontal", -1);
+        Host.Run(0.5f);
+        Host.SetAxis("Horizontal", 0);
+        Host.Release("Jump");
+        Assert.False(body._anim.GetBool("Die"));
+        Host.Run(0.3f);
+        Assert.True(body._anim.GetBool("Die"));
+        Assert.Equal(LayerMask.NameToLayer("Ignore Raycast"), body.gameObject.layer);
+        Assert.True(GameObject.Find("MonsterJelly/Jelly_Pool/Jelly") != null);
+    }
 }
