@@ -140,6 +140,8 @@ namespace UnityEngine
         static readonly HashSet<(int, int)> IgnoredLayers = new HashSet<(int, int)>();
         static readonly HashSet<(Collider2D, Collider2D)> IgnoredPairs = new HashSet<(Collider2D, Collider2D)>();
         static Dictionary<(Collider2D, Collider2D), bool> _contacts = new Dictionary<(Collider2D, Collider2D), bool>();
+        // Where a pair overlapped this step before the push: its contact point, in the middle of the overlap as Box2D gives it.
+        static readonly Dictionary<(Collider2D, Collider2D), Vector2> Overlaps = new Dictionary<(Collider2D, Collider2D), Vector2>();
 
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
         {
@@ -185,6 +187,7 @@ namespace UnityEngine
 
             var colliders = Colliders();
             var owner = colliders.ToDictionary(c => c, c => c.attachedRigidbody);
+            Overlaps.Clear();
             PushOut(colliders, owner);
             Contacts(colliders, owner);
         }
@@ -204,6 +207,8 @@ namespace UnityEngine
                     float px = Math.Min(ba.max.x, bb.max.x) - Math.Max(ba.min.x, bb.min.x);
                     float py = Math.Min(ba.max.y, bb.max.y) - Math.Max(ba.min.y, bb.min.y);
                     if (px <= 1e-5f || py <= 1e-5f) continue;
+                    Overlaps[(a, b)] = Overlaps[(b, a)] = new Vector2((Math.Max(ba.min.x, bb.min.x) + Math.Min(ba.max.x, bb.max.x)) / 2,
+                        (Math.Max(ba.min.y, bb.min.y) + Math.Min(ba.max.y, bb.max.y)) / 2);
                     float share = Dynamic(other) ? 0.5f : 1f;
                     Vector2 v = rb.velocity;
                     if (px < py)
@@ -266,7 +271,8 @@ namespace UnityEngine
             if (!trigger)
             {
                 Bounds bs = self.bounds, bo = other.bounds;
-                Vector2 point = bo.ClosestPoint(bs.center);
+                Vector2 point;
+                if (!Overlaps.TryGetValue((self, other), out point)) point = bo.ClosestPoint(bs.center);
                 float px = Math.Min(bs.max.x, bo.max.x) - Math.Max(bs.min.x, bo.min.x);
                 float py = Math.Min(bs.max.y, bo.max.y) - Math.Max(bs.min.y, bo.min.y);
                 Vector2 normal = px < py
