@@ -31,6 +31,62 @@ public static class Gimmicks
         p._speed = 2;
         return p;
     }
+
+    /// <summary>A switch on the ground at x: a trigger pad with its button (child 0) and light (child 1).</summary>
+    public static Switch Switch(float x, Transform parent)
+    {
+        var sw = Scenes.Make<Switch>("Switch", parent);
+        var pad = sw.gameObject.AddComponent<BoxCollider2D>();
+        pad.isTrigger = true;
+        pad.size = new Vector2(1.5f, 0.3f);
+        Scenes.Make<SpriteRenderer>("Button", sw.transform).transform.localPosition = Vector3.zero;
+        Scenes.Make<SpriteRenderer>("Light", sw.transform, false);
+        sw.transform.position = new Vector3(x, 0.15f, 0);
+        return sw;
+    }
+
+    /// <summary>A shutter at x: its housing (Shutter_Top, with the hide and show zones) at 6, the body (its cube near its
+    /// top, its bottom point) standing on the ground, opening up to 4; the wall from the housing down to the body's bottom.</summary>
+    public static Shutter Shutter(float x, Transform parent, Shutter.SwitchType type, params Switch[] switches)
+    {
+        var shutter = Scenes.Make<Shutter>("Shutter", parent);
+        var top = Scenes.Make<AudioSource>("Shutter_Top", shutter.transform).transform;
+        foreach (var sound in new[] { shutter.gameObject.AddComponent<AudioSource>(), top.GetComponent<AudioSource>() })
+        {
+            sound.clip = Scenes.Clip("Shutter");
+            sound.loop = true;
+        }
+        top.localPosition = new Vector3(0, 6, 0);
+        foreach (var zone in new[] { Scenes.Make<Shutter_Top>("Top", top).gameObject, Scenes.Make<Shutter_Top2>("Top2", top).gameObject })
+        {
+            zone.transform.localPosition = Vector3.zero;
+            zone.AddComponent<BoxCollider2D>().isTrigger = true;
+        }
+        shutter.Shutter_Body = Scenes.Make<Rigidbody2D>("Shutter_Body", shutter.transform).transform;
+        shutter.Shutter_Body.GetComponent<Rigidbody2D>().isKinematic = true;
+        var cube = Scenes.Make<MeshRenderer>("ShutterCube", shutter.Shutter_Body);
+        cube.transform.localPosition = new Vector3(0, 4.8f, 0);
+        var cubeBox = cube.gameObject.AddComponent<BoxCollider2D>();
+        cubeBox.isTrigger = true;
+        cubeBox.size = new Vector2(1, 0.4f);
+        shutter.Bottom_Point = Scenes.Make("Bottom_Point", shutter.Shutter_Body).transform;
+        shutter.Bottom_Point.localPosition = new Vector3(0, -0.02f, 0);
+        shutter.Shutter_Collider = Scenes.Make<BoxCollider2D>("Virtual_Collider", shutter.transform).transform;
+        shutter.Shutter_Collider.GetComponent<BoxCollider2D>().isTrigger = true;
+        var wall = Scenes.Make<BoxCollider2D>("Shutter_Collider", shutter.transform);
+        wall.gameObject.layer = LayerMask.NameToLayer("Ground");
+        wall.gameObject.AddComponent<Shutter_Collider>().Virtual_Collider = shutter.Shutter_Collider;
+        shutter.Shutter_Collider.localPosition = wall.transform.localPosition = new Vector3(0, 6, 0);
+        shutter.Open_End_Point = Scenes.Make("Open_End_Point", shutter.transform).transform;
+        shutter.Open_End_Point.localPosition = new Vector3(0, 4, 0);
+        shutter.RedLight = Scenes.Make("RedLight", shutter.transform);
+        shutter.GreenLight = Scenes.Make("GreenLight", shutter.transform, false);
+        shutter.Shutter_Speed = 0.05f;
+        shutter._switchtype = type;
+        shutter._switch = Array.ConvertAll(switches, sw => sw.transform);
+        shutter.transform.position = new Vector3(x, 0, 0);
+        return shutter;
+    }
 }
 
 // J19 Platforms and the rules they rest on.
@@ -136,5 +192,85 @@ public class PlatformTests
         Host.Run(1f);
         Assert.True(s.Jack._isGrounded);
         Assert.Equal(0f, At(s).y, 2);
+    }
+}
+
+// J20 Switches and shutters, and the AND / OR rule.
+public class ShutterTests
+{
+    static Vector3 At(StageParts s) { return s.Controller.transform.position; }
+
+    [Fact]
+    public void JackOnTheSwitchOpensTheShutterAndItShutsBehindHim()
+    {
+        Host.Reset();
+        Switch sw = null;
+        Shutter shutter = null;
+        var s = StageScene.Load(build: st =>
+        {
+            sw = Gimmicks.Switch(2, st.Map);
+            shutter = Gimmicks.Shutter(5, st.Map, Shutter.SwitchType.OR, sw);
+        });
+        var cube = shutter.Shutter_Body.GetChild(0).GetComponent<MeshRenderer>();
+        Host.Run(3f);         // it shows itself: up, then down to the ground
+        Assert.InRange(shutter.Shutter_Body.position.y, 0f, 0.12f);
+        Assert.False(shutter.RedLight.activeSelf || shutter.GreenLight.activeSelf);
+        Assert.True(cube.enabled);
+
+        // He steps onto the switch: it lights, and the shutter rises to its top, green, with its sound.
+        Host.SetAxis("Horizontal", 1);
+        Host.Run(0.18f);
+        Host.SetAxis("Horizontal", 0);
+        Host.Run(0.1f);
+        Assert.True(sw.SwitchOn);
+        Assert.True(sw.transform.GetChild(1).gameObject.activeSelf);
+        Assert.True(shutter.Opened);
+        Assert.True(shutter.GreenLight.activeSelf);
+        Assert.False(shutter.RedLight.activeSelf);
+        Assert.True(shutter.GetComponent<AudioSource>().isPlaying);
+        Host.Run(2f);
+        Assert.InRange(shutter.Shutter_Body.position.y, 4f, 4.06f);
+        Assert.False(shutter.GetComponent<AudioSource>().isPlaying);
+        Assert.False(cube.enabled);
+
+        // He passes under it; off the switch, it comes down behind him, red, and stops him going back.
+        Host.SetAxis("Horizontal", 1);
+        Host.Run(0.4f);
+        Host.SetAxis("Horizontal", 0);
+        Assert.True(At(s).x > 6);
+        Assert.False(sw.SwitchOn);
+        Assert.False(sw.transform.GetChild(1).gameObject.activeSelf);
+        Assert.False(shutter.Opened);
+        Assert.True(shutter.RedLight.activeSelf);
+        Assert.True(shutter.transform.Find("Shutter_Top").GetComponent<AudioSource>().isPlaying);
+        Host.Run(2f);
+        Assert.InRange(shutter.Shutter_Body.position.y, 0f, 0.12f);
+        Assert.False(shutter.RedLight.activeSelf);
+        Assert.True(cube.enabled);
+        Host.SetAxis("Horizontal", -1);
+        Host.Run(0.5f);
+        Assert.Equal(6f, At(s).x, 2);
+    }
+
+    // AND needs every switch pressed, OR any one: Jack stands on the first, a crate on the second.
+    [Theory]
+    [InlineData(Shutter.SwitchType.AND, true, false, false)]
+    [InlineData(Shutter.SwitchType.AND, true, true, true)]
+    [InlineData(Shutter.SwitchType.OR, true, false, true)]
+    [InlineData(Shutter.SwitchType.OR, false, false, false)]
+    public void TheShutterOpensWhenItsSwitchesAllowIt(Shutter.SwitchType type, bool jack, bool crate, bool opens)
+    {
+        Host.Reset();
+        Shutter shutter = null;
+        StageScene.Load(build: st =>
+        {
+            if (!jack) st.Locate.position = new Vector3(-6, 0, 0);
+            shutter = Gimmicks.Shutter(20, st.Map, type, Gimmicks.Switch(0, st.Map), Gimmicks.Switch(8, st.Map));
+            if (crate) StageScene.Box("Crate", new Vector2(8, 0.5f), new Vector2(1, 1), "Default", st.Map).AddComponent<Rigidbody2D>();
+        });
+        Host.Run(5f);
+        Assert.Equal(opens, shutter.Opened);
+        Assert.Equal(opens, shutter.Shutter_Body.position.y > 4f);
+        Assert.Equal(!opens, shutter.Shutter_Body.position.y < 0.12f);
     }
 }
