@@ -87,6 +87,30 @@ public static class Gimmicks
         shutter.transform.position = new Vector3(x, 0, 0);
         return shutter;
     }
+
+    /// <summary>Two pulley pans (3 x 0.5, kinematic bodies) hung on one rope, of their own masses, each with its
+    /// ring holder (Cloner) and its digits 0..9.</summary>
+    public static Pulley[] Pulleys(Vector2 a, int massA, Vector2 b, int massB, Transform parent)
+    {
+        var pans = new[] { Pan(a, massA, parent), Pan(b, massB, parent) };
+        pans[0]._otherPulley = pans[1];
+        pans[1]._otherPulley = pans[0];
+        return pans;
+    }
+
+    static Pulley Pan(Vector2 at, int mass, Transform parent)
+    {
+        var pan = Platform<Pulley>(at, at, parent, new Vector2(3, 0.5f));
+        pan.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+        pan.gameObject.AddComponent<Animator>();
+        pan._speed = 2;
+        pan._mass = mass;
+        pan._cloner = Scenes.Make("Cloner", pan.transform).transform;
+        pan._cloner.localPosition = Vector3.zero;
+        pan._digitNumber = new GameObject[10];
+        for (int i = 0; i < 10; i++) pan._digitNumber[i] = Scenes.Make("Digit " + i, pan.transform);
+        return pan;
+    }
 }
 
 // J19 Platforms and the rules they rest on.
@@ -272,5 +296,72 @@ public class ShutterTests
         Assert.Equal(opens, shutter.Opened);
         Assert.Equal(opens, shutter.Shutter_Body.position.y > 4f);
         Assert.Equal(!opens, shutter.Shutter_Body.position.y < 0.12f);
+    }
+}
+
+// J21 Pulley, and its balance.
+public class PulleyTests
+{
+    static int Shown(Pulley pan) { return Array.FindIndex(pan._digitNumber, d => d.activeSelf); }
+
+    [Fact]
+    public void JacksWeightBringsHisPanDownAndTheRopeGoesOverToTheOther()
+    {
+        Host.Reset();
+        Pulley[] pans = null;
+        Transform ring = null;
+        var s = StageScene.Load(build: st =>
+        {
+            st.Locate.position = new Vector3(0, 2.3f, 0);
+            pans = Gimmicks.Pulleys(new Vector2(0, 2), 1, new Vector2(8, 2), 2, st.Map);
+            ring = StageScene.Box("Ring", new Vector2(0, 5), new Vector2(0.3f, 0.3f), "Default", pans[0]._cloner).transform;
+            ring.GetComponent<BoxCollider2D>().isTrigger = true;
+            var top = StageScene.Box("PulleyTop", new Vector2(0, 6), new Vector2(1, 1), "Default", st.Map);
+            top.GetComponent<BoxCollider2D>().isTrigger = true;
+            top.AddComponent<PulleyTopScript>()._pulley = pans[0];
+        });
+        s.Jack._mass = 3;
+        Host.Run(2f);
+        Assert.Equal(pans[0].transform, s.Controller.transform.parent);
+        Assert.True(pans[0].IsAttahced());
+        Assert.Equal(4, Shown(pans[0]));
+        Assert.Equal(2, Shown(pans[1]));
+        Assert.InRange(pans[0].transform.position.y, 0.25f, 0.35f);
+        Assert.Equal(4f - pans[0].transform.position.y, pans[1].transform.position.y, 3);
+        Assert.Equal(pans[0].transform.position.y + 0.25f, s.Controller.transform.position.y, 2);
+
+        // He steps off: the heavier pan, the other one now, comes down, and its rope's ring goes over the top to it.
+        Host.SetAxis("Horizontal", -1);
+        Host.Run(0.3f);
+        Host.SetAxis("Horizontal", 0);
+        Assert.Equal("PreLoadPlayer", s.Controller.transform.parent.name);
+        Assert.Equal(1, Shown(pans[0]));
+        Host.Run(2f);
+        Assert.True(pans[1].IsAttahced());
+        Assert.InRange(pans[1].transform.position.y, 0.25f, 0.35f);
+        Assert.Equal(4f - pans[1].transform.position.y, pans[0].transform.position.y, 3);
+        Assert.Equal(pans[1]._cloner, ring.parent);
+        Assert.Equal(9f, ring.localPosition.y);
+    }
+
+    // The heavier pan goes down; at equal masses a heavy pan does, unless the other outweighs it.
+    [Theory]
+    [InlineData(1, 2, false, 5f)]
+    [InlineData(2, 2, false, 3f)]
+    [InlineData(2, 2, true, 1f)]
+    [InlineData(1, 2, true, 5f)]
+    public void TheHeavierPanGoesDown(int massA, int massB, bool heavyA, float aAfter)
+    {
+        Host.Reset();
+        Pulley[] pans = null;
+        StageScene.Load(build: st =>
+        {
+            st.Locate.position = new Vector3(-6, 0, 0);
+            pans = Gimmicks.Pulleys(new Vector2(0, 3), massA, new Vector2(8, 3), massB, st.Map);
+            pans[0]._isHeavy = heavyA;
+        });
+        Host.Run(1f);
+        Assert.Equal(aAfter, pans[0].transform.position.y, 1);      // (a heavy pan may take the first step)
+        Assert.Equal(6f - pans[0].transform.position.y, pans[1].transform.position.y, 3);
     }
 }
