@@ -138,7 +138,8 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         float _intensity = 1f;
-        public float intensity { get { return _intensity; } set { _intensity = value; } }
+        // Unity keeps a light's intensity from going below nothing.
+        public float intensity { get { return _intensity; } set { _intensity = Math.Max(0f, value); } }
     }
 
     public class Camera : Behaviour

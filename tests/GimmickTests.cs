@@ -365,3 +365,153 @@ public class PulleyTests
         Assert.Equal(6f - pans[0].transform.position.y, pans[1].transform.position.y, 3);
     }
 }
+
+// J22 The other gimmicks.
+public class GimmickEventTests
+{
+    static Vector3 At(StageParts s) { return s.Controller.transform.position; }
+
+    static T Area<T>(string name, Vector2 at, Vector2 size, Transform parent) where T : Component
+    {
+        var box = StageScene.Box(name, at, size, "Default", parent).GetComponent<BoxCollider2D>();
+        box.isTrigger = true;
+        return box.gameObject.AddComponent<T>();
+    }
+
+    [Fact]
+    public void TheDoorSwingsOpenForJackAndShutsBehindHim()
+    {
+        Host.Reset();
+        Door door = null;
+        var s = StageScene.Load(build: st =>
+        {
+            door = Area<Door>("Door", new Vector2(3, 1.5f), new Vector2(0.5f, 3), st.Map);
+            door.transform.localEulerAngles = new Vector3(0, 180, 0);
+            door._audioSource = door.gameObject.AddComponent<AudioSource>();
+            door._openEffectSound = Scenes.Clip("Open");
+            door._closeEffectSound = Scenes.Clip("Close");
+        });
+        Host.SetAxis("Horizontal", 1);
+        Host.Run(0.6f);
+        Assert.Equal(90f, door.transform.eulerAngles.y, 1);        // to -270, as he came from the left
+        Assert.Equal("Open", door._audioSource.clip.name);
+        Assert.True(door._audioSource.isPlaying);
+        Host.Run(0.6f);
+        Assert.True(At(s).x - 3 >= 9);
+        Assert.Equal("Close", door._audioSource.clip.name);
+        Host.SetAxis("Horizontal", 0);
+        Host.Run(1.5f);
+        Assert.Equal(180f, door.transform.eulerAngles.y, 1);
+    }
+
+    [Fact]
+    public void TheBedBouncesJacksStomp()
+    {
+        Host.Reset();
+        Bed bed = null;
+        var s = StageScene.Load(build: st =>
+        {
+            st.Locate.position = new Vector3(0, 3, 0);
+            bed = Area<Bed>("Bed", new Vector2(0, 0.5f), new Vector2(3, 1), st.Map);
+            bed.gameObject.AddComponent<AudioSource>().clip = Scenes.Clip("Boing");
+            Scenes.Make<SpriteRenderer>("Sprite", bed.transform);
+        });
+        float low = 3, high = 0, squash = 1;
+        bool sound = false;
+        for (int i = 0; i < 60; i++)
+        {
+            Host.Step();
+            low = Math.Min(low, At(s).y);
+            if (low < 1) high = Math.Max(high, At(s).y);
+            squash = Math.Max(squash, bed.transform.GetChild(0).localScale.x);
+            sound |= bed.GetComponent<AudioSource>().isPlaying;
+        }
+        Assert.InRange(low, 0.5f, 1f);          // the stomp's touch sends him up before he reaches the floor
+        Assert.True(high > 3);
+        Assert.True(sound);
+        Assert.Equal(1.2f, squash, 2);
+        Assert.Equal(Vector3.one, bed.transform.GetChild(0).localScale);
+    }
+
+    [Fact]
+    public void NoToynizeButtonInsideANonToynizeArea()
+    {
+        Host.Reset();
+        var s = StageScene.Load(build: st => Area<NonToynizeArea>("NonToynizeArea", new Vector2(5, 2), new Vector2(4, 4), st.Map));
+        Host.SetAxis("Horizontal", 1);
+        Host.Run(0.45f);
+        Assert.False(s.ToynizeButton.gameObject.activeSelf);
+        Host.Run(0.5f);
+        Assert.True(s.ToynizeButton.gameObject.activeSelf);
+    }
+
+    // The lights come up to 3.3 while he is inside and go down to nothing after he leaves; the silhouettes
+    // (with their sounds) appear and fade in to half, then fade out and go.
+    [Fact]
+    public void LightsAndSilhouettesFadeInAndOutAsJackComesAndGoes()
+    {
+        Host.Reset();
+        LightEvent lights = null;
+        SilhouetteEvent show = null;
+        var s = StageScene.Load(build: st =>
+        {
+            lights = Area<LightEvent>("LightEvent", new Vector2(4, 2), new Vector2(2, 4), st.Map);
+            var group = Scenes.Make("Lights", lights.transform).transform;
+            for (int i = 0; i < 2; i++) Scenes.Make<Light>("Light", group);
+            show = Area<SilhouetteEvent>("SilhouetteEvent", new Vector2(4, 2), new Vector2(2, 4), st.Map);
+            var figures = Scenes.Make("Silhouettes", show.transform).transform;
+            for (int i = 0; i < 2; i++) Scenes.Make<SpriteRenderer>("Figure", figures).color = new Color(0, 0, 0, 0);
+            figures.GetChild(0).gameObject.AddComponent<AudioSource>().clip = Scenes.Clip("Whisper");
+            Scenes.Make<Light>("Light", Scenes.Make("Lights", show.transform).transform);
+            show._audioSource = new[] { show.gameObject.AddComponent<AudioSource>() };
+            show._audioSource[0].clip = Scenes.Clip("Music");
+        });
+        Light light = lights.transform.GetChild(0).GetChild(1).GetComponent<Light>();
+        Transform figure = show.transform.GetChild(0).GetChild(1);
+        Assert.Equal(0f, light.intensity);
+        Assert.False(figure.gameObject.activeSelf);
+
+        Host.SetAxis("Horizontal", 1);
+        Host.Run(0.3f);
+        Host.SetAxis("Horizontal", 0);
+        Assert.True(figure.gameObject.activeSelf);
+        Assert.True(show.transform.GetChild(0).GetChild(0).GetComponent<AudioSource>().isPlaying);
+        Assert.True(show._audioSource[0].isPlaying);
+        Host.Run(1f);
+        Assert.InRange(light.intensity, 3.3f, 3.6f);           // (his circle and his box each start it)
+        Assert.InRange(show.transform.GetChild(1).GetChild(0).GetComponent<Light>().intensity, 3.3f, 3.6f);
+        Assert.InRange(figure.GetComponent<SpriteRenderer>().color.a, 0.5f, 0.7f);
+
+        Host.SetAxis("Horizontal", 1);
+        Host.Run(0.4f);
+        Host.SetAxis("Horizontal", 0);
+        Host.Run(1f);
+        Assert.Equal(0f, light.intensity);
+        Assert.False(figure.gameObject.activeSelf);
+        Assert.True(figure.GetComponent<SpriteRenderer>().color.a <= 0);
+    }
+
+    [Fact]
+    public void TheWallpaperIsTiledOverItsArea()
+    {
+        Host.Reset();
+        Transform clones = null;
+        GameObject paper = null;
+        StageScene.Load(build: st =>
+        {
+            var wall = Scenes.Make<WallPaperRepeat>("WallPaperRepeat", st.Map);
+            wall.WallPaper = paper = Scenes.Make<SpriteRenderer>("WallPaper", wall.transform).gameObject;
+            paper.GetComponent<SpriteRenderer>().sprite = new Sprite();
+            Host.SetSpriteSize(paper.GetComponent<SpriteRenderer>().sprite, new Vector2(2, 1));
+            wall.Clones = clones = Scenes.Make("Clones", wall.transform).transform;
+            (wall.TopLeft = Scenes.Make("TopLeft", wall.transform).transform).position = new Vector3(-1, 5, 0);
+            (wall.BottomRight = Scenes.Make("BottomRight", wall.transform).transform).position = new Vector3(4.5f, 2.5f, 0);
+        });
+        Assert.False(paper.activeSelf);
+        Assert.Equal(9, clones.childCount);          // 3 across (5.5 / 2) by 3 down (2.5 / 1), from the top left
+        Assert.Equal(new Vector3(0, 4.5f, 0), clones.GetChild(0).position);
+        Assert.Equal(new Vector3(4, 4.5f, 0), clones.GetChild(2).position);
+        Assert.Equal(new Vector3(4, 2.5f, 0), clones.GetChild(8).position);
+        Assert.True(clones.GetChild(8).gameObject.activeSelf);
+    }
+}
