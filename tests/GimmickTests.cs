@@ -514,4 +514,69 @@ public class GimmickEventTests
         Assert.Equal(new Vector3(4, 2.5f, 0), clones.GetChild(8).position);
         Assert.True(clones.GetChild(8).gameObject.activeSelf);
     }
+
+    // Up at the stair: Jack walks past the door, it opens, he comes back into it and is through at the far side,
+    // Corny with him; the stair's ChangeBGM fades the music over to the stair's.
+    [Fact]
+    public void UpAtTheStairTakesJackAndCornyThroughTheDoorAndChangesTheMusic()
+    {
+        Host.Reset();
+        Stair stair = null;
+        var s = StageScene.Load(build: st =>
+        {
+            stair = Area<Stair>("Stair", new Vector2(0, 1.5f), new Vector2(2, 3), st.Map);
+            stair.Door = Scenes.Make("Door", stair.transform).transform;
+            stair.Door_Center = Scenes.Make("Door_Center", stair.transform).transform;
+            stair.Teleport_Point = Scenes.Make("Teleport_Point", stair.transform).transform;
+            stair.Teleport_Point.position = new Vector3(20, 0, 0);
+            stair.PressB = Scenes.Make("PressB", stair.transform, false);
+            (stair._audioSource = stair.gameObject.AddComponent<AudioSource>()).clip = Scenes.Clip("Door");
+            var bgm = Area<ChangeBGM>("ChangeBGM", new Vector2(0, 1.5f), new Vector2(2, 3), st.Map);
+            bgm._isStair = true;
+            bgm._changeBGM = Scenes.Clip("Upstairs");
+        });
+        float volume = s.Bgm.volume;
+        Host.Run(0.5f);
+        Assert.True(stair.PressB.activeSelf);             // the hint blinks while he stands there
+        Host.SetAxis("Vertical", 1);
+        Host.Step(2);
+        Host.SetAxis("Vertical", 0);
+        Assert.False(stair.GetCanPlay());
+        Assert.Equal(PlayerController.State.Wait, s.Controller._state);
+        Host.Run(0.8f);
+        Assert.True(stair.Door.eulerAngles.y > 0);
+        Host.Run(2.5f);
+        Assert.True(stair.GetCanPlay());
+        Assert.Equal(PlayerController.State.Idle, s.Controller._state);
+        Assert.Equal(20f, At(s).x, 2);
+        Assert.Equal(20f, s.Pet.transform.position.x, 2);
+        Assert.Equal(0f, At(s).z, 3);
+        Assert.Equal(Vector3.one, s.Jack.transform.localScale);
+        Assert.False(s.Camera.transform.Find("FadeOutAlpha").gameObject.activeSelf);
+        Assert.Equal(0f, stair.Door.localEulerAngles.y);
+        Host.Run(2.5f);
+        Assert.Equal("Upstairs", s.Bgm.clip.name);
+        Assert.Equal(volume, s.Bgm.volume);
+    }
+
+    // Through a ChangeBGM gate the music becomes that of the side he comes out on.
+    [Theory]
+    [InlineData(1f, "Next")]
+    [InlineData(-1f, "Prev")]
+    public void TheMusicIsThatOfTheSideJackLeavesOn(float way, string music)
+    {
+        Host.Reset();
+        var s = StageScene.Load(build: st =>
+        {
+            st.Locate.position = new Vector3(-3 * way, 0, 0);
+            var gate = Area<ChangeBGM>("ChangeBGM", new Vector2(0, 1.5f), new Vector2(1, 3), st.Map);
+            gate._prevBGM = Scenes.Clip("Prev");
+            gate._changeBGM = Scenes.Clip("Next");
+        });
+        Host.SetAxis("Horizontal", way);
+        Host.Run(0.6f);
+        Host.SetAxis("Horizontal", 0);
+        Host.Run(2.5f);
+        Assert.Equal(music, s.Bgm.clip.name);
+    }
 }
