@@ -69,6 +69,11 @@ public static class Gimmicks
         var cubeBox = cube.gameObject.AddComponent<BoxCollider2D>();
         cubeBox.isTrigger = true;
         cubeBox.size = new Vector2(1, 0.4f);
+        var edge = Scenes.Make<BoxCollider2D>("Shutter_Wall", shutter.Shutter_Body);
+        edge.isTrigger = true;
+        edge.size = new Vector2(1.2f, 1);
+        edge.offset = new Vector2(0, 0.5f);
+        edge.gameObject.AddComponent<Shutter_Wall>();
         shutter.Bottom_Point = Scenes.Make("Bottom_Point", shutter.Shutter_Body).transform;
         shutter.Bottom_Point.localPosition = new Vector3(0, -0.02f, 0);
         shutter.Shutter_Collider = Scenes.Make<BoxCollider2D>("Virtual_Collider", shutter.transform).transform;
@@ -110,6 +115,26 @@ public static class Gimmicks
         pan._digitNumber = new GameObject[10];
         for (int i = 0; i < 10; i++) pan._digitNumber[i] = Scenes.Make("Digit " + i, pan.transform);
         return pan;
+    }
+
+    /// <summary>A Sticky: Toys.Make with its platform, its edge, its face and arm sprites first under its Sprite,
+    /// and its pressing parts.</summary>
+    public static Sticky Sticky(Vector2 at, Transform parent)
+    {
+        var sticky = Toys.Make<Sticky>("Sticky", at, parent, true);
+        sticky.gameObject.AddComponent<EdgeCollider2D>();
+        var sprite = sticky.transform.GetChild(0);
+        Scenes.Make<SpriteRenderer>("Arm", sprite);
+        foreach (var check in new[] { "GroundCheck", "CeilingCheck", "Stomp" })
+        {
+            var t = sprite.Find(check);
+            t.SetParent(null);
+            t.SetParent(sprite);
+        }
+        sticky.Press_Body = Scenes.Make("Press_Body", sticky.transform, false);
+        sticky.Press_Arm = Scenes.Make("Press_Arm", sticky.transform, false);
+        sticky.Center = sticky.transform.Find("Center");
+        return sticky;
     }
 }
 
@@ -274,6 +299,24 @@ public class ShutterTests
         Host.SetAxis("Horizontal", -1);
         Host.Run(0.5f);
         Assert.Equal(6f, At(s).x, 2);
+    }
+
+    // A Sticky stuck at its side lets go as the shutter's edge passes it.
+    [Fact]
+    public void TheShutterMakesAStuckStickyLetGo()
+    {
+        Host.Reset();
+        Sticky sticky = null;
+        StageScene.Load(build: st =>
+        {
+            Gimmicks.Shutter(5, st.Map, Shutter.SwitchType.OR);
+            sticky = Gimmicks.Sticky(new Vector2(6, 3), st.Tools);
+            sticky._isPressure = true;
+        });
+        Host.Run(0.1f);
+        Assert.True(sticky._isPressure);
+        Host.Run(0.2f);
+        Assert.False(sticky._isPressure);
     }
 
     // AND needs every switch pressed, OR any one: Jack stands on the first, a crate on the second.
@@ -578,5 +621,43 @@ public class GimmickEventTests
         Host.SetAxis("Horizontal", 0);
         Host.Run(2.5f);
         Assert.Equal(music, s.Bgm.clip.name);
+    }
+
+    // The wheel turns its rooms; Sticky, driven by Jack against a room, marks it, and leaving it starts the wheel.
+    [Fact]
+    public void TheFerrisWheelTurnsAndMarksTheRoomStickyTouches()
+    {
+        Host.Reset();
+        FerrisWheel wheel = null;
+        Sticky sticky = null;
+        var s = StageScene.Load(build: st =>
+        {
+            sticky = Gimmicks.Sticky(new Vector2(1, 0), st.Tools);
+            st.GM.tools = new[] { sticky.gameObject };
+            wheel = Scenes.Make<FerrisWheel>("FerrisWheel", st.Map);
+            var room = StageScene.Box("Red", new Vector2(0, 1), new Vector2(1, 2), "Ground", wheel.transform).AddComponent<FerrisWheelRoom>();
+            room._ferrisWheel = wheel;
+            wheel._room = new[] { room.gameObject };
+            wheel._currentState = FerrisWheel.State.Null;
+            wheel.transform.position = new Vector3(4, 0, 0);
+        });
+        Host.Run(1f);
+        Assert.Equal(10f, wheel.transform.eulerAngles.z, 1);
+        Assert.Equal(10f, wheel._room[0].transform.localEulerAngles.z, 1);
+        wheel._room[0].GetComponent<FerrisWheelRoom>().StopFerrisWheel();
+        Host.Step(5);
+        Assert.Equal(10f, wheel.transform.eulerAngles.z, 1);
+
+        Host.Tap("Possession");
+        Host.Run(0.4f);
+        Host.SetAxis("Horizontal", 1);
+        Host.Run(0.5f);
+        Assert.Equal(FerrisWheel.State.Red, wheel._currentState);
+        Host.SetAxis("Horizontal", -1);
+        Host.Run(0.3f);
+        Assert.Equal(FerrisWheel.State.Null, wheel._currentState);
+        float z = wheel.transform.eulerAngles.z;
+        Host.Step(5);
+        Assert.Equal(z + 1, wheel.transform.eulerAngles.z, 1);
     }
 }
