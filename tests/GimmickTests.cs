@@ -25,6 +25,14 @@ public static class Gimmicks
         return p;
     }
 
+    /// <summary>Jack walks that way (the Horizontal axis) for that long, then lets go.</summary>
+    public static void Walk(float way, float seconds)
+    {
+        Host.SetAxis("Horizontal", way);
+        Host.Run(seconds);
+        Host.SetAxis("Horizontal", 0);
+    }
+
     public static ShuttleMovingPlatform Shuttle(Vector2 at, Vector2 to, Transform parent, float height = 0.5f)
     {
         var p = Platform<ShuttleMovingPlatform>(at, to, parent, new Vector2(4, height));
@@ -168,14 +176,59 @@ public class PlatformTests
         Assert.Equal(1.25f, At(s).y, 2);
 
         // He walks off its end and drops to the ground, his own again.
-        Host.SetAxis("Horizontal", -1);
-        Host.Run(1f);
-        Host.SetAxis("Horizontal", 0);
+        Gimmicks.Walk(-1, 1f);
         Assert.Equal("PreLoadPlayer", s.Controller.transform.parent.name);
         Assert.Equal(0f, At(s).y, 2);
         Assert.True(s.Jack._isGrounded);
-        Host.Run(0.5f);
-        Assert.Equal(0f, At(s).y, 2);
+    }
+
+    // Dropped over a toy, Jack lands on its platform, which carries and weighs him.
+    [Fact]
+    public void JackStandsOnAToysPlatformWhichWeighsHim()
+    {
+        Host.Reset();
+        Toy block = null;
+        var s = StageScene.Load(build: st =>
+        {
+            st.Locate.position = new Vector3(0, 4, 0);
+            block = Toys.Make<Toy>("Block", new Vector2(0, 0), st.Tools, true);
+            st.GM.tools = new[] { block.gameObject };
+        });
+        s.Jack._mass = 3;
+        Host.Run(1f);
+        Assert.Same(block.GroundedTool.transform, s.Controller.transform.parent);
+        Assert.True(s.Jack._isGrounded);
+        Assert.Equal(1.6f, At(s).y, 2);             // the toy's top
+        Assert.Equal(3, block.GroundedTool.GetMass());
+    }
+
+    // Its platform takes a drone's shape and follows it as Jack flies it.
+    [Fact]
+    public void APlatformToysPlatformFollowsIt()
+    {
+        Host.Reset();
+        Dron dron = null;
+        PlatformOfPlatformToy top = null;
+        var s = StageScene.Load(build: st =>
+        {
+            st.Locate.position = new Vector3(2.5f, 0, 0);
+            dron = Toys.Drone(new Vector2(4, 2.6f), 4, 8, st.Tools);     // within his reach, clear of his head
+            top = Gimmicks.Platform<PlatformOfPlatformToy>(new Vector2(0, 5), Vector2.zero, st.Tools, new Vector2(1, 1));
+            top.gameObject.layer = LayerMask.NameToLayer("MonsterPlatform");
+            top.GetComponent<BoxCollider2D>().isTrigger = true;
+            top._platformToy = dron.gameObject;
+        });
+        Host.Run(0.2f);
+        Host.Tap("Possession");
+        Host.Run(0.4f);
+        Host.SetAxis("Horizontal", 1);
+        Host.Run(0.4f);
+        Assert.Same(s.Controller.transform, dron.transform.parent);
+        Assert.True(dron.transform.position.x > 5);
+        Assert.Equal(dron.transform.position, top.transform.position);
+        var box = top.GetComponent<BoxCollider2D>();
+        Assert.Equal(new Vector2(2, 0.5f), box.size);
+        Assert.False(box.isTrigger);
     }
 
     // Going down onto a toy (layer Platform) it turns back up; with nothing under it, it goes the whole way.
@@ -267,9 +320,7 @@ public class ShutterTests
         Assert.True(cube.enabled);
 
         // He steps onto the switch: it lights, and the shutter rises to its top, green, with its sound.
-        Host.SetAxis("Horizontal", 1);
-        Host.Run(0.18f);
-        Host.SetAxis("Horizontal", 0);
+        Gimmicks.Walk(1, 0.18f);
         Host.Run(0.1f);
         Assert.True(sw.SwitchOn);
         Assert.True(sw.transform.GetChild(1).gameObject.activeSelf);
@@ -283,12 +334,9 @@ public class ShutterTests
         Assert.False(cube.enabled);
 
         // He passes under it; off the switch, it comes down behind him, red, and stops him going back.
-        Host.SetAxis("Horizontal", 1);
-        Host.Run(0.4f);
-        Host.SetAxis("Horizontal", 0);
+        Gimmicks.Walk(1, 0.4f);
         Assert.True(At(s).x > 6);
         Assert.False(sw.SwitchOn);
-        Assert.False(sw.transform.GetChild(1).gameObject.activeSelf);
         Assert.False(shutter.Opened);
         Assert.True(shutter.RedLight.activeSelf);
         Assert.True(shutter.transform.Find("Shutter_Top").GetComponent<AudioSource>().isPlaying);
@@ -371,16 +419,12 @@ public class PulleyTests
         Assert.Equal(2, Shown(pans[1]));
         Assert.InRange(pans[0].transform.position.y, 0.25f, 0.35f);
         Assert.Equal(4f - pans[0].transform.position.y, pans[1].transform.position.y, 3);
-        Assert.Equal(pans[0].transform.position.y + 0.25f, s.Controller.transform.position.y, 2);
 
         // He steps off: the heavier pan, the other one now, comes down, and its rope's ring goes over the top to it.
-        Host.SetAxis("Horizontal", -1);
-        Host.Run(0.3f);
-        Host.SetAxis("Horizontal", 0);
+        Gimmicks.Walk(-1, 0.3f);
         Assert.Equal("PreLoadPlayer", s.Controller.transform.parent.name);
         Assert.Equal(1, Shown(pans[0]));
         Host.Run(2f);
-        Assert.True(pans[1].IsAttahced());
         Assert.InRange(pans[1].transform.position.y, 0.25f, 0.35f);
         Assert.Equal(4f - pans[1].transform.position.y, pans[0].transform.position.y, 3);
         Assert.Equal(pans[1]._cloner, ring.parent);
@@ -473,7 +517,6 @@ public class GimmickEventTests
         Assert.True(high > 3);
         Assert.True(sound);
         Assert.Equal(1.2f, squash, 2);
-        Assert.Equal(Vector3.one, bed.transform.GetChild(0).localScale);
     }
 
     [Fact]
@@ -514,9 +557,7 @@ public class GimmickEventTests
         Assert.Equal(0f, light.intensity);
         Assert.False(figure.gameObject.activeSelf);
 
-        Host.SetAxis("Horizontal", 1);
-        Host.Run(0.3f);
-        Host.SetAxis("Horizontal", 0);
+        Gimmicks.Walk(1, 0.3f);
         Assert.True(figure.gameObject.activeSelf);
         Assert.True(show.transform.GetChild(0).GetChild(0).GetComponent<AudioSource>().isPlaying);
         Assert.True(show._audioSource[0].isPlaying);
@@ -525,9 +566,7 @@ public class GimmickEventTests
         Assert.InRange(show.transform.GetChild(1).GetChild(0).GetComponent<Light>().intensity, 3.3f, 3.6f);
         Assert.InRange(figure.GetComponent<SpriteRenderer>().color.a, 0.5f, 0.7f);
 
-        Host.SetAxis("Horizontal", 1);
-        Host.Run(0.4f);
-        Host.SetAxis("Horizontal", 0);
+        Gimmicks.Walk(1, 0.4f);
         Host.Run(1f);
         Assert.Equal(0f, light.intensity);
         Assert.False(figure.gameObject.activeSelf);

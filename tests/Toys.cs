@@ -61,6 +61,7 @@ public static class Toys
             toy.GroundedTool = grounded;
         }
         mother.transform.position = at + Vector2.up * 0.5f;     // the children, made at the origin, come along
+        if (platform) toy.GroundedTool.transform.position = mother.transform.position;   // where its Update keeps it
         return toy;
     }
 
