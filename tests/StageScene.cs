@@ -125,7 +125,7 @@ public static class StageScene
         Scenes.Make<Text>("Talk", gm._tutorialWindow.transform).gameObject.AddComponent<Animator>();
         foreach (var speaker in Enum.GetNames(typeof(NPC.Speaker)))
             Scenes.Make<Animator>(speaker, gm._tutorialWindow.transform, false);
-        Scenes.Make<Image>("Next", gm._tutorialWindow.transform);
+        Scenes.Make<Image>("Press Button", gm._tutorialWindow.transform);
         gm._dailyRecordWindow = Scenes.Make("Daily Record Window", canvas, false);
         Scenes.Make<Image>("New Toy", Scenes.Make<Image>("Record", gm._dailyRecordWindow.transform).transform);
         gm._loadingWindow = Scenes.Make("Loading Window", canvas, false);
