@@ -124,4 +124,52 @@ public class TalkTests
         Host.Run(0.3f);
         Assert.True(X(s) < x - 1);
     }
+
+    [Fact]
+    public void PhillipWaitsForJackAtTheArrow()
+    {
+        Host.Reset();
+        Phillip phil = null;
+        var s = StageScene.Load(build: st =>
+        {
+            phil = Npc<Phillip>(st, "Phillip", 6, new[] { NPC.Speaker.Phillip, NPC.Speaker.Phillip, NPC.Speaker.Phillip },
+                "Welcome!", "Walk to the arrow.", "Well done.");
+            phil._isAutoPlaying = true;
+            phil._indexOfQuest = 1;
+            phil._arrow = Scenes.Make("Arrow", st.Map, false);
+            phil._arrow.transform.position = new Vector3(12, 2, 0);
+        });
+        Host.Run(0.1f);
+
+        // Jack comes into reach: he walks on his own to Phillip's side and the lesson begins.
+        Host.SetAxis("Horizontal", 1);
+        for (int i = 0; i < 100 && s.Controller._state != PlayerController.State.Wait; i++) Host.Step();
+        Host.SetAxis("Horizontal", 0);
+        Host.Run(1.5f);
+        Assert.InRange(6 - X(s), 1.5f, 2f);
+        Assert.Equal("Welcome!", Line(s));
+        Assert.True(Shows(s, "Phillip"));
+        Next();
+
+        // The lesson: the window goes, the arrow shows and Jack has his control until he stands at it.
+        Assert.False(Window(s).activeSelf);
+        Assert.True(phil._arrow.activeSelf);
+        Assert.Equal(PlayerController.State.Idle, s.Controller._state);
+        Host.Tap("Fire1");
+        Host.Run(1f);
+        Assert.False(Window(s).activeSelf);         // no key moves it on
+        Host.SetAxis("Horizontal", 1);
+        for (int i = 0; i < 200 && phil._arrow.activeSelf; i++) Host.Step();
+        Host.SetAxis("Horizontal", 0);
+        Assert.False(phil._arrow.activeSelf);
+        Assert.InRange(X(s), 11.8f, 12.2f);
+        Host.Step();
+        Assert.True(Window(s).activeSelf);
+        Assert.Equal("Well done.", Line(s));
+
+        Next();
+        Host.Run(1.5f);
+        Assert.False(Window(s).activeSelf);
+        Assert.Equal(PlayerController.State.Idle, s.Controller._state);
+    }
 }
