@@ -53,6 +53,18 @@ public class TalkTests
 
     static void Next() { Host.Tap("Fire1"); Host.Step(); }
 
+    // Jack walks up to the NPC until its prompt blinks, and talks through all its lines.
+    static void TalkWith(StageParts s, NPC npc)
+    {
+        var bubble = npc.transform.Find("SpeechBubble").gameObject;
+        Host.SetAxis("Horizontal", npc.transform.position.x > X(s) ? 1 : -1);
+        for (int i = 0; i < 200 && !bubble.activeSelf; i++) Host.Step();
+        Host.SetAxis("Horizontal", 0);
+        PressUp();
+        foreach (var line in npc._text) Next();
+        Host.Run(1.5f);
+    }
+
     [Fact]
     public void JackTalksWithAnNpcAndGetsControlBack()
     {
@@ -171,5 +183,101 @@ public class TalkTests
         Host.Run(1.5f);
         Assert.False(Window(s).activeSelf);
         Assert.Equal(PlayerController.State.Idle, s.Controller._state);
+    }
+
+    [Theory]
+    [InlineData(null, "Hello.")]
+    [InlineData("English", "Hello.")]
+    [InlineData("Korean", "KO Hello.")]
+    public void TheNpcSpeaksTheSavedLanguage(string saved, string line)
+    {
+        Host.Reset();
+        if (saved != null) PlayerPrefs.SetString("Language", saved);
+        var s = StageScene.Load(build: st => Npc<OldMan>(st, "OldMan", 1.5f, new[] { NPC.Speaker.Oldman }, "Hello."));
+        Host.Run(0.1f);
+        PressUp();
+        Assert.Equal(line, Line(s));
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void AnAutoLastLineEndsTheTalkAndOnlyARepeatingNpcTalksAgain(bool repeat)
+    {
+        Host.Reset();
+        OldMan man = null;
+        var s = StageScene.Load(build: st =>
+        {
+            man = Npc<OldMan>(st, "OldMan", 1.5f, new[] { NPC.Speaker.Oldman, NPC.Speaker.Oldman }, "Hello.", "Bye.");
+            man._auto[1] = true;
+            man._isRepeat = repeat;
+        });
+        Host.Run(0.1f);
+        PressUp();
+        Next();
+        Assert.Equal("Bye.", Line(s));
+        Assert.False(Window(s).transform.Find("Press Button").gameObject.activeSelf);
+        Host.Run(0.9f);
+        Assert.Equal(PlayerController.State.Wait, s.Controller._state);
+        Host.Run(1.6f);                               // the line's time, then the goodbye
+        Assert.False(Window(s).activeSelf);
+        Assert.Equal(PlayerController.State.Idle, s.Controller._state);
+
+        PressUp();
+        Assert.Equal(repeat, Window(s).activeSelf);
+        Assert.Equal(repeat ? PlayerController.State.Wait : PlayerController.State.Idle, s.Controller._state);
+        if (repeat) Assert.Equal("Hello.", Line(s));
+    }
+
+    // The Worry quest: in stage 5 Care comes once Worry has talked, and talking with Care saves the quest;
+    // stage 6 has them only when it is saved, and there Care's talk moves the bulb to its place.
+    static void WorryAndCare(StageParts st, float worryAt, float careAt, out Worry worry, out Care care)
+    {
+        worry = Npc<Worry>(st, "Worry", worryAt, new[] { NPC.Speaker.Worry }, "Where is my friend?");
+        care = Npc<Care>(st, "Care", careAt, new[] { NPC.Speaker.Carey }, "Thank you!");
+        worry._care = care.gameObject;
+        care._worry = worry.gameObject;
+    }
+
+    [Fact]
+    public void TheWorryQuestIsSavedInStageFive()
+    {
+        Host.Reset();
+        Worry worry = null; Care care = null;
+        var s = StageScene.Load("Ep1_stage5", st => WorryAndCare(st, 4, -6, out worry, out care));
+        Host.Run(0.1f);
+        Assert.False(care.gameObject.activeSelf);
+
+        TalkWith(s, worry);
+        Assert.True(care.gameObject.activeSelf);
+        Assert.Equal(0, PlayerPrefs.GetInt("WorryQuest", 0));
+        TalkWith(s, care);
+        Assert.Equal(1, PlayerPrefs.GetInt("WorryQuest", 0));
+    }
+
+    [Theory]
+    [InlineData(0)]
+    [InlineData(1)]
+    public void StageSixHasWorryAndCareOnlyWhenTheQuestIsSaved(int saved)
+    {
+        Host.Reset();
+        PlayerPrefs.SetInt("WorryQuest", saved);
+        Worry worry = null; Care care = null;
+        var s = StageScene.Load("Ep1_stage6", st =>
+        {
+            WorryAndCare(st, -8, 4, out worry, out care);
+            care._bulb = Scenes.Make<AudioSource>("Bulb", st.Map).gameObject.AddComponent<Bulb>();
+            care._bulb.transform.position = new Vector3(30, 5, 0);
+            care._bulbPosition = Scenes.Make("Bulb Position", st.Map).transform;
+            care._bulbPosition.position = new Vector3(8, 3, 0);
+        });
+        Host.Run(0.1f);
+        Assert.Equal(saved == 1, worry.gameObject.activeSelf);
+        Assert.Equal(saved == 1, care.gameObject.activeSelf);
+        if (saved == 0) return;
+
+        TalkWith(s, care);
+        Assert.Equal(8f, care._bulb.transform.position.x, 3);
+        Assert.InRange(care._bulb.transform.position.y, 2.6f, 3.4f);
     }
 }
