@@ -280,4 +280,97 @@ public class TalkTests
         Assert.Equal(8f, care._bulb.transform.position.x, 3);
         Assert.InRange(care._bulb.transform.position.y, 2.6f, 3.4f);
     }
+
+    [Fact]
+    public void PhillipShowsTheWayWithTheCameraBeforeHeTalks()
+    {
+        Host.Reset();
+        PhillipCameraMove phil = null;
+        var s = StageScene.Load(build: st =>
+        {
+            phil = Npc<PhillipCameraMove>(st, "Phillip", 4, new[] { NPC.Speaker.Phillip }, "That is the way.");
+            phil._isAutoPlaying = true;
+            phil._points = new[] { Scenes.Make("Point 1", st.Map).transform, Scenes.Make("Point 2", st.Map).transform };
+            phil._points[0].position = new Vector3(20, 4, 0);
+            phil._points[1].position = new Vector3(30, 0, 0);
+        });
+        Host.Run(0.1f);
+        Host.SetAxis("Horizontal", 1);
+        for (int i = 0; i < 100 && s.Controller._state != PlayerController.State.Wait; i++) Host.Step();
+        Host.SetAxis("Horizontal", 0);
+
+        // The camera leaves Jack, passes the first point, stops at the last, and comes back to him.
+        var cam = s.Camera.transform;
+        float top = 0, far = 0;
+        for (int i = 0; i < 400; i++)
+        {
+            Host.Step();
+            if (cam.position.x > 19.9f && cam.position.x < 20.1f) top = Math.Max(top, cam.position.y);
+            far = Math.Max(far, cam.position.x);
+        }
+        Assert.Equal(6.5f, top, 1);
+        Assert.Equal(30f, far, 2);
+        Assert.True(s.Camera.GetPlaying() == false);
+        Assert.Equal(s.Controller.transform.position + new Vector3(0, 2.5f, -12), cam.position);
+        Assert.False(Window(s).activeSelf);
+
+        // Nine seconds after it set out, he talks.
+        Host.Run(2f);
+        Assert.Equal("That is the way.", Line(s));
+    }
+
+    [Fact]
+    public void TheMonologueRabbitSpeaksOnceAsJackPasses()
+    {
+        Host.Reset();
+        MonologueRabbit rabbit = null;
+        var s = StageScene.Load(build: st =>
+            rabbit = Npc<MonologueRabbit>(st, "Rabbit", 4, new[] { NPC.Speaker.Rabbit, NPC.Speaker.Rabbit }, "Hm...", "Carrots."));
+        Host.Run(0.1f);
+        Host.SetAxis("Horizontal", 1);
+        for (int i = 0; i < 100 && !Window(s).activeSelf; i++) Host.Step();
+        Assert.Equal("Hm...", Line(s));
+        Assert.True(Shows(s, "Rabbit"));
+        Assert.Equal(PlayerController.State.Idle, s.Controller._state);   // no Up, no stop: he walks on
+        float x = X(s);
+        Host.Run(0.2f);
+        Assert.True(X(s) > x + 1);
+        Host.SetAxis("Horizontal", -1);
+        Next();
+        Next();
+        Host.Run(1.6f);
+        Assert.False(Window(s).activeSelf);
+        Assert.True(X(s) < 1.5f);                   // out of its reach, and back past it: it has said its piece
+        Host.SetAxis("Horizontal", 1);
+        for (int i = 0; i < 200 && X(s) < 7; i++) { Host.Step(); Assert.False(Window(s).activeSelf); }
+        Assert.True(X(s) >= 7);
+    }
+
+    [Fact]
+    public void TheStopRabbitBlocksJackAndTellsHimWhy()
+    {
+        Host.Reset();
+        StopRabbit rabbit = null;
+        var s = StageScene.Load(build: st =>
+        {
+            rabbit = Npc<StopRabbit>(st, "StopRabbit", 5, new[] { NPC.Speaker.Rabbit }, "Only rabbits pass!");
+            rabbit.GetComponent<BoxCollider2D>().isTrigger = false;
+        });
+        Host.Run(0.1f);
+        Host.SetAxis("Horizontal", 1);
+        Host.Run(1.5f);
+        Assert.Equal(2.5f, X(s), 1);                // the rabbit's side, less Jack's half width
+        Assert.Equal("Only rabbits pass!", Line(s));
+        Assert.True(rabbit.gameObject.activeSelf);
+        Host.SetAxis("Horizontal", -1);
+        Next();
+        Host.Run(0.2f);
+        Host.SetAxis("Horizontal", 0);
+        Host.Run(1.4f);
+        Assert.False(Window(s).activeSelf);
+        Host.SetAxis("Horizontal", 1);              // each bump, the same words
+        Host.Run(1.5f);
+        Assert.Equal("Only rabbits pass!", Line(s));
+        Assert.Equal(2.5f, X(s), 1);
+    }
 }
