@@ -127,7 +127,7 @@ public static class StageScene
             Scenes.Make<Animator>(speaker, gm._tutorialWindow.transform, false);
         Scenes.Make<Image>("Press Button", gm._tutorialWindow.transform);
         gm._dailyRecordWindow = Scenes.Make("Daily Record Window", canvas, false);
-        Scenes.Make<Image>("New Toy", Scenes.Make<Image>("Record", gm._dailyRecordWindow.transform).transform);
+        Scenes.Make<Image>("New Toy", Scenes.Make("Record", gm._dailyRecordWindow.transform).transform);
         gm._loadingWindow = Scenes.Make("Loading Window", canvas, false);
         var numbers = Scenes.Make("Stage Number", gm._loadingWindow.transform).transform;
         for (int i = 1; i <= 6; i++) Scenes.Make<Image>("Stage " + i, numbers, false);

@@ -125,8 +125,8 @@ public class TalkTests
         Assert.Equal(PlayerController.State.Idle, s.Controller._state);
         Assert.False(s.Canvas.GetComponent<Animator>().GetBool("Hide"));
         Assert.True(s.GM._dailyRecordWindow.activeSelf);
-        Assert.True(title.activeSelf);
-        Assert.True(subject.activeSelf);
+        Assert.True(title.activeInHierarchy);
+        Assert.True(subject.activeInHierarchy);
         Assert.Equal(1, PlayerPrefs.GetInt("Diary_OldMan"));
         Host.Run(3f);
         Assert.False(s.GM._dailyRecordWindow.activeSelf);
@@ -355,6 +355,7 @@ public class TalkTests
         {
             rabbit = Npc<StopRabbit>(st, "StopRabbit", 5, new[] { NPC.Speaker.Rabbit }, "Only rabbits pass!");
             rabbit.GetComponent<BoxCollider2D>().isTrigger = false;
+            st.GM.tools = new[] { Toys.Make<Rabbit>("Rabbit", new Vector2(2f, 0), st.Tools).gameObject };
         });
         Host.Run(0.1f);
         Host.SetAxis("Horizontal", 1);
@@ -372,5 +373,66 @@ public class TalkTests
         Host.Run(1.5f);
         Assert.Equal("Only rabbits pass!", Line(s));
         Assert.Equal(2.5f, X(s), 1);
+        Next();
+        Host.SetAxis("Horizontal", 0);
+        Host.Run(1.6f);
+
+        // As a rabbit, Jack is let through.
+        Host.Tap("Possession");
+        Host.Run(0.6f);
+        Assert.Equal(PlayerController.State.ToolPos, s.Controller._state);
+        Host.SetAxis("Horizontal", 1);
+        Host.Run(2f);
+        Assert.False(rabbit.gameObject.activeSelf);
+        Assert.False(Window(s).activeSelf);
+        Assert.True(X(s) > 7);
+    }
+
+    [Fact]
+    public void PhillipTeachesToynizeAndTheNewToyIsRecorded()
+    {
+        Host.Reset();
+        PhillipJackToynize phil = null;
+        Toy block = null;
+        GameObject entry = null;
+        var s = StageScene.Load(build: st =>
+        {
+            phil = Npc<PhillipJackToynize>(st, "Phillip", 1.5f, new[] { NPC.Speaker.Phillip, NPC.Speaker.Phillip, NPC.Speaker.Phillip },
+                "A toy!", "Toynize it.", "You did it!");
+            phil._indexOfFixingToy = 1;
+            phil._indexOfQuest = 1;
+            phil._arrow = Scenes.Make("Arrow", st.Map, false);
+            phil._toy = block = Toys.Make("Block", new Vector2(7, 0), st.Tools);
+            st.GM.tools = new[] { block.gameObject };
+            entry = Scenes.Make<Image>("Block", st.GM._dailyRecordWindow.transform.Find("Record/New Toy"), false).gameObject;
+        });
+        var highlight = s.ToynizeButton.transform.Find("Highlight").gameObject;
+        Host.Run(0.1f);
+        PressUp();
+        Next();
+
+        // The lesson: the arrow and the toynize button's highlight show, and Jack is free until he is in the toy.
+        Assert.False(Window(s).activeSelf);
+        Assert.True(phil._arrow.activeSelf);
+        Assert.True(highlight.activeSelf);
+        Assert.Equal(PlayerController.State.Idle, s.Controller._state);
+        Host.Run(0.5f);                             // his greeting
+        Host.SetAxis("Horizontal", 1);
+        Host.Run(0.5f);
+        Host.SetAxis("Horizontal", 0);
+        Host.Tap("Possession");
+        Host.Run(0.4f);
+        Assert.Equal(PlayerController.State.ToolPos, s.Controller._state);
+        Assert.False(phil._arrow.activeSelf);
+        Assert.False(highlight.activeSelf);
+        Assert.Equal("You did it!", Line(s));
+
+        // The new toy is shown and kept for the collection.
+        Assert.True(entry.activeInHierarchy);
+        Assert.Equal(1, PlayerPrefs.GetInt("Block", 0));
+        Next();
+        Host.Run(1.5f);
+        Assert.False(Window(s).activeSelf);
+        Assert.Equal(PlayerController.State.ToolPos, s.Controller._state);
     }
 }
