@@ -42,12 +42,12 @@ public class TalkTests
     static bool Shows(StageParts s, string speaker) { return Window(s).transform.Find(speaker).gameObject.activeSelf; }
     static float X(StageParts s) { return s.Controller.transform.position.x; }
 
-    // Up for a frame, as the key; the talk begins once the NPC's clip is most of the way through.
-    static void PressUp()
+    // Up for a frame, by the key (or on the pad's arrow); the talk begins once the NPC's clip is most of the way through.
+    static void PressUp(StageParts pad = null)
     {
-        Host.SetAxis("Vertical", 1);
+        if (pad != null) pad.PadDown("Up"); else Host.SetAxis("Vertical", 1);
         Host.Step();
-        Host.SetAxis("Vertical", 0);
+        if (pad != null) pad.PadUp("Up"); else Host.SetAxis("Vertical", 0);
         Host.Run(0.6f);
     }
 
@@ -223,7 +223,7 @@ public class TalkTests
         Assert.False(Window(s).activeSelf);
         Assert.Equal(PlayerController.State.Idle, s.Controller._state);
 
-        PressUp();
+        PressUp(s);                                 // the pad's Up this time
         Assert.Equal(repeat, Window(s).activeSelf);
         Assert.Equal(repeat ? PlayerController.State.Wait : PlayerController.State.Idle, s.Controller._state);
         if (repeat) Assert.Equal("Hello.", Line(s));
