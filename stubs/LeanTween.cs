@@ -54,6 +54,8 @@ public class LTDescr
         }
     }
 
+    static float Near(float from, float to) { return from + ((to - from) % 360f + 540f) % 360f - 180f; }
+
     /// <summary>Moves the tween on by dt; false once it has ended.</summary>
     internal bool Advance(float dt)
     {
@@ -65,6 +67,9 @@ public class LTDescr
             _delay = 0;
             _begun = true;
             _from = Current();
+            // A rotation turns the short way round, each angle to within half a turn of where it starts.
+            if (_kind == Kind.Rotate || _kind == Kind.RotateLocal)
+                _to = new Vector3(Near(_from.x, _to.x), Near(_from.y, _to.y), Near(_from.z, _to.z));
         }
         _passed += dt;
         while (true)
