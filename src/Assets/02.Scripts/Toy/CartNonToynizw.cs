@@ -17,6 +17,7 @@ public class CartNonToynize : Character
     {
         _boxCollider = GetComponent<BoxCollider2D>();
         _circleCollider = GetComponent<CircleCollider2D>();
+        _rigidbody2d = GetComponent<Rigidbody2D>();
         _transform = transform;
     }
 
