@@ -1098,18 +1098,18 @@ public class Toy : Character {
             {
                 //True인 상태이여야 함
                 Cast.collider.GetComponent<Toy>().GroundedToolOff();
-                Cast.collider.GetComponent<Toy>().FindStompToolOff();
+                StartCoroutine(Cast.collider.GetComponent<Toy>().FindStompToolOff());
 
 
             }
             else if (Cast.collider.name.Equals("Platform"))
             {
                 Cast.collider.GetComponent<BoxCollider2D>().enabled = false;
-                Cast.collider.transform.parent.GetComponent<Toy>().FindStompToolOff();
+                StartCoroutine(Cast.collider.transform.parent.GetComponent<Toy>().FindStompToolOff());
             }
             else if (!Cast.collider.name.Equals("GroundCheck"))
             {
-                Cast.collider.GetComponent<Toy>().FindStompToolOff();
+                StartCoroutine(Cast.collider.GetComponent<Toy>().FindStompToolOff());
             }
         }
         gameObject.layer = (int)temp_l;
@@ -1153,7 +1153,7 @@ public class Toy : Character {
             }
             else
             {
-                Cast.collider.GetComponent<Toy>().FindStompToolOn();
+                result = Cast.collider.GetComponent<Toy>().FindStompToolOn();
             }
         }
         gameObject.layer = temp_layer;
