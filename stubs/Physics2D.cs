@@ -55,6 +55,14 @@ namespace UnityEngine
         {
             get
             {
+                var circle = this as CircleCollider2D;
+                if (circle != null)
+                {
+                    // A circle's bounds don't grow as it turns.
+                    Vector3 s = transform.lossyScale;
+                    float r = circle._radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y)) * 2;
+                    return new Bounds(transform.TransformPoint(_offset), new Vector3(r, r, 0));
+                }
                 float x0 = float.MaxValue, y0 = float.MaxValue, x1 = float.MinValue, y1 = float.MinValue;
                 foreach (var p in LocalPoints())
                 {
