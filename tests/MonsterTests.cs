@@ -381,4 +381,53 @@ public class MonsterTests
         Assert.Equal(LayerMask.NameToLayer("Ignore Raycast"), body.gameObject.layer);
         Assert.True(GameObject.Find("MonsterJelly/Jelly_Pool/Jelly") != null);
     }
+
+    // Jack drives a cart at a dog's toy and dashes through it: the dash frees the toy (its MonsterizedCheck meets a
+    // cart with Buster_OK) and the dog pops out stunned; turning back while the dash lasts, the cart's MonsterCheck
+    // (CartMonsterCheck) runs the dog over, and Jack is unhurt.
+    [Fact]
+    public void JacksDashingCartFreesTheToyAndRunsOverTheDog()
+    {
+        Host.Reset();
+        MonsterController dog = null;
+        Toy toy = null;
+        Cart cart = null;
+        var s = StageScene.Load(build: st =>
+        {
+            st.Locate.position = new Vector2(10, 0);
+            toy = Toys.Make("Toy", new Vector2(3, 0), st.Tools);
+            cart = Toys.Cart(new Vector2(10.8f, 0), st.Tools);
+            st.GM.tools = new[] { toy.gameObject, cart.gameObject };
+            dog = Monsters.Make<Dog>("Dog", new Vector2(-4, 0), st.Monsters, 4.5f);
+        });
+        var body = dog.Body<Dog>();
+        Host.Run(0.2f);
+        Host.Tap("Possession");
+        Host.Run(0.4f);
+        Assert.Equal(Toy.State.Possession, cart._state);
+        for (int i = 0; i < 400 && toy.gameObject.layer != LayerMask.NameToLayer("MonsterizedTool"); i++) Host.Step();
+        Assert.Same(dog.transform, toy.transform.parent);
+
+        Host.SetAxis("Horizontal", -1);
+        Host.Run(0.3f);
+        Host.Tap("Fire1");
+        for (int i = 0; i < 100 && toy._state != Toy.State.Normal; i++) Host.Step();
+        Assert.Equal(Toy.State.Normal, toy._state);
+        Assert.True(cart.Buster_OK);
+        Host.Step(2);
+        Assert.Equal("Tool_mother", toy.transform.parent.name);
+        Assert.Equal(LayerMask.NameToLayer("Toy"), toy.gameObject.layer);
+        Assert.True(body.gameObject.activeSelf);
+        Assert.True(body._anim.GetBool("Stun"));
+
+        // He turns back while the dash lasts and runs into the stunned dog.
+        Host.SetAxis("Horizontal", 1);
+        for (int i = 0; i < 60 && !body._anim.GetBool("Die"); i++) Host.Step();
+        Host.SetAxis("Horizontal", 0);
+        Assert.True(body._anim.GetBool("Die"));
+        Assert.True(cart.Buster_OK);
+        Assert.Equal(LayerMask.NameToLayer("Ignore Raycast"), body.gameObject.layer);
+        Assert.Equal(1f, s.GM._sliderHealth.value);
+        Assert.Equal(Toy.State.Possession, cart._state);
+    }
 }

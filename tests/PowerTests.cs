@@ -15,45 +15,11 @@ public class PowerTests
         return toy;
     }
 
-    // The sprites that the toy's class reaches by index under its Sprite come first (the builder's Face is the
-    // first of them), the checks after.
-    static void Sprites(Toy toy, params string[] names)
-    {
-        var sprite = toy.transform.GetChild(0);
-        sprite.GetChild(0).name = names[0];
-        foreach (var name in names.Skip(1)) Scenes.Make<SpriteRenderer>(name, sprite);
-        foreach (var check in new[] { "GroundCheck", "CeilingCheck", "Stomp" })
-        {
-            var t = sprite.Find(check);
-            t.SetParent(null);
-            t.SetParent(sprite);
-        }
-    }
-
-    // A cart: its body CartN (CartNonToynize, the rigid body in layer RigidDummy, which Jack's code sets to meet
-    // the ground only) carries the Cart; under its Sprite (with CartBuster) the three charges, then the wheels 3, 4,
-    // 6, 7 among the body's pieces.
-    static Cart Cart(StageParts st, Vector2 at)
-    {
-        var cart = Tool(st, Toys.Make<Cart>("Cart", at, st.Tools, true));
-        var body = cart.transform.parent.gameObject;
-        body.name = "CartN";
-        body.layer = LayerMask.NameToLayer("RigidDummy");
-        body.AddComponent<Rigidbody2D>();
-        body.AddComponent<BoxCollider2D>();
-        Host.SetRadius(body.AddComponent<CircleCollider2D>(), 0.5f);
-        body.AddComponent<CartNonToynize>();
-        cart._CartN = body;
-        cart.transform.GetChild(0).gameObject.AddComponent<CartBuster>();
-        Sprites(cart, "Charge1", "Charge2", "Charge3", "Wheel1", "Wheel2", "Seat", "Wheel3", "Wheel4", "Handle");
-        return cart;
-    }
-
     static Sticky Sticky(StageParts st, Vector2 at)
     {
         var sticky = Tool(st, Toys.Make<Sticky>("Sticky", at, st.Tools, true));
         sticky.gameObject.AddComponent<EdgeCollider2D>();
-        Sprites(sticky, "Face", "Arm");
+        Toys.Sprites(sticky, "Face", "Arm");
         sticky.Press_Body = Scenes.Make<SpriteRenderer>("Press_Body", sticky.transform, false).gameObject;
         sticky.Press_Arm = Scenes.Make<SpriteRenderer>("Press_Arm", sticky.transform, false).gameObject;
         sticky.Center = sticky.transform.Find("Center");
@@ -163,7 +129,7 @@ public class PowerTests
     static void CartDrivesJumpsAndDashes()
     {
         Cart cart = null;
-        var s = Stage(st => cart = Cart(st, new Vector2(0.8f, 0)));
+        var s = Stage(st => cart = Tool(st, Toys.Cart(new Vector2(0.8f, 0), st.Tools)));
         Possess(s, cart);
         Host.SetAxis("Horizontal", 1);
         Host.Run(1f);
@@ -392,7 +358,7 @@ public class PowerTests
     public void JacksCartHasThreeChargesShownOnItsChildren()
     {
         Cart cart = null;
-        var s = Stage(st => cart = Cart(st, new Vector2(0.8f, 0)));
+        var s = Stage(st => cart = Tool(st, Toys.Cart(new Vector2(0.8f, 0), st.Tools)));
         Possess(s, cart);
         var charges = new[] { "Charge1", "Charge2", "Charge3" }.Select(n => cart.transform.Find("Sprite/" + n).gameObject).ToArray();
         Assert.All(charges, c => Assert.True(c.activeSelf));
@@ -553,7 +519,7 @@ public class PowerTests
         var s = StageScene.Load(build: st =>
         {
             st.Locate.position = new Vector3(1.5f, 4.5f, 0);
-            cart = Cart(st, new Vector2(3, 0));
+            cart = Tool(st, Toys.Cart(new Vector2(3, 0), st.Tools));
             top = Tool(st, Toys.Make<Toy>("D", new Vector2(3.7f, 1.6f), st.Tools, true));
         });
         var platforms = new[] { cart.GroundedTool.gameObject, top.GroundedTool.gameObject };

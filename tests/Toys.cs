@@ -1,5 +1,6 @@
 // The host's part for the toys a stage holds, laid out as their prefabs are (as Toy.cs, PlatformToy.cs and the
 // controllers look them up). Build them inside a stage's builder, then list the toys in GM.tools.
+using System.Linq;
 using StandIn;
 using UnityEngine;
 
@@ -118,6 +119,50 @@ public static class Toys
         dron.currentPoint1 = Point("Point1", new Vector2(left, at.y), group);
         dron.currentPoint2 = Point("Point2", new Vector2(right, at.y), group);
         return dron;
+    }
+
+    /// <summary>
+    /// A cart at <paramref name="at"/>: its mother is its body "CartN" (CartNonToynize, the rigid body in layer RigidDummy,
+    /// which Jack's code sets to meet the ground only); under its Sprite (with CartBuster) the three charges, then the
+    /// wheels 3, 4, 6, 7 among the body's pieces; last its MonsterCheck (CartMonsterCheck), a trigger over its box.
+    /// </summary>
+    public static Cart Cart(Vector2 at, Transform parent = null)
+    {
+        var cart = Make<Cart>("Cart", at, parent, true);
+        var body = cart.transform.parent.gameObject;
+        body.name = "CartN";
+        body.layer = LayerMask.NameToLayer("RigidDummy");
+        body.AddComponent<Rigidbody2D>();
+        body.AddComponent<BoxCollider2D>();
+        Host.SetRadius(body.AddComponent<CircleCollider2D>(), 0.5f);
+        body.AddComponent<CartNonToynize>();
+        cart._CartN = body;
+        cart.transform.GetChild(0).gameObject.AddComponent<CartBuster>();
+        Sprites(cart, "Charge1", "Charge2", "Charge3", "Wheel1", "Wheel2", "Seat", "Wheel3", "Wheel4", "Handle");
+        var check = Scenes.Make<CartMonsterCheck>("MonsterCheck", cart.transform);
+        check._cart = cart;
+        check.transform.localPosition = Vector3.zero;
+        var area = check.gameObject.AddComponent<BoxCollider2D>();
+        area.isTrigger = true;
+        area.size = new Vector2(1.8f, 1.5f);
+        area.offset = new Vector2(0, 0.25f);
+        cart.MonsterCheck = check.gameObject;
+        return cart;
+    }
+
+    /// <summary>The sprites that the toy's class reaches by index under its Sprite come first (the builder's Face is
+    /// the first of them), the checks after.</summary>
+    public static void Sprites(Toy toy, params string[] names)
+    {
+        var sprite = toy.transform.GetChild(0);
+        sprite.GetChild(0).name = names[0];
+        foreach (var name in names.Skip(1)) Scenes.Make<SpriteRenderer>(name, sprite);
+        foreach (var check in new[] { "GroundCheck", "CeilingCheck", "Stomp" })
+        {
+            var t = sprite.Find(check);
+            t.SetParent(null);
+            t.SetParent(sprite);
+        }
     }
 
     static Transform Point(string name, Vector2 at, Transform group)
