@@ -435,4 +435,92 @@ public class TalkTests
         Assert.False(Window(s).activeSelf);
         Assert.Equal(PlayerController.State.ToolPos, s.Controller._state);
     }
+
+    // The cart quest: Phillip keeps the cart from Jack until he has carried the rabbit into it; in the cart, 16 past
+    // Phillip, time stands still until the function button boosts it; 70 past him, the last line.
+    [Fact]
+    public void TheCartQuestWantsTheRabbitInTheCartThenTheBoost()
+    {
+        Host.Reset();
+        CartQuest phil = null;
+        Rabbit rabbit = null;
+        Cart cart = null;
+        var s = StageScene.Load(build: st =>
+        {
+            var speakers = new[] { NPC.Speaker.Phillip, NPC.Speaker.Cart, NPC.Speaker.Cart, NPC.Speaker.Cart, NPC.Speaker.Phillip };
+            phil = Npc<CartQuest>(st, "Phillip", 1.5f, speakers, "Put the rabbit in the cart.", "", "", "", "What a ride!");
+            phil._indexOfQuest = 1;
+            phil._arrow = Scenes.Make("Arrow", st.Map, false);
+            phil._rabbit = rabbit = Toys.Make<Rabbit>("Rabbit", new Vector2(-3, 0), st.Tools);
+            phil._cart = cart = Toys.Cart(new Vector2(6, 0), st.Tools);
+            st.GM.tools = new[] { rabbit.gameObject, cart.gameObject };
+        });
+        var highlight = s.FunctionButton.transform.Find("Highlight").gameObject;
+        Host.Run(0.1f);
+        PressUp();
+        Assert.Equal("Put the rabbit in the cart.", Line(s));
+        Next();
+        Assert.False(Window(s).activeSelf);
+        Assert.True(phil._arrow.activeSelf);
+        Assert.Equal(PlayerController.State.Idle, s.Controller._state);
+        Assert.Equal(Toy.State.Possession, cart._state);   // not to be had yet
+
+        // As the rabbit, Jack jumps into the cart and lets it go there: the cart is his to take.
+        Host.SetAxis("Horizontal", -1);
+        Host.Run(0.5f);
+        Host.SetAxis("Horizontal", 0);
+        Host.Tap("Possession");
+        Host.Run(0.4f);
+        Assert.Equal(Toy.State.Possession, rabbit._state);
+        Host.SetAxis("Horizontal", 1);
+        for (int i = 0; i < 200 && X(s) < 4.5f; i++) Host.Step();
+        Host.Press("Jump");
+        for (int i = 0; i < 40; i++) { Host.Step(); if (X(s) > 6) Host.SetAxis("Horizontal", 0); }
+        Host.Release("Jump");
+        Host.Run(0.5f);
+        Host.Tap("Possession");
+        Host.Run(1f);
+        Assert.Same(cart.transform, rabbit.transform.parent);
+        Assert.Equal(Toy.State.Normal, cart._state);
+        Assert.False(phil._arrow.activeSelf);
+        Host.SetAxis("Horizontal", -1);
+        Host.Run(0.6f);
+        Host.SetAxis("Horizontal", 1);
+        Host.Run(0.4f);
+        Host.SetAxis("Horizontal", 0);
+        Host.Tap("Possession");
+        Host.Run(0.4f);
+        Assert.Equal(LayerMask.NameToLayer("Default"), cart.gameObject.layer);
+
+        // He drives on with the rabbit aboard; 16 past Phillip the world stops and the function button lights up.
+        Host.SetAxis("Horizontal", 1);
+        for (int i = 0; i < 300 && Time.timeScale > 0; i++) Host.Step();
+        Assert.InRange(X(s) - 1.5f, 16f, 16.5f);
+        Assert.True(highlight.activeSelf);
+        float x = X(s);
+        Host.Run(0.5f);
+        Assert.Equal(x, X(s));
+        Assert.Same(cart.transform, rabbit.transform.parent);
+
+        // The button: time runs again and the cart boosts.
+        s.FunctionButton.OnPointerDown(null);
+        Host.Step(2);
+        s.FunctionButton.OnPointerUp(null);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(highlight.activeSelf);
+        Assert.Equal(1, cart.buster_count);
+        Assert.True(cart.Buster_OK);
+
+        // 70 past Phillip, the HUD hides for his last line; a key ends the talk, Jack still in the cart.
+        for (int i = 0; i < 500 && !Window(s).activeSelf; i++) Host.Step();
+        Host.SetAxis("Horizontal", 0);
+        Assert.InRange(X(s) - 1.5f, 70f, 73f);
+        Assert.Equal("What a ride!", Line(s));
+        Assert.True(s.Canvas.GetComponent<Animator>().GetBool("Hide"));
+        Next();
+        Host.Run(1.5f);
+        Assert.False(Window(s).activeSelf);
+        Assert.False(s.Canvas.GetComponent<Animator>().GetBool("Hide"));
+        Assert.Equal(PlayerController.State.ToolPos, s.Controller._state);
+    }
 }
