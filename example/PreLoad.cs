@@ -83,7 +83,8 @@ public static class PreLoad
         circle.offset = new Vector2(0, radius);
     }
 
-    static void Check<T>(string name, Transform parent, Vector2 at, Vector2 size, string layer) where T : Component
+    /// <summary>A trigger box of the given layer with its check script <typeparamref name="T"/>, at <paramref name="at"/> under <paramref name="parent"/>.</summary>
+    public static GameObject Check<T>(string name, Transform parent, Vector2 at, Vector2 size, string layer) where T : Component
     {
         var go = Scenes.Make(name, parent);
         go.layer = LayerMask.NameToLayer(layer);
@@ -92,6 +93,7 @@ public static class PreLoad
         box.isTrigger = true;
         box.size = size;
         go.AddComponent<T>();
+        return go;
     }
 
     // Every sound the prefab's inspector names.

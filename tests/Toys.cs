@@ -36,10 +36,10 @@ public static class Toys
         sprite.sprite = new Sprite();
         sprite.gameObject.AddComponent<Animator>();
         Scenes.Make<SpriteRenderer>("Face", sprite.transform);
-        Check<ToyGroundCheck>("GroundCheck", sprite.transform, new Vector2(0, -0.55f), new Vector2(0.8f, 0.2f), "Default");
+        PreLoad.Check<ToyGroundCheck>("GroundCheck", sprite.transform, new Vector2(0, -0.55f), new Vector2(0.8f, 0.2f), "Default");
         Scenes.Make("CeilingCheck", sprite.transform).transform.localPosition = new Vector3(0, 1.2f, 0);
-        Check<ToyStomp>("Stomp", sprite.transform, new Vector2(0, -0.45f), new Vector2(1.2f, 0.3f), "Stomp").SetActive(false);
-        toy._monsterizedCheck = Check<MonsterizedCheck>("MonsterizedCheck", go.transform, new Vector2(0, 0.25f),
+        PreLoad.Check<ToyStomp>("Stomp", sprite.transform, new Vector2(0, -0.45f), new Vector2(1.2f, 0.3f), "Stomp").SetActive(false);
+        toy._monsterizedCheck = PreLoad.Check<MonsterizedCheck>("MonsterizedCheck", go.transform, new Vector2(0, 0.25f),
             new Vector2(1.6f, 1.6f), "MonsterizedCheck").GetComponent<MonsterizedCheck>();
         toy._monsterizedCheck._parent = toy;
 
@@ -171,18 +171,6 @@ public static class Toys
         Scenes.Make("Pivot", point);
         point.position = at;
         return point;
-    }
-
-    static GameObject Check<T>(string name, Transform parent, Vector2 at, Vector2 size, string layer) where T : Component
-    {
-        var go = Scenes.Make(name, parent);
-        go.layer = LayerMask.NameToLayer(layer);
-        go.transform.localPosition = at;
-        var box = go.AddComponent<BoxCollider2D>();
-        box.isTrigger = true;
-        box.size = size;
-        go.AddComponent<T>();
-        return go;
     }
 
     static void CureEffect(Transform toy)
