@@ -224,11 +224,7 @@ public class HurtTests
         Assert.Equal("StageSelect", Host.ActiveScene);
         Assert.Equal(1f, Time.timeScale);
         Assert.Null(s.Bgm.clip);
-        Assert.False(s.Controller.gameObject.activeSelf);
-        Assert.False(s.Pet.gameObject.activeSelf);
-        Assert.False(s.Trigger.gameObject.activeSelf);
-        Assert.Equal("PreLoadPlayer", s.Controller.transform.parent.name);
-        Assert.Equal("PreLoadPet", s.Pet.transform.parent.name);
+        PutAway(s);
     }
 
     // After a hit he is invincible for the knockback and a second more: he walks through the monster unhurt; after that it hurts again.
@@ -289,11 +285,7 @@ public class HurtTests
         Assert.Equal("StageSelect", Host.ActiveScene);
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal(Vector3.zero, GM._checkPointPosition);
-        Assert.False(s.Controller.gameObject.activeSelf);
-        Assert.False(s.Pet.gameObject.activeSelf);
-        Assert.False(s.Trigger.gameObject.activeSelf);
-        Assert.Equal("PreLoadPlayer", s.Controller.transform.parent.name);
-        Assert.Equal("PreLoadPet", s.Pet.transform.parent.name);
+        PutAway(s);
     }
 
     // Stage 10's scene name ends in 0: every retry (game over, options, the clear board's Retry) reloads stage 10.
@@ -321,5 +313,15 @@ public class HurtTests
         Assert.Equal("Ep1_stage10", Host.ActiveScene);
         Assert.True(shown);
         Assert.NotSame(before, s.GM);
+    }
+
+    // Quit put Jack and Corny away, inactive, in their keepers PreLoadPlayer and PreLoadPet.
+    static void PutAway(StageParts s)
+    {
+        Assert.False(s.Controller.gameObject.activeSelf);
+        Assert.False(s.Pet.gameObject.activeSelf);
+        Assert.False(s.Trigger.gameObject.activeSelf);
+        Assert.Equal("PreLoadPlayer", s.Controller.transform.parent.name);
+        Assert.Equal("PreLoadPet", s.Pet.transform.parent.name);
     }
 }
