@@ -184,29 +184,40 @@ namespace UnityEngine
         {
             var bodies = Engine.AllObjects().Where(g => g.activeInHierarchy)
                 .Select(g => g.GetComponent<Rigidbody2D>()).Where(r => r != null).ToList();
+            var colliders = Colliders();
+            var owner = colliders.ToDictionary(c => c, c => c.attachedRigidbody);
+            Overlaps.Clear();
             foreach (var rb in bodies)
             {
                 Vector2 v = rb.velocity;
                 if (!rb.isKinematic) v += Gravity * (rb.gravityScale * dt) + rb._force * dt;
                 rb._force = Vector2.zero;
                 rb.velocity = v;
-                if (v.x != 0 || v.y != 0) rb.transform.position = rb.transform.position + (Vector3)(v * dt);
+                if (v.x == 0 && v.y == 0) continue;
+                // A dynamic body moves in pieces no longer than half its smallest solid collider, pushed out after
+                // each, so that however fast it goes it can't pass through a solid one.
+                float piece = colliders.Where(c => !c.isTrigger && ReferenceEquals(owner[c], rb))
+                    .SelectMany(c => new[] { c.bounds.size.x, c.bounds.size.y }).Where(size => size > 1e-3f).DefaultIfEmpty(float.MaxValue).Min() / 2;
+                int pieces = Dynamic(rb) ? Math.Max(1, (int)Math.Ceiling((v * dt).magnitude / piece)) : 1;
+                for (int i = 1; i < pieces; i++)
+                {
+                    rb.transform.position = rb.transform.position + (Vector3)(rb.velocity * (dt / pieces));
+                    PushOut(colliders, owner, rb);
+                }
+                rb.transform.position = rb.transform.position + (Vector3)(rb.velocity * (dt / pieces));
             }
 
-            var colliders = Colliders();
-            var owner = colliders.ToDictionary(c => c, c => c.attachedRigidbody);
-            Overlaps.Clear();
             PushOut(colliders, owner);
             Contacts(colliders, owner);
         }
 
-        static void PushOut(List<Collider2D> colliders, Dictionary<Collider2D, Rigidbody2D> owner)
+        static void PushOut(List<Collider2D> colliders, Dictionary<Collider2D, Rigidbody2D> owner, Rigidbody2D only = null)
         {
             var solid = colliders.Where(c => !c.isTrigger).ToList();
             foreach (var a in solid)
             {
                 var rb = owner[a];
-                if (!Dynamic(rb)) continue;
+                if (!Dynamic(rb) || only != null && !ReferenceEquals(rb, only)) continue;
                 foreach (var b in solid)
                 {
                     var other = owner[b];

@@ -383,8 +383,8 @@ public class MonsterTests
     }
 
     // Jack drives a cart at a dog's toy and dashes through it: the dash frees the toy (its MonsterizedCheck meets a
-    // cart with Buster_OK) and the dog pops out stunned; turning back while the dash lasts, the cart's MonsterCheck
-    // (CartMonsterCheck) runs the dog over, and Jack is unhurt.
+    // cart with Buster_OK) and the dog pops out stunned in the cart's way; pressing on while the dash lasts, the cart's
+    // MonsterCheck (CartMonsterCheck) runs the dog over as its stun ends, and Jack is unhurt.
     [Fact]
     public void JacksDashingCartFreesTheToyAndRunsOverTheDog()
     {
@@ -420,8 +420,7 @@ public class MonsterTests
         Assert.True(body.gameObject.activeSelf);
         Assert.True(body._anim.GetBool("Stun"));
 
-        // He turns back while the dash lasts and runs into the stunned dog.
-        Host.SetAxis("Horizontal", 1);
+        // He presses on into the stunned dog while the dash lasts.
         for (int i = 0; i < 60 && !body._anim.GetBool("Die"); i++) Host.Step();
         Host.SetAxis("Horizontal", 0);
         Assert.True(body._anim.GetBool("Die"));
