@@ -186,6 +186,7 @@ namespace UnityEngine
                 .Select(g => g.GetComponent<Rigidbody2D>()).Where(r => r != null).ToList();
             var colliders = Colliders();
             var owner = colliders.ToDictionary(c => c, c => c.attachedRigidbody);
+            var solids = colliders.Where(c => !c.isTrigger && owner[c] != null).ToLookup(c => owner[c]);
             Overlaps.Clear();
             foreach (var rb in bodies)
             {
@@ -196,9 +197,13 @@ namespace UnityEngine
                 if (v.x == 0 && v.y == 0) continue;
                 // A dynamic body moves in pieces no longer than half its smallest solid collider, pushed out after
                 // each, so that however fast it goes it can't pass through a solid one.
-                float piece = colliders.Where(c => !c.isTrigger && ReferenceEquals(owner[c], rb))
-                    .SelectMany(c => new[] { c.bounds.size.x, c.bounds.size.y }).Where(size => size > 1e-3f).DefaultIfEmpty(float.MaxValue).Min() / 2;
-                int pieces = Dynamic(rb) ? Math.Max(1, (int)Math.Ceiling((v * dt).magnitude / piece)) : 1;
+                int pieces = 1;
+                if (Dynamic(rb))
+                {
+                    float piece = solids[rb].SelectMany(c => new[] { c.bounds.size.x, c.bounds.size.y })
+                        .Where(size => size > 1e-3f).DefaultIfEmpty(float.MaxValue).Min() / 2;
+                    pieces = Math.Max(1, (int)Math.Ceiling((v * dt).magnitude / piece));
+                }
                 for (int i = 1; i < pieces; i++)
                 {
                     rb.transform.position = rb.transform.position + (Vector3)(rb.velocity * (dt / pieces));

@@ -320,8 +320,9 @@ public class StageClearTests
         ClearTests.RunUntil(() => Host.ActiveScene == "Ep1_stage3", 3f);
         Host.Run(1f);
 
-        Assert.Equal(5f, At(next.Find()).x, 2);
-        Assert.Equal(0f, At(next).y, 2);
+        var jack = At(next.Find());
+        Assert.Equal(5f, jack.x, 2);
+        Assert.Equal(0f, jack.y, 2);
     }
 
     static Vector3 At(StageParts s) { return s.Controller.transform.position; }
