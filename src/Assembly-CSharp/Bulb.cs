@@ -39,7 +39,7 @@ public class Bulb : MonoBehaviour
             return;
 
         bool isCheckPointObj =
-            collision.transform.parent.GetComponent<PlayerController>() != null ||
+            (collision.transform.parent != null && collision.transform.parent.GetComponent<PlayerController>() != null) ||
             (collision.gameObject.layer.Equals(LayerMask.NameToLayer("Pet"))
                 && (collision.GetComponent<Toy>() != null || collision.GetComponent<PlatformToy>() != null));
 

@@ -64,7 +64,7 @@ public class Jelly : MonoBehaviour
     {
         Cannot_Eat = false;
 
-        if (this.transform.parent.parent.name.Equals("MonsterJelly"))
+        if (this.transform.parent.parent.name.Equals("MonsterJelly") || this.transform.parent.parent.name.Equals("JellyShop"))
         {
             if (_monsterJellyCheck == false)
             {

@@ -228,6 +228,8 @@ public class PlayerController : MonoBehaviour {
 		yield return new WaitForSeconds(_player._anim.GetCurrentAnimatorClipInfo(0)[0].clip.length / 4.5f * 0.4f);
 
 		bool canToynize = true;
+		_toolScript = null;
+		_posGroundScript = null;
 		if(_toynizeTrigger.GetTarget() != null){	
 			_rigidbody2d.velocity = Vector2.zero;
 			_rigidbody2d.gravityScale = 0;

@@ -234,8 +234,8 @@ public class Platform : MonoBehaviour
         else if (collider.gameObject.layer.Equals(LayerMask.NameToLayer("Monster")))
         {
             Monster monster = collider.GetComponent<Monster>();
-            monster._isGrounded = true;
-            monster._isFalling = false;
+            monster._isGrounded = false;
+            monster._isFalling = true;
             monster._rigidbody2d.gravityScale = 3f;
         }
         else if (collider.gameObject.layer.Equals(LayerMask.NameToLayer("MonsterizedTool")))

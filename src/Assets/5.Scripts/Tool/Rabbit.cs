@@ -87,7 +87,7 @@ public class Rabbit : Toy
 		Vector2 center = new Vector2 (transform.position.x, transform.position.y + 3.0f);
 		RaycastHit2D hit = Physics2D.Linecast(center, _ceilingCheck.position, 1 << LayerMask.NameToLayer("Ground"));
 		
-		if (hit.collider != null && !hit.collider.isTrigger && !(hit.transform.parent.name.Equals("JellyShop")))
+		if (hit.collider != null && !hit.collider.isTrigger && !(hit.transform.parent != null && hit.transform.parent.name.Equals("JellyShop")))
 		{
 			_isGrounded = false;
 			_isAirControl = true;

@@ -84,7 +84,7 @@ public class Casper : Monster
     private void Walk(float facing, float walkSpeed)
     {
         float angle = 0.017453292f * _transform.eulerAngles.z;
-        _rigidbody2d.velocity = new Vector2(facing * walkSpeed * Mathf.Cos(angle), facing * Mathf.Sin(angle));
+        _rigidbody2d.velocity = new Vector2(facing * walkSpeed * Mathf.Cos(angle), facing * walkSpeed * Mathf.Sin(angle));
     }
 
     public override bool Detect()
@@ -152,11 +152,11 @@ public class Casper : Monster
                     RaycastHit2D[] hits = null;
                     if (cols[i].transform.eulerAngles.z > 180f && angle != 0)
                     {
-                        widthObj += (up / 3) * Mathf.Cos(360 - _transform.eulerAngles.z);
+                        widthObj += (up / 3) * Mathf.Cos((360 - _transform.eulerAngles.z) * Mathf.Deg2Rad);
                     }
                     else if (cols[i].transform.eulerAngles.z > 0f && angle != 0)
                     {
-                        widthObj += (up / 3) * Mathf.Cos(_transform.eulerAngles.z);
+                        widthObj += (up / 3) * Mathf.Cos(_transform.eulerAngles.z * Mathf.Deg2Rad);
                     }
                     hits = Physics2D.RaycastAll(new Vector2(start.x, start.y + (up / 2.5f * angle)), normal, widthObj, 1 << LayerMask.NameToLayer("Ground"));
 

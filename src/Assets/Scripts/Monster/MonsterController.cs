@@ -165,6 +165,8 @@ public class MonsterController : MonoBehaviour {
 	protected bool CheckToolState() {
 		// 타겟이 없거나 몬스터가 발견한 타겟이 없으면,
 		if (_toynizeTarget == null || _monster.GetTarget () == null) {
+			_toolScript = null;
+			_posGroundScript = null;
 			return true;
 		}
 		// 만약 타겟이 이미 몬스터화 됬거나.
@@ -234,14 +236,15 @@ public class MonsterController : MonoBehaviour {
 * 2. 지상에 박힌 툴(Pos()에서 들어온 경우)	
 		/*** <타겟 위치 조정 부분> ***/
 
-		// 타겟 존재 /\ 타겟이 몬스터에 씌여지는 상태가 아님 /\ 컨트롤러 상태가 툴 몬스터.
-		if (_toynizeTarget != null && _state == State.ToolPos) {
+		// 타겟 존재 /\ 타겟이 몬스터에 씌여지는 상태가 아님 /\ 타겟이 툴.
+		if (_toynizeTarget != null && _toolScript != null) {
 			// 만약 타겟 오브젝트가 이미 몬스터화 됬을 떄.
 			if (_toolScript._state == Toy.State.Possession) {
 				// 몬스터의 상태를 돌아가는 상태로.
 				_state = State.Return;
 				// 몬스터화 가능 여부.
 				canToynize = false;
+				_monster.gameObject.SetActive (true);
 
 				_toolScript = null;
 			}
@@ -252,14 +255,15 @@ public class MonsterController : MonoBehaviour {
 				_toolScript._state = Toy.State.Possession;
 			}
 		}
-		// 타겟 존재 /\ 타겟이 몬스터에 씌여지는 상태가 아님 /\ 컨트롤러 상태가 지상에 붙은 툴 몬스터.
-		else if (_toynizeTarget != null && _state == State.GroundPos) {
+		// 타겟 존재 /\ 타겟이 몬스터에 씌여지는 상태가 아님 /\ 타겟이 지상에 붙은 툴.
+		else if (_toynizeTarget != null && _posGroundScript != null) {
 			// 만약 타겟 오브젝트가 이미 몬스터화 됬을 떄.
 			if (_posGroundScript._state == PlatformToy.State.Possession) {
 				// 몬스터의 상태를 돌아가는 상태로.
 				_state = State.Return;
 				// 몬스터화 가능 여부.
 				canToynize = false;
+				_monster.gameObject.SetActive (true);
 
 				_posGroundScript = null;
 			}

@@ -134,6 +134,7 @@ public class Sticky : Toy {
 			transform.GetChild(0).GetComponent<SpriteRenderer> ().enabled = true;
 		}
 
+		_spiderWebEffect.SetActive (false);
 		_spiderWebEffect = null;
 	}
 	
@@ -362,7 +363,8 @@ public class Sticky : Toy {
 		
 		if (collision.name.Equals ("SpiderWebTrigger"))
 		{
-			_spiderWebCoroutine = StartCoroutine (ShowSpiderWebEffect ());
+			if (_spiderWebEffect != null)
+				_spiderWebCoroutine = StartCoroutine (ShowSpiderWebEffect ());
 			PlaySpiderWebEffectSound(collision.transform.parent.gameObject);
 		}
 	}
@@ -381,7 +383,11 @@ public class Sticky : Toy {
 			}
 		}
   		if (collision.name.Equals ("SpiderWebTrigger"))
+		{
 			StopCoroutine (_spiderWebCoroutine);
+			if (_spiderWebEffect != null)
+				_spiderWebEffect.SetActive (false);
+		}
 	}
 
 	private void Press () 
@@ -564,7 +570,8 @@ public class Sticky : Toy {
 	{
 		_spiderWebEffect.SetActive (true);
 		yield return new WaitForSeconds (1f);
-		_spiderWebEffect.SetActive (false);
+		if (_spiderWebEffect != null)
+			_spiderWebEffect.SetActive (false);
 		yield return true;
 	}
 	

@@ -575,7 +575,8 @@ public class Cart : Toy
 
         _crashEffect.SetActive(true);
         yield return new WaitForSeconds(1.0f);
-        _crashEffect.SetActive(false);
+        if (_crashEffect != null)
+            _crashEffect.SetActive(false);
     }
 
     public override int GetMass()

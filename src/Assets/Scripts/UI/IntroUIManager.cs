@@ -159,7 +159,7 @@ public class IntroUIManager : MonoBehaviour
             options.resultCallback = HandleShowResult;
             Advertisement.Show(options);
         }
-        else if (Application.internetReachability == NetworkReachability.NotReachable)
+        else
         {
             HandleShowResult(ShowResult.Finished);
         }
@@ -291,7 +291,7 @@ public class IntroUIManager : MonoBehaviour
         // buttons의 스크{일 변경
         for (int i = 0; i < buttons.Length; i++)
         {
-            var originScale = buttons[i].transform.localScale;
+            var originScale = Vector3.one;
             LeanTween.scale(buttons[i], originScale + Vector3.one * 0.2f, 0.3f);
             LeanTween.scale(buttons[i], originScale - Vector3.one * 0.2f, 0.2f).setDelay(0.3f);
             LeanTween.scale(buttons[i], originScale + Vector3.one * 0.1f, 0.15f).setDelay(0.5f);

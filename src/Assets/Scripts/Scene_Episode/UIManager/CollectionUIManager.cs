@@ -22,6 +22,7 @@ public class CollectionUIManager : MonoBehaviour
             // 모은 보석만큼 수를 추가
             if (PlayerPrefs.GetInt(_toyImages[i].name, 0).Equals(1))
             {
+                _toyImages[_amount] = _toyImages[i];
                 _amount++;
             }
         }
