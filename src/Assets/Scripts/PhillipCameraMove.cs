@@ -32,8 +32,8 @@ public class PhillipCameraMove : Phillip
 				}
 				else
 				{
-					pos = new Vector2(_points[_cameraIndex].position.x,
-					                                        _points[_cameraIndex].position.y + 2.5f);
+					pos = new Vector3(_points[_cameraIndex].position.x,
+					                                        _points[_cameraIndex].position.y + 2.5f, -12);
 					Camera.main.transform.position = Vector3.MoveTowards(Camera.main.transform.position,
 						                                                 pos,
 						                                                 10 * Time.deltaTime);
@@ -46,7 +46,7 @@ public class PhillipCameraMove : Phillip
 			Vector2 dir = (new Vector2(_player.transform.position.x,_player.transform.position.y + 2.5f) - new Vector2(cameraPos.x,cameraPos.y)).normalized;
 			if(Vector2.Distance(Camera.main.transform.position, new Vector2(_player.transform.position.x,_player.transform.position.y + 2.5f)) >= 0.1f)
 			{
-				Camera.main.transform.position = new Vector3(cameraPos.x + dir.x * Time.deltaTime * 10f, cameraPos.y + dir.y * Time.deltaTime * 10f, -12);
+				Camera.main.transform.position = Vector3.MoveTowards(Camera.main.transform.position, new Vector3(_player.transform.position.x, _player.transform.position.y + 2.5f, -12), Time.deltaTime * 10f);
 			}
 			else
 			{

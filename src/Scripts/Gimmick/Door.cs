@@ -24,7 +24,7 @@ public class Door : MonoBehaviour
 
     protected void OnTriggerEnter2D(Collider2D collision)
     {
-        if (check && collision.transform.parent.name.Equals("Player"))
+        if (check && collision.transform.parent != null && collision.transform.parent.name.Equals("Player"))
         {
             if (GetComponent<BoxCollider2D>().isTrigger)
             {

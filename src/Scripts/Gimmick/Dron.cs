@@ -93,5 +93,6 @@ public class Dron : PlatformToy
             line.transform.position = currentPoint1Parent.position + Vector3.right * (i + 1);
             line.transform.SetParent(_transform.parent.parent);
         }
+        Destroy(prototypeLine);
     }
 }

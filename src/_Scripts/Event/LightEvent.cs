@@ -18,7 +18,7 @@ public class LightEvent : MonoBehaviour
 
     protected void OnTriggerEnter2D(Collider2D other)
     {
-        if (other.transform.parent.GetComponent<PlayerController>() != null)
+        if (other.transform.parent != null && other.transform.parent.GetComponent<PlayerController>() != null)
         {
             if (_turnOffLight != null)
             {
@@ -30,7 +30,7 @@ public class LightEvent : MonoBehaviour
 
     protected void OnTriggerExit2D(Collider2D other)
     {
-        if (other.transform.parent.GetComponent<PlayerController>() != null)
+        if (other.transform.parent != null && other.transform.parent.GetComponent<PlayerController>() != null)
         {
             if (_turnOnLight != null)
             {

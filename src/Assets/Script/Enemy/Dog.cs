@@ -146,7 +146,7 @@ public class Dog : Monster {
     }
     
     private void Walk(Vector2 direction, float walkSpeed) {
-        _rigidbody2d.velocity = (direction.x == 0) ? Vector2.zero : new Vector2 (direction.x * _walkSpeed * 2, direction.y * _walkSpeed);
+        _rigidbody2d.velocity = (direction.x == 0) ? Vector2.zero : new Vector2 (direction.x * walkSpeed, direction.y * walkSpeed);
     }
 
     public override bool Detect() {

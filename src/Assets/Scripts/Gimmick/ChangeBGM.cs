@@ -56,6 +56,7 @@ public class ChangeBGM : MonoBehaviour
 
         if (_isTeleport)
         {
+            _isTeleport = false;
             #region To.NaraDrawing's Stair
             float volume = _bgmController.volume;
 
