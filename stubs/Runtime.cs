@@ -75,8 +75,9 @@ namespace UnityEngine
     {
         internal static SystemLanguage _language = SystemLanguage.English;
         internal static bool _quit;
+        internal static NetworkReachability _reachability;
         public static void Quit() { _quit = true; }
-        public static NetworkReachability internetReachability { get { return NetworkReachability.NotReachable; } }
+        public static NetworkReachability internetReachability { get { return _reachability; } }
         public static SystemLanguage systemLanguage { get { return _language; } }
     }
 
@@ -200,6 +201,8 @@ namespace StandIn
 
         public static SystemLanguage SystemLanguage { get { return Application._language; } set { Application._language = value; } }
         public static bool QuitCalled { get { return Application._quit; } }
+        /// <summary>These machines have no internet: NotReachable unless a test's own call says otherwise.</summary>
+        public static NetworkReachability InternetReachability { set { Application._reachability = value; } }
 
         public static void SetRadius(CircleCollider2D circle, float radius) { circle._radius = radius; }
         public static void SetPoints(EdgeCollider2D edge, params Vector2[] points) { edge._points = points; }
@@ -238,6 +241,7 @@ namespace StandIn
             UnityEngine.Advertisements.Advertisement.Reset();
             Application._language = SystemLanguage.English;
             Application._quit = false;
+            Application._reachability = NetworkReachability.NotReachable;
             UnityEngine.Random.Source = new System.Random(1);
             AudioSource.Reset();
         }
