@@ -112,21 +112,28 @@ public class ClearTests
     }
 
     // J15: Jack drops onto the jelly shop, which throws out jellies; he runs through a bulb and a jelly.
+    // Far off, a loose crate (at the scene's root) falls through another bulb, which stays unlit.
     [Fact]
     public void JackLightsABulbEatsAJellyAndStompsTheShop()
     {
         Host.Reset();
         JellyShop shop = null;
         Jelly jelly = null;
+        Bulb far = null;
         var s = StageScene.Load(build: st =>
         {
             st.Locate.position = new Vector3(0, 4, 0);
             shop = Shop(st.Map, new Vector2(0, 0.5f), 6);
             BulbAt(st.Map, 4);
             jelly = JellyIn(Scenes.Make("Jellies", st.Map).transform, new Vector2(6, 1));
+            far = BulbAt(st.Map, -20);
+            StageScene.Box("Crate", new Vector2(-20, 3), new Vector2(0.5f, 0.5f), "Default").AddComponent<Rigidbody2D>();
         });
         Host.BecameVisible(jelly.gameObject);
-        Host.Run(0.7f);
+        var first = shop.Jelly_Pool.GetChild(0).gameObject;
+        RunUntil(() => first.activeSelf, 0.7f);
+        Host.BecameVisible(first);                   // the shop is on screen: the first jelly is seen as it comes out
+        Host.Run(0.7f - Time.timeSinceLevelLoad);
 
         var thrown = Enumerable.Range(0, 6).Select(shop.Jelly_Pool.GetChild).Where(j => j.gameObject.activeSelf).ToArray();
         Assert.Equal(3, thrown.Length);
@@ -143,6 +150,7 @@ public class ClearTests
         Assert.Equal("1", s.GM._jellyCollection.transform.Find("Amount Jelly").GetComponent<Text>().text);
         Assert.True(jelly._isEaten);
         Assert.False(jelly.gameObject.activeSelf);
+        Assert.False(far._effects.activeSelf);
     }
 }
 
@@ -261,7 +269,8 @@ public class StageClearTests
         Assert.Equal(jellies, PlayerPrefs.GetInt("TotalJelly"));
     }
 
-    // A checkpoint reached is where a retried stage starts; the clear forgets it.
+    // A checkpoint reached is where a retried stage starts; the clear forgets it. A loose crate (at the scene's
+    // root) falling through another checkpoint, behind the dead zone, records nothing.
     [Fact]
     public void ARetryStartsAtTheCheckpointUntilTheStageIsCleared()
     {
@@ -273,7 +282,11 @@ public class StageClearTests
             ClearTests.Piece<CheckPoint>("CheckPoint", st.Map, new Vector2(3, 0), new Vector2(0.5f, 4));
             ClearTests.Piece<Deadzone>("Deadzone", st.Map, new Vector2(-4, 0), new Vector2(1, 4));
             st.GM._gameoverWindow.AddComponent<GameOverUIManager>()._loadingWindow = st.GM._loadingWindow;
+            ClearTests.Piece<CheckPoint>("CheckPoint", st.Map, new Vector2(-8, 0), new Vector2(0.5f, 4));
+            StageScene.Box("Crate", new Vector2(-8, 3), new Vector2(0.5f, 0.5f), "Default").AddComponent<Rigidbody2D>();
         });
+        Host.Run(1f);                                // the crate lands
+        Assert.Equal(Vector3.zero, GM._checkPointPosition);
         Host.SetAxis("Horizontal", 1);
         Host.Run(0.5f);
         Assert.Equal(new Vector3(3, 0, 0), GM._checkPointPosition);

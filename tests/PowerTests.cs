@@ -65,6 +65,18 @@ public class PowerTests
         return bumper;
     }
 
+    // A spider web: its body, with the sound it makes, and the trigger "SpiderWebTrigger" (in Default, which a
+    // possessed Sticky meets) that shows its effect; kinematic, as an idle toy has no body of its own.
+    static void Web(StageParts st, Vector2 at, float width)
+    {
+        var web = Scenes.Make<AudioSource>("SpiderWeb", st.Map);
+        var trigger = Scenes.Make<BoxCollider2D>("SpiderWebTrigger", web.transform);
+        trigger.isTrigger = true;
+        trigger.size = new Vector2(width, 3);
+        trigger.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+        web.transform.position = at;
+    }
+
     static StageParts Stage(Action<StageParts> build)
     {
         Host.Reset();
@@ -392,6 +404,29 @@ public class PowerTests
         Assert.False(cart._anim.GetBool("Buster"));
     }
 
+    // Jack's cart crashing into a wall shows the crash for a second; left at once, it shows it no more.
+    [Fact]
+    public void ACartLeftJustAfterItCrashesShowsTheCrashNoMore()
+    {
+        Cart cart = null;
+        var s = Stage(st =>
+        {
+            cart = Tool(st, Toys.Cart(new Vector2(0.8f, 0), st.Tools));
+            StageScene.Box("Wall", new Vector2(4.5f, 4), new Vector2(1, 8), parent: st.Map);
+        });
+        var crash = s.Controller.transform.Find("Effects/Crash Effect").gameObject;
+        Possess(s, cart);
+        Host.SetAxis("Horizontal", 1);
+        Host.Run(0.6f);
+        Host.SetAxis("Horizontal", 0);
+        Assert.True(crash.activeSelf);
+        Host.Tap("Possession");
+        Host.Step();
+        Assert.Equal(Toy.State.Normal, cart._state);
+        Host.Run(1f);
+        Assert.False(crash.activeSelf);
+    }
+
     // Fire grips only a wall it is pushed against. Stuck there and left by Jack, it holds him up on its top (its
     // platform solid); when he walks off, it lets the platform go.
     [Fact]
@@ -430,6 +465,39 @@ public class PowerTests
         Assert.True(platform.GetComponent<BoxCollider2D>().isTrigger);
     }
 
+    // Driven through a spider web, Jack's Sticky shows the web on him while in it (for a second at most), and no
+    // more once out; left in a web, it takes the sight away with him. An idle Sticky in a web shows nothing.
+    [Fact]
+    public void StickyShowsTheSpiderWebWhileJackDrivesItThrough()
+    {
+        Sticky sticky = null;
+        var s = Stage(st =>
+        {
+            sticky = Sticky(st, new Vector2(0.8f, 0));
+            Web(st, new Vector2(3f, 1f), 0.5f);
+            Web(st, new Vector2(12f, 1f), 3f);
+            Web(st, new Vector2(-8f, 1f), 3f);
+            Sticky(st, new Vector2(-8f, 0));                 // idle in that web from the start
+        });
+        var effect = s.Controller.transform.Find("Effects/SpiderWeb Effect").gameObject;
+        Possess(s, sticky);
+        Host.SetAxis("Horizontal", 1);
+        Host.Run(0.4f);
+        Assert.True(effect.activeSelf);
+        Host.Run(0.5f);                                     // through the thin one within the second
+        Assert.False(effect.activeSelf);
+
+        Host.Run(1.3f);                                     // into the wide one, and he stops there
+        Host.SetAxis("Horizontal", 0);
+        Assert.True(effect.activeSelf);
+        Host.Tap("Possession");
+        Host.Step();
+        Assert.Equal(Toy.State.Normal, sticky._state);
+        Assert.False(effect.activeSelf);
+        Host.Run(1f);
+        Assert.False(effect.activeSelf);
+    }
+
     // Two jumps, then none until it lands; on the ground the count starts again.
     [Fact]
     public void RabbitJumpsAtMostTwiceBeforeItLands()
@@ -451,6 +519,23 @@ public class PowerTests
         Host.Tap("Jump");
         Host.Step();
         Assert.Equal(15.4f, Body(s).y, 1);
+    }
+
+    // Under a ceiling, even one standing alone at the scene's root (no parent to look at), the rabbit does not jump.
+    [Fact]
+    public void RabbitDoesNotJumpUnderACeiling()
+    {
+        Rabbit rabbit = null;
+        var s = Stage(st =>
+        {
+            rabbit = Tool(st, Toys.Make<Rabbit>("Rabbit", new Vector2(0.8f, 0), st.Tools));
+            StageScene.Box("Ceiling", new Vector2(1f, 2.5f), new Vector2(0.6f, 1));
+        });
+        Possess(s, rabbit);
+        Host.Tap("Jump");
+        Host.Step();
+        Assert.True(Body(s).y <= 0);
+        Assert.Equal(0.5f, At(rabbit).y, 2);
     }
 
     // With its one ball out, Fire shoots nothing; after its ten seconds the ball is back in the pool as it was,

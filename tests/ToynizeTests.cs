@@ -303,4 +303,38 @@ public class ToynizeTests
         Assert.Equal(jackFirst, s.GM._stateWindow._jackState.gameObject.activeSelf);
         Assert.Equal(!jackFirst, s.GM._stateWindow._cornyState.gameObject.activeSelf);
     }
+
+    // A toynize cut short (the marked toy is carried out of reach while Jack swings his wand) leaves nothing
+    // behind: the next one, at the drone, puts him in the drone, not in that toy.
+    [Fact]
+    public void AToynizeCutShortDoesNotCarryItsToyIntoTheNext()
+    {
+        Host.Reset();
+        Toy block = null;
+        Dron dron = null;
+        var s = StageScene.Load(build: st =>
+        {
+            block = Toys.Make("Block", new Vector2(-0.8f, 0), st.Tools);
+            dron = Toys.Drone(new Vector2(4f, 1f), 4f, 8f, st.Tools);
+            st.GM.tools = new[] { block.gameObject };
+        });
+        Host.Run(0.2f);
+        Assert.Same(block.gameObject, s.Trigger._target);
+        Host.Tap("Possession");
+        Host.Run(0.16f);                                            // the block is taken in hand...
+        block.transform.parent.position += new Vector3(-20f, 0, 0); // ...and carried off before the wand comes down
+        Host.Run(0.4f);
+        Assert.Equal(PlayerController.State.Idle, s.Controller._state);
+        Assert.Equal(Toy.State.Normal, block._state);
+
+        Host.SetAxis("Horizontal", 1);
+        Host.Run(0.7f);
+        Host.SetAxis("Horizontal", 0);
+        Assert.Same(dron.gameObject, s.Trigger._target);
+        Host.Tap("Possession");
+        Host.Run(0.4f);
+        Assert.Equal(PlayerController.State.GroundPos, s.Controller._state);
+        Assert.Same(s.Controller.transform, dron.transform.parent);
+        Assert.Equal("Tool_mother", block.transform.parent.name);
+    }
 }
