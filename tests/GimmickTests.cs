@@ -202,6 +202,27 @@ public class PlatformTests
         Assert.Equal(3, block.GroundedTool.GetMass());
     }
 
+    // Dropped onto a toy, a dog stands on its platform and patrols right, off its edge: there it falls to the ground.
+    [Fact]
+    public void ADogWalkingOffAToysPlatformFalls()
+    {
+        Host.Reset();
+        MonsterController dog = null;
+        StageScene.Load(build: st =>
+        {
+            st.Locate.position = new Vector3(-10, 0, 0);
+            var block = Toys.Make<Toy>("Block", new Vector2(0, 0), st.Tools, true);
+            st.GM.tools = new[] { block.gameObject };
+            dog = Monsters.Make<Dog>("Dog", new Vector2(0, 3), st.Monsters, 0.3f);
+        });
+        Host.Run(0.5f);
+        Assert.True(dog.Body<Dog>()._isGrounded);
+        Assert.InRange(dog.transform.position.y, 1f, 1.6f);
+        Host.Run(0.8f);
+        Assert.True(dog.transform.position.x > 1.5f);
+        Assert.Equal(0f, dog.transform.position.y, 2);
+    }
+
     // Its platform takes a drone's shape and follows it as Jack flies it.
     [Fact]
     public void APlatformToysPlatformFollowsIt()

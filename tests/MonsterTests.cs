@@ -232,6 +232,54 @@ public class MonsterTests
         Assert.Equal(tutorial ? -4f : -0.9f, near, 1);   // the right end of its round (3.9 from the toy), or where it stands
     }
 
+    // Two dogs either side of a toy notice it together and reach it in the same step: the one there first takes it;
+    // the other finds it taken, shows itself again and goes back.
+    [Fact]
+    public void OfTwoDogsReachingAToyTogetherOneTakesItAndTheOtherGoesBack()
+    {
+        Host.Reset();
+        Toy toy = null;
+        MonsterController a = null, b = null;
+        StageScene.Load(build: st =>
+        {
+            st.Locate.position = new Vector2(-20, 0);
+            toy = Toys.Make("Toy", Vector2.zero, st.Tools);
+            st.GM.tools = new[] { toy.gameObject };
+            a = Monsters.Make<Dog>("Dog", new Vector2(-4, 0), st.Monsters, 4.5f);
+            b = Monsters.Make<Dog>("Dog", new Vector2(4, 0), st.Monsters, 4.5f);
+        });
+        for (int i = 0; i < 300 && a._state != MonsterController.State.ToolPos; i++) Host.Step();
+        Assert.Same(a.transform, toy.transform.parent);
+        Assert.True(b.Body<Dog>().gameObject.activeSelf);
+        Assert.Equal(MonsterController.State.Return, b._state);
+    }
+
+    // A dog notices a toy 3 to its right, but a second dog, nearer to it though too short-sighted to go for it (range
+    // 0.3), claims it: after its "!" the first gives it up. Patrolling left it notices another toy and takes that one.
+    [Fact]
+    public void ADogThatGaveUpAToyTakesTheNextItNotices()
+    {
+        Host.Reset();
+        Toy first = null, next = null;
+        MonsterController dog = null;
+        StageScene.Load(build: st =>
+        {
+            st.Locate.position = new Vector2(-20, 0);
+            first = Toys.Make("Toy", Vector2.zero, st.Tools);
+            next = Toys.Make("Toy", new Vector2(-7, 0), st.Tools);
+            st.GM.tools = new[] { first.gameObject, next.gameObject };
+            dog = Monsters.Make<Dog>("Dog", new Vector2(-3, 0), st.Monsters, 4f, 3f, 0.2f);
+            Monsters.Make<Dog>("Dog", new Vector2(-1.5f, 0), st.Monsters, 0.3f, 0.1f, 0.1f);
+        });
+        Host.Step();
+        Assert.True(dog.Notice().activeSelf);
+        Host.Run(3.2f);
+        Assert.Equal(MonsterController.State.Idle, dog._state);
+        for (int i = 0; i < 400 && dog._state != MonsterController.State.ToolPos; i++) Host.Step();
+        Assert.Same(dog.transform, next.transform.parent);
+        Assert.Equal("Tool_mother", first.transform.parent.name);
+    }
+
     [Fact]
     public void TheSpiderDropsOnJackAndClimbsBack()
     {
@@ -277,6 +325,22 @@ public class MonsterTests
         Assert.False(sp._anim.GetBool("Smile"));
     }
 
+    // A ball from Jack's Tenny, flying left from the given point.
+    static GameObject Shoot(StageParts s, Vector2 at)
+    {
+        var ball = Scenes.Make("Ball", null, false);
+        ball.layer = LayerMask.NameToLayer("Ball");
+        var rb = ball.AddComponent<Rigidbody2D>();
+        rb.gravityScale = 0f;
+        ball.AddComponent<CircleCollider2D>();
+        Scenes.Make("Sprite", ball.transform);
+        ball.AddComponent<Ball>().Tenny_Origin = s.Jack.gameObject;
+        ball.transform.position = at;
+        ball.SetActive(true);
+        rb.velocity = new Vector2(-10, 0);
+        return ball;
+    }
+
     // A ball from Jack's Tenny, flying left at the monster's middle, kills a dog; a hedgehog only stops it.
     [Theory]
     [InlineData(false)]
@@ -289,16 +353,8 @@ public class MonsterTests
         var s = Stage(out dog, out toy, toyAt: 40f, hedgehog: hedgehog);
         var body = dog.Body<Dog>();
         Host.Run(0.2f);
-        var ball = Scenes.Make("Ball", null, false);
-        ball.layer = LayerMask.NameToLayer("Ball");
-        var rb = ball.AddComponent<Rigidbody2D>();
-        rb.gravityScale = 0f;
-        ball.AddComponent<CircleCollider2D>();
-        Scenes.Make("Sprite", ball.transform);
-        ball.AddComponent<Ball>().Tenny_Origin = s.Jack.gameObject;
-        ball.transform.position = new Vector3(0, 1, 0);
-        ball.SetActive(true);
-        rb.velocity = new Vector2(-10, 0);
+        var ball = Shoot(s, new Vector2(0, 1));
+        var rb = ball.GetComponent<Rigidbody2D>();
         for (int i = 0; i < 40 && ball.layer == LayerMask.NameToLayer("Ball"); i++) Host.Step();
 
         // Either way the ball is spent: it drops out of play.
@@ -308,6 +364,19 @@ public class MonsterTests
         Assert.Equal(!hedgehog, body._anim.GetBool("Die"));
         Assert.Equal(!hedgehog, body._dyingEffect.activeSelf);
         Assert.Equal(LayerMask.NameToLayer(hedgehog ? "Monster" : "Ignore Raycast"), body.gameObject.layer);
+    }
+
+    // Casper: a ghost (no gravity, a trigger body) bobbing 1 up and down, which goes for a toy within 4.
+    static MonsterController Ghost(Vector2 at, Transform parent)
+    {
+        var casper = Monsters.Make<Casper>("Casper", at, parent, range: 4f, left: 1f, right: 1f);
+        casper.GetComponent<Rigidbody2D>().gravityScale = 0f;
+        var body = casper.Body<Casper>();
+        var ghost = body.gameObject.AddComponent<BoxCollider2D>();
+        ghost.size = new Vector2(1f, 1.5f);
+        ghost.isTrigger = true;
+        Scenes.Make("DetectCheck", body.transform);
+        return casper;
     }
 
     // Casper (a ghost: no gravity, a trigger body) bobbing up and down notices a drone 3 to its right, floats to
@@ -327,13 +396,7 @@ public class MonsterTests
             drone = Toys.Drone(new Vector2(1, 3), 1f, 5f, st.Tools);
             Host.SetSpriteSize(drone.transform.GetChild(0).GetComponent<SpriteRenderer>().sprite, new Vector2(2f, 0.5f),
                 bottomPivot ? new Vector2(0, 0.25f) : Vector2.zero);
-            casper = Monsters.Make<Casper>("Casper", new Vector2(-2, 3), st.Monsters, range: 4f, left: 1f, right: 1f);
-            casper.GetComponent<Rigidbody2D>().gravityScale = 0f;
-            var body = casper.Body<Casper>();
-            var ghost = body.gameObject.AddComponent<BoxCollider2D>();
-            ghost.size = new Vector2(1f, 1.5f);
-            ghost.isTrigger = true;
-            Scenes.Make("DetectCheck", body.transform);
+            casper = Ghost(new Vector2(-2, 3), st.Monsters);
         });
         Host.Run(1.5f);
         Assert.True(casper.Notice().activeSelf);
@@ -349,6 +412,54 @@ public class MonsterTests
         Assert.Equal(5f, far, 1);
         Assert.Equal(3f, Mathf.Abs(casper.GetComponent<Rigidbody2D>().velocity.x));
         Assert.Equal(3f, At(drone).y, 3);
+    }
+
+    // Casper between two drones goes for the nearer, level one 2.3 to its right, not the one 2.5 to its left that is
+    // tilted 20° down to the right: the tilt once made that one seem the nearer.
+    [Fact]
+    public void CasperGoesForTheNearerDroneNotATiltedOne()
+    {
+        Host.Reset();
+        MonsterController casper = null;
+        Dron tilted = null, level = null;
+        StageScene.Load(build: st =>
+        {
+            st.Locate.position = new Vector2(-20, 0);
+            tilted = Toys.Drone(new Vector2(-2.5f, 3), -4.5f, -0.5f, st.Tools);
+            tilted.transform.eulerAngles = new Vector3(0, 0, 340);
+            level = Toys.Drone(new Vector2(2.3f, 3), 0.3f, 4.3f, st.Tools);
+            casper = Ghost(new Vector2(0, 3), st.Monsters);
+        });
+        for (int i = 0; i < 400 && casper._state != MonsterController.State.GroundPos; i++) Host.Step();
+        Assert.Same(casper.transform, level.transform.parent);
+        Assert.Equal(PlatformToy.State.Normal, tilted._state);
+    }
+
+    // A ball knocks Casper out of a drone tilted 20° down to the right: it pops out on the drone's left and, for 0.6 s,
+    // glides off up the drone's slant at its speed (6 a second), 1.2 up, before it stops.
+    [Fact]
+    public void CasperKnockedOutOfATiltedDroneGlidesUpItsSlant()
+    {
+        Host.Reset();
+        MonsterController casper = null;
+        Dron drone = null;
+        var s = StageScene.Load(build: st =>
+        {
+            st.Locate.position = new Vector2(-20, 0);
+            drone = Toys.Drone(new Vector2(1, 3), -1f, 3f, st.Tools);
+            drone.transform.eulerAngles = new Vector3(0, 0, 340);
+            casper = Ghost(new Vector2(-2, 3), st.Monsters);
+        });
+        for (int i = 0; i < 400 && casper._state != MonsterController.State.GroundPos; i++) Host.Step();
+        Host.Run(0.5f);
+        Shoot(s, (Vector2)drone.transform.position + new Vector2(3, 0));
+        for (int i = 0; i < 40 && drone._state == PlatformToy.State.Possession; i++) Host.Step();
+        Host.Step(2);
+        Assert.True(casper.Body<Casper>().gameObject.activeSelf);
+        Assert.Equal(3f, At(casper).y, 1);
+        Host.Run(0.7f);
+        Assert.Equal(4.2f, At(casper).y, 1);
+        Assert.Equal(Vector2.zero, casper.GetComponent<Rigidbody2D>().velocity);
     }
 
     // Jack, in a toy, jumps and comes down on a dog: the toy's own stomp (ToyStomp) kills it and it drops its jelly.
