@@ -42,8 +42,6 @@ public class PhillipCameraMove : Phillip
 		}
 		else if(_goToPlayer)
 		{
-			Vector2 cameraPos = Camera.main.transform.position;
-			Vector2 dir = (new Vector2(_player.transform.position.x,_player.transform.position.y + 2.5f) - new Vector2(cameraPos.x,cameraPos.y)).normalized;
 			if(Vector2.Distance(Camera.main.transform.position, new Vector2(_player.transform.position.x,_player.transform.position.y + 2.5f)) >= 0.1f)
 			{
 				Camera.main.transform.position = Vector3.MoveTowards(Camera.main.transform.position, new Vector3(_player.transform.position.x, _player.transform.position.y + 2.5f, -12), Time.deltaTime * 10f);
