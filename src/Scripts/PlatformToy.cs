@@ -291,9 +291,9 @@ public class PlatformToy : MonoBehaviour {
     {
         yield return new WaitForSeconds(0.9f);
         PlayCureEffectSound();
-        for (int i = 0; i < _transform.FindChild("Cure Effect").transform.childCount; i++)
+        for (int i = 0; i < _transform.FindChild("Cure Effect").childCount; i++)
         {
-            _transform.FindChild("Cure Effect").transform.GetChild(i).gameObject.GetComponent<ParticleSystem>().Play();
+            _transform.FindChild("Cure Effect").GetChild(i).gameObject.GetComponent<ParticleSystem>().Play();
         }
         yield return new WaitForSeconds(2f);
         

@@ -93,7 +93,7 @@ public class TestTrigger : MonoBehaviour
 
         if (hit.collider != null)
         {
-            if (hit.collider.name == other.name && other.GetComponent<PlatformToy>()._state == 0)
+            if (hit.collider.name == other.name && other.GetComponent<PlatformToy>()._state == PlatformToy.State.Normal)
             {
                 if (_target != null && _target.GetComponent<Toy>() != null)
                 {

@@ -9,11 +9,11 @@ public class Door : MonoBehaviour
     public AudioClip _openEffectSound;
     public AudioClip _closeEffectSound;
 
-    private bool check = true;
+    private bool _isClosed = true;
 
     private void Update()
     {
-        if (!check)
+        if (!_isClosed)
         {
             if (Vector2.Distance(_player.position, transform.position) >= 9)
             {
@@ -24,7 +24,7 @@ public class Door : MonoBehaviour
 
     protected void OnTriggerEnter2D(Collider2D collision)
     {
-        if (check && collision.transform.parent != null && collision.transform.parent.name.Equals("Player"))
+        if (_isClosed && collision.transform.parent != null && collision.transform.parent.name.Equals("Player"))
         {
             if (GetComponent<BoxCollider2D>().isTrigger)
             {
@@ -37,7 +37,7 @@ public class Door : MonoBehaviour
 
     private void OpenAnimation()
     {
-        check = false;
+        _isClosed = false;
 
         PlayOpenEffectSound();
         LeanTween.rotate(gameObject, new Vector3(0, 270, 0) * _direction, 0.3f);
@@ -45,7 +45,7 @@ public class Door : MonoBehaviour
 
     IEnumerator CloseAnimation()
     {
-        check = true;
+        _isClosed = true;
         
         /* Reset Position */
         LeanTween.rotate(gameObject, new Vector3(0, 180, 0), 0.3f);

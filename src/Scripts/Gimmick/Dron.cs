@@ -74,10 +74,10 @@ public class Dron : PlatformToy
 
     private void CreateLine()
     {
-        Transform currentPoint1Parent = currentPoint1.GetChild(0);
-        Transform currentPoint2Parent = currentPoint2.GetChild(0);
+        Transform currentPoint1Child = currentPoint1.GetChild(0);
+        Transform currentPoint2Child = currentPoint2.GetChild(0);
 
-        int abs = Mathf.Abs((int)(currentPoint1Parent.position.x - currentPoint2Parent.position.x));
+        int lineLength = Mathf.Abs((int)(currentPoint1Child.position.x - currentPoint2Child.position.x));
 
         GameObject prototypeLine = new GameObject();
         SpriteRenderer sprite = prototypeLine.AddComponent<SpriteRenderer>();
@@ -87,10 +87,10 @@ public class Dron : PlatformToy
         prototypeLine.transform.position = transform.position;
         sprite.sprite = _lineSprite;
 
-        for (int i = 0; i < abs - 1; i++)
+        for (int i = 0; i < lineLength - 1; i++)
         {
             GameObject line = Instantiate(prototypeLine);
-            line.transform.position = currentPoint1Parent.position + Vector3.right * (i + 1);
+            line.transform.position = currentPoint1Child.position + Vector3.right * (i + 1);
             line.transform.SetParent(_transform.parent.parent);
         }
         Destroy(prototypeLine);

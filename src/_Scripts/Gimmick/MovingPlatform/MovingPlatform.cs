@@ -26,13 +26,13 @@ public class MovingPlatform : MonoBehaviour {
     {
         if (_transform.position.y >= point.y)
         {
-            Vector3 leftUpperPoint = _bottomPoint.position - Vector3.right * _boxCollider.size.x * 0.5f;
-            Vector3 rightUpperPoint = _bottomPoint.position + Vector3.right * _boxCollider.size.x * 0.5f;
-            RaycastHit2D hit = Physics2D.Raycast(leftUpperPoint, Vector2.down, (speed * Time.deltaTime), (1 << LayerMask.NameToLayer("Platform") |
+            Vector3 leftBottomPoint = _bottomPoint.position - Vector3.right * _boxCollider.size.x * 0.5f;
+            Vector3 rightBottomPoint = _bottomPoint.position + Vector3.right * _boxCollider.size.x * 0.5f;
+            RaycastHit2D hit = Physics2D.Raycast(leftBottomPoint, Vector2.down, (speed * Time.deltaTime), (1 << LayerMask.NameToLayer("Platform") |
                                                                                                    1 << LayerMask.NameToLayer("MonsterPlatform")));
             RaycastHit2D hit2 = Physics2D.Raycast(_bottomPoint.position, Vector2.down, (speed * Time.deltaTime), (1 << LayerMask.NameToLayer("Platform") |
                                                                                                    1 << LayerMask.NameToLayer("MonsterPlatform")));
-            RaycastHit2D hit3 = Physics2D.Raycast(rightUpperPoint, Vector2.down, (speed * Time.deltaTime), (1 << LayerMask.NameToLayer("Platform") |
+            RaycastHit2D hit3 = Physics2D.Raycast(rightBottomPoint, Vector2.down, (speed * Time.deltaTime), (1 << LayerMask.NameToLayer("Platform") |
                                                                                                    1 << LayerMask.NameToLayer("MonsterPlatform")));
             if (hit.collider != null || hit2.collider != null || hit3.collider != null)
             {
@@ -249,7 +249,7 @@ public class MovingPlatform : MonoBehaviour {
 
     void CollisionExitGroundedTool(GameObject toy)
     {
-        if (toy.gameObject.layer.Equals(LayerMask.NameToLayer(_lineCastLayerName)))
+        if (toy.layer.Equals(LayerMask.NameToLayer(_lineCastLayerName)))
         {
             return;
         }
