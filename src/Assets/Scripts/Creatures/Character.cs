@@ -53,17 +53,17 @@ public class Character : MonoBehaviour
 	/// 지형에 autoSlopeMovement를 체크하지 않으면 실행되지 않는다
 	/// </summary>
 	/// <param name="direction">이동 방향의 값</param>
-	/// <param name="surfaceVector">이동방향 바로 아래의 콜라이더 정보</param>
-	protected Vector2 getDirectionVector(Vector2 direction, RaycastHit2D surfaceVector)
+	/// <param name="surfaceHit">이동방향 바로 아래의 콜라이더 정보</param>
+	protected Vector2 getDirectionVector(Vector2 direction, RaycastHit2D surfaceHit)
 	{
-        if (surfaceVector.collider != null)
+        if (surfaceHit.collider != null)
         {
-            if (surfaceVector.collider.isTrigger && !surfaceVector.collider.name.Equals("Platform")) return direction;
+            if (surfaceHit.collider.isTrigger && !surfaceHit.collider.name.Equals("Platform")) return direction;
         }
 
 		// Ground 및 FerrisWheel의 Normal Vector가
 		// Default값이 유지되고 있다면 이는 바닥이 Surface가 아닌 것이다
-		if(surfaceVector.normal == new Vector2(0, 1))
+		if(surfaceHit.normal == new Vector2(0, 1))
 		{
 			Rotate(0f);
 
@@ -79,10 +79,10 @@ public class Character : MonoBehaviour
 		{
 			// surface의 normal vector가 전진할 방향에 따라
 			// 방향 백터를 수정해준다
-			direction = new Vector2(surfaceVector.normal.y, -surfaceVector.normal.x) * origin.x;
+			direction = new Vector2(surfaceHit.normal.y, -surfaceHit.normal.x) * origin.x;
 
 			// Ground의 Normal이 음수 일때 (오른쪽으로 올라갈 때)
-			if (!_transform.eulerAngles.z.Equals(Vector2.Angle(origin, direction)) && surfaceVector.normal.x < 0)
+			if (!_transform.eulerAngles.z.Equals(Vector2.Angle(origin, direction)) && surfaceHit.normal.x < 0)
 			{
 				// 옆으로 기울어 질 수 있는 최대 각도보다 내 땅이 캐릭터의 각도가 작을 때만 갈 수 있다 (LEFT)
 				float angle = Vector2.Angle(origin, direction);
@@ -120,7 +120,7 @@ public class Character : MonoBehaviour
 			}
 
 			// Ground의 Normal이 양수 일때 (왼쪽으로 올라갈 때)
-            else if(!_transform.eulerAngles.z.Equals(360f - Vector2.Angle(origin, direction)) && surfaceVector.normal.x > 0)
+            else if(!_transform.eulerAngles.z.Equals(360f - Vector2.Angle(origin, direction)) && surfaceHit.normal.x > 0)
 			{
 				// 옆으로 기울어 질 수 있는 최대 각도보다 내 땅이 캐릭터의 각도가 작을 때만 갈 수 있다. (RIGHT)
 				float angle =  360f - Vector2.Angle(origin, direction);

@@ -6,10 +6,10 @@ public class Casper : Monster
     // Update is called once per frame
     void Update()
     {
-        float left = _spriteRenderer.bounds.size.x / 4f;
-        float right = _spriteRenderer.bounds.size.y / 3f;
-        Vector2 rayPosition = new Vector2(_transform.position.x - left, _transform.position.y + right * _initDirection.y);
-        RaycastHit2D wall = Physics2D.Raycast(rayPosition, Vector2.right, left * 2f, (1<<LayerMask.NameToLayer("Ground")));
+        float halfRayLength = _spriteRenderer.bounds.size.x / 4f;
+        float rayOffsetY = _spriteRenderer.bounds.size.y / 3f;
+        Vector2 rayPosition = new Vector2(_transform.position.x - halfRayLength, _transform.position.y + rayOffsetY * _initDirection.y);
+        RaycastHit2D wall = Physics2D.Raycast(rayPosition, Vector2.right, halfRayLength * 2f, (1<<LayerMask.NameToLayer("Ground")));
         if (wall.collider != null)
         {
             ContactWall(wall.collider.gameObject);
@@ -17,8 +17,7 @@ public class Casper : Monster
         
         if(_anim.GetCurrentAnimatorStateInfo(0).IsName("Die"))
         {
-            Transform parent = _transform.parent;
-            parent.gameObject.SetActive(false);
+            _transform.parent.gameObject.SetActive(false);
         }
     }
 
@@ -83,7 +82,7 @@ public class Casper : Monster
 
     private void Walk(float facing, float walkSpeed)
     {
-        float angle = 0.017453292f * _transform.eulerAngles.z;
+        float angle = Mathf.Deg2Rad * _transform.eulerAngles.z;
         _rigidbody2d.velocity = new Vector2(facing * walkSpeed * Mathf.Cos(angle), facing * walkSpeed * Mathf.Sin(angle));
     }
 
@@ -112,53 +111,53 @@ public class Casper : Monster
                     continue;
                 }
 
-                float up = _spriteRenderer.bounds.size.y / 2f;
-                float widthObj = 0;
+                float halfHeight = _spriteRenderer.bounds.size.y / 2f;
+                float distanceToToy = 0;
                 Vector2 start = Vector2.zero;
-                Vector2 normal = Vector2.zero;
+                Vector2 rayDirection = Vector2.zero;
                 BoxCollider2D boxCol = cols[i].GetComponent<BoxCollider2D>();
                 if(boxCol != null)
                 {
                     float height = boxCol.size.y;
-                    Vector2 v = boxCol.bounds.center;
+                    Vector2 toyBottom = boxCol.bounds.center;
 
-                    float lotationV = 90f - cols[i].transform.eulerAngles.z;
+                    float tiltAngle = 90f - cols[i].transform.eulerAngles.z;
 
-                    start = new Vector2(_detectCheck.transform.position.x, _detectCheck.transform.position.y - up / 2f);
+                    start = new Vector2(_detectCheck.transform.position.x, _detectCheck.transform.position.y - halfHeight / 2f);
 
                     if (cols[i].transform.eulerAngles.z > 180f)
                     {
-                        v = new Vector2(v.x - height * Mathf.Cos((360 - lotationV) * Mathf.Deg2Rad) / 2f,
-                                        v.y + height * Mathf.Sin((360 - lotationV) * Mathf.Deg2Rad) / 2f);
+                        toyBottom = new Vector2(toyBottom.x - height * Mathf.Cos((360 - tiltAngle) * Mathf.Deg2Rad) / 2f,
+                                        toyBottom.y + height * Mathf.Sin((360 - tiltAngle) * Mathf.Deg2Rad) / 2f);
                     }
                     else if (cols[i].transform.eulerAngles.z > 0f)
                     {
-                        v = new Vector2(v.x + height * Mathf.Cos(lotationV * Mathf.Deg2Rad) / 2f,
-                                        v.y - height * Mathf.Sin(lotationV * Mathf.Deg2Rad) / 2f);
+                        toyBottom = new Vector2(toyBottom.x + height * Mathf.Cos(tiltAngle * Mathf.Deg2Rad) / 2f,
+                                        toyBottom.y - height * Mathf.Sin(tiltAngle * Mathf.Deg2Rad) / 2f);
                     }
                     else if (cols[i].transform.eulerAngles.z == 0f)
                     { 
-                        v = new Vector2(v.x, v.y - height / 2f);
+                        toyBottom = new Vector2(toyBottom.x, toyBottom.y - height / 2f);
                     }
 
 
-                    normal = (v - start).normalized;
-                    widthObj = Vector2.Distance(start, v);
+                    rayDirection = (toyBottom - start).normalized;
+                    distanceToToy = Vector2.Distance(start, toyBottom);
                 }
 
-                bool check = false;
-                for(int angle = 0; angle < 4; ++angle)
+                bool groundInBetween = false;
+                for(int rayIndex = 0; rayIndex < 4; ++rayIndex)
                 {
                     RaycastHit2D[] hits = null;
-                    if (cols[i].transform.eulerAngles.z > 180f && angle != 0)
+                    if (cols[i].transform.eulerAngles.z > 180f && rayIndex != 0)
                     {
-                        widthObj += (up / 3) * Mathf.Cos((360 - _transform.eulerAngles.z) * Mathf.Deg2Rad);
+                        distanceToToy += (halfHeight / 3) * Mathf.Cos((360 - _transform.eulerAngles.z) * Mathf.Deg2Rad);
                     }
-                    else if (cols[i].transform.eulerAngles.z > 0f && angle != 0)
+                    else if (cols[i].transform.eulerAngles.z > 0f && rayIndex != 0)
                     {
-                        widthObj += (up / 3) * Mathf.Cos(_transform.eulerAngles.z * Mathf.Deg2Rad);
+                        distanceToToy += (halfHeight / 3) * Mathf.Cos(_transform.eulerAngles.z * Mathf.Deg2Rad);
                     }
-                    hits = Physics2D.RaycastAll(new Vector2(start.x, start.y + (up / 2.5f * angle)), normal, widthObj, 1 << LayerMask.NameToLayer("Ground"));
+                    hits = Physics2D.RaycastAll(new Vector2(start.x, start.y + (halfHeight / 2.5f * rayIndex)), rayDirection, distanceToToy, 1 << LayerMask.NameToLayer("Ground"));
 
                     if (hits != null)
                     {
@@ -166,67 +165,67 @@ public class Casper : Monster
                         {
                             if (hits[j].collider != null)
                             {
-                                check = true;
+                                groundInBetween = true;
                                 break;
                             }
                         }
-                        if (check)
+                        if (groundInBetween)
                         {
                             break;
                         }
                     }
                 }
 
-                if(check)
+                if(groundInBetween)
                 {
                     continue;
                 }
 
                 if(distance == 0)
                 {
-                    distance = widthObj;
+                    distance = distanceToToy;
                     target = cols[i].gameObject;
                 }
-                else if(distance > widthObj)
+                else if(distance > distanceToToy)
                 {
-                    distance = widthObj;
+                    distance = distanceToToy;
                     target = cols[i].gameObject;
                 }
-                else if(distance == widthObj)
+                else if(distance == distanceToToy)
                 {
-                    bool check2 = (cols[i].gameObject.transform.position.x - _transform.position.x) > 0f ? true : false;
+                    bool isToRight = (cols[i].gameObject.transform.position.x - _transform.position.x) > 0f ? true : false;
 
-                    if ((check2 && _initDirection.x > 0)
-                        || (!check2 && _initDirection.x < 0))
+                    if ((isToRight && _initDirection.x > 0)
+                        || (!isToRight && _initDirection.x < 0))
                     {
-                        check2 = (target.transform.position.x - _transform.position.x) > 0f ? true : false;
-                        if((check2 && _initDirection.x > 0
-                            || !check2 && _initDirection.x < 0))
+                        isToRight = (target.transform.position.x - _transform.position.x) > 0f ? true : false;
+                        if((isToRight && _initDirection.x > 0
+                            || !isToRight && _initDirection.x < 0))
                         {
                             bool random = UnityEngine.Random.Range(-1, 1) >= 0 ? true : false;
                             if(random)
                             {
-                                widthObj = distance;
+                                distanceToToy = distance;
                                 target = cols[i].gameObject;
                             }
                         }
                         else
                         {
-                            widthObj = distance;
+                            distanceToToy = distance;
                             target = cols[i].gameObject;
                         }
                         
                     }
                     else
                     {
-                        check2 = (target.transform.position.x - _transform.position.x) > 0f ? true : false;
-                        if(!(check2 && _initDirection.x > 0f
-                            || !check2 && _initDirection.x < 0f))
+                        isToRight = (target.transform.position.x - _transform.position.x) > 0f ? true : false;
+                        if(!(isToRight && _initDirection.x > 0f
+                            || !isToRight && _initDirection.x < 0f))
                         {
                             bool random = UnityEngine.Random.Range(-1, 1) >= 0 ? true : false;
                             if (random)
                             {
-                                widthObj = distance;
+                                distanceToToy = distance;
                                 target = cols[i].gameObject;
                             }
                         }
@@ -264,14 +263,14 @@ public class Casper : Monster
             return false;
         }
 
-        bool checkState = false;
+        bool isTargetFree = false;
         if(target.GetComponent<Toy>() != null)
         {
-            checkState = target.GetComponent<Toy>()._state == Toy.State.Normal;
+            isTargetFree = target.GetComponent<Toy>()._state == Toy.State.Normal;
         }
         else if(target.GetComponent<PlatformToy>() != null)
         {
-            checkState = target.GetComponent<PlatformToy>()._state == PlatformToy.State.Normal;
+            isTargetFree = target.GetComponent<PlatformToy>()._state == PlatformToy.State.Normal;
         }
 
         SpriteRenderer targetSprite = target.transform.GetChild(0).GetComponent<SpriteRenderer>();
@@ -296,7 +295,7 @@ public class Casper : Monster
                 _rigidbody2d.velocity = new Vector2(direction.x * _walkSpeed, direction.y * _walkSpeed);
                 return false;
             }
-            else if (Vector2.Distance(center, _transform.position) <= 2f && checkState)
+            else if (Vector2.Distance(center, _transform.position) <= 2f && isTargetFree)
             {
                 _rigidbody2d.velocity = new Vector2(0f, 0f);
                 return true;

@@ -752,7 +752,7 @@ public class MonsterController : MonoBehaviour {
 
 		// 몬스터화 이펙트 -> 몬스터 눈 취득.
 		Transform eyes = toynizeEffect.FindChild ("Monster Eyes");
-		eyes.transform.localPosition = Vector3.zero;
+		eyes.localPosition = Vector3.zero;
 	}
 
 	/// <summary>

@@ -556,7 +556,7 @@ public class Sticky : Toy {
 				_transform.GetChild(i).GetComponent<Toy>().Tool_GroundCheck_Depos = true;
 				// 장난감이 위에 떨어졌을 때 123456로 된 layer는 다시 변경되고 장난감 빙의시의
 				// Layer가 변경된다.
-				_transform.GetChild(i).transform.localEulerAngles = (_transform.GetChild(i).GetComponent<Toy>()._facingLeft) ? Vector3.zero : new Vector3(0, 180, 0);
+				_transform.GetChild(i).localEulerAngles = (_transform.GetChild(i).GetComponent<Toy>()._facingLeft) ? Vector3.zero : new Vector3(0, 180, 0);
 			}
 		}
 	}

@@ -16,7 +16,7 @@ public class Cart : Toy
     private bool _isDirectionChanged;
     private float Walking_Power = 0.1f;
 
-    private Vector2 temp;
+    private Vector2 _pushDirection;
     public bool CartN_Control;
 
     public GameObject _crashEffect;
@@ -48,7 +48,7 @@ public class Cart : Toy
         if (GetComponent<EdgeCollider2D>() != null)
             GetComponent<EdgeCollider2D>().isTrigger = true;
 
-        temp = Vector2.right;
+        _pushDirection = Vector2.right;
 
         _brokenToy = _transform.GetChild(0).GetComponent<SpriteRenderer>().sprite;
     }
@@ -124,7 +124,7 @@ public class Cart : Toy
         {
             float direction = _facingLeft ? -1.0f : 1.0f;
             Vector3 vectorPos = _boxCollider.bounds.center + (Vector3.right * (_boxCollider.size.x / 2) * direction);
-            RaycastHit2D collided = Physics2D.Raycast((Vector2)vectorPos, Vector2.right * direction, 1.0f, 1 << LayerMask.NameToLayer("Ground"));
+            RaycastHit2D collided = Physics2D.Raycast(vectorPos, Vector2.right * direction, 1.0f, 1 << LayerMask.NameToLayer("Ground"));
 
             if (collided.collider != null)
             {
@@ -159,8 +159,8 @@ public class Cart : Toy
             _cartTransform.localPosition = Vector3.zero;
 
             RaycastHit2D hit;
-            int g_p = 1 << LayerMask.NameToLayer("Ground") | 1 << LayerMask.NameToLayer("PlatformToy");
-            int totalMask = Crashed ? g_p : g_p | 1 << LayerMask.NameToLayer("Platform") | 1 << LayerMask.NameToLayer("MonsterPlatform");
+            int groundOrPlatformToy = 1 << LayerMask.NameToLayer("Ground") | 1 << LayerMask.NameToLayer("PlatformToy");
+            int totalMask = Crashed ? groundOrPlatformToy : groundOrPlatformToy | 1 << LayerMask.NameToLayer("Platform") | 1 << LayerMask.NameToLayer("MonsterPlatform");
             hit = Physics2D.Raycast(_cartTransform.position, Vector2.down, 100.0f, totalMask);
 
             if (hit.collider != null)
@@ -333,11 +333,11 @@ public class Cart : Toy
         if (_isGrounded)
         {
             //갈 수 있는 방향인지 체크
-            Vector2 leftPos = _boxCollider.bounds.center;
+            Vector2 center = _boxCollider.bounds.center;
 
-            RaycastHit2D sideGroundCheckLeft = Physics2D.Linecast(leftPos, _groundCheck.position, 1 << LayerMask.NameToLayer("Ground") | 1 << LayerMask.NameToLayer("Platform") | 1 << LayerMask.NameToLayer("MonsterPlatform")); //ground
+            RaycastHit2D groundHit = Physics2D.Linecast(center, _groundCheck.position, 1 << LayerMask.NameToLayer("Ground") | 1 << LayerMask.NameToLayer("Platform") | 1 << LayerMask.NameToLayer("MonsterPlatform")); //ground
 
-            dir = (sideGroundCheckLeft.collider != null) ? getDirectionVector(new Vector2(direction, 0.0f), sideGroundCheckLeft) : new Vector2(direction, 0.0f);
+            dir = (groundHit.collider != null) ? getDirectionVector(new Vector2(direction, 0.0f), groundHit) : new Vector2(direction, 0.0f);
         }
         else
         {
@@ -369,7 +369,7 @@ public class Cart : Toy
         _cartTransform.GetChild(0).GetChild(6).Rotate(0, 0, 1 * _rigidbody2d.velocity.magnitude);
         _cartTransform.GetChild(0).GetChild(7).Rotate(0, 0, 1 * _rigidbody2d.velocity.magnitude);
 
-        temp = Vector2.right;
+        _pushDirection = Vector2.right;
 
         if (!Buster_OK || _cartTransform.parent.name.Equals("Monster") || _cartTransform.parent.name.Equals("Pet"))
         {
@@ -408,25 +408,25 @@ public class Cart : Toy
                     }
                     if (_rigidbody2d.velocity.magnitude > 12.0f)//스피드가 12보다 빠르면 key반대 방향으로 힘을 주어서 속도 줄여줌
                     {
-                        float a = (_rigidbody2d.velocity.x > 0.0f) ? -1.0f : 1.0f;
-                        Vector2 temp = new Vector2(Mathf.Abs(direction.x) * a, Mathf.Abs(direction.y) * a);//방향키에 따라서 감속도 방향이 달라짐
+                        float brakeSign = (_rigidbody2d.velocity.x > 0.0f) ? -1.0f : 1.0f;
+                        Vector2 brakeDirection = new Vector2(Mathf.Abs(direction.x) * brakeSign, Mathf.Abs(direction.y) * brakeSign);//방향키에 따라서 감속도 방향이 달라짐
 
-                        _rigidbody2d.AddRelativeForce(new Vector2(temp.x * _walkSpeed * 4.0f * Time.deltaTime, temp.y * _walkSpeed * 4.0f * Time.deltaTime));
+                        _rigidbody2d.AddRelativeForce(new Vector2(brakeDirection.x * _walkSpeed * 4.0f * Time.deltaTime, brakeDirection.y * _walkSpeed * 4.0f * Time.deltaTime));
                     }
                 }
             }
             else if (_isAirControl)
             {
-                if (_facingLeft && temp.x > 0)
+                if (_facingLeft && _pushDirection.x > 0)
                 {
-                    temp = new Vector2(temp.x * -1, temp.y);
+                    _pushDirection = new Vector2(_pushDirection.x * -1, _pushDirection.y);
                 }
-                else if (temp.x < 0)
+                else if (_pushDirection.x < 0)
                 {
-                    temp = new Vector2(temp.x * -1, temp.y);
+                    _pushDirection = new Vector2(_pushDirection.x * -1, _pushDirection.y);
                 }
                 if (direction != Vector2.zero)
-                    _rigidbody2d.AddRelativeForce(new Vector2(temp.x * 600 * Time.deltaTime, temp.y * 1000 * Time.deltaTime));
+                    _rigidbody2d.AddRelativeForce(new Vector2(_pushDirection.x * 600 * Time.deltaTime, _pushDirection.y * 1000 * Time.deltaTime));
             }
         }
         else
@@ -441,13 +441,13 @@ public class Cart : Toy
                 _rigidbody2d.AddForce(new Vector2(direction.x * 2500 * Time.deltaTime, direction.y * 2500 * Time.deltaTime));
             else
             {
-                if (_facingLeft && temp.x > 0)
-                    temp = new Vector2(temp.x * -1, temp.y);
-                else if (temp.x < 0)
+                if (_facingLeft && _pushDirection.x > 0)
+                    _pushDirection = new Vector2(_pushDirection.x * -1, _pushDirection.y);
+                else if (_pushDirection.x < 0)
                 {
-                    temp = new Vector2(temp.x * -1, temp.y);
+                    _pushDirection = new Vector2(_pushDirection.x * -1, _pushDirection.y);
                 }
-                _rigidbody2d.AddForce(new Vector2(temp.x * 2500 * Time.deltaTime, temp.y * 2500 * Time.deltaTime));
+                _rigidbody2d.AddForce(new Vector2(_pushDirection.x * 2500 * Time.deltaTime, _pushDirection.y * 2500 * Time.deltaTime));
             }
         }
 
@@ -533,7 +533,7 @@ public class Cart : Toy
             _cartBuster.Mon_Buster = false;
             _isDirectionChanged = true;
 
-            _rigidbody2d.velocity = new Vector2(20.0f * Walking_Direction * Mathf.Abs(temp.x), 20.0f * Walking_Direction * temp.y);
+            _rigidbody2d.velocity = new Vector2(20.0f * Walking_Direction * Mathf.Abs(_pushDirection.x), 20.0f * Walking_Direction * _pushDirection.y);
         }
         if (mon_count == 0)//처음 움직일때 속도가 전혀 없기 때문에
         {
@@ -542,7 +542,7 @@ public class Cart : Toy
             _cartBuster.Mon_Buster = false;
             _isDirectionChanged = true;
 
-            _rigidbody2d.velocity = new Vector2(20.0f * Walking_Direction * Mathf.Abs(temp.x), 20.0f * Walking_Direction * temp.y);
+            _rigidbody2d.velocity = new Vector2(20.0f * Walking_Direction * Mathf.Abs(_pushDirection.x), 20.0f * Walking_Direction * _pushDirection.y);
         }
 
         if (_isDirectionChanged)

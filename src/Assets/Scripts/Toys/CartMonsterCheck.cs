@@ -30,13 +30,13 @@ public class CartMonsterCheck : MonoBehaviour
 
         bool cartBuster = _cartAnimator.GetCurrentAnimatorStateInfo(0).IsName("CartBuster");
 
-        bool hedgeAndSpider = collision.gameObject.name.Equals("Hedgehog") || collision.gameObject.name.Equals("Spider");
+        bool isHedgehogOrSpider = collision.gameObject.name.Equals("Hedgehog") || collision.gameObject.name.Equals("Spider");
 
         if (monsterLayerCheck)
         {//만약 몬스터 레이어면 죽일 수 있으면 한마리만 죽이기
             if (cartBuster || _cart.Buster_OK)
             {
-                if ((!_cart.gameObject.layer.Equals(LayerMask.NameToLayer("MonsterizedTool")) && !hedgeAndSpider))
+                if ((!_cart.gameObject.layer.Equals(LayerMask.NameToLayer("MonsterizedTool")) && !isHedgehogOrSpider))
                 {
                     collision.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
                     collision.transform.GetComponent<Monster>()._anim.SetBool("Die", true);
