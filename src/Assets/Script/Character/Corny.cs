@@ -381,9 +381,7 @@ public class Corny : Character
     {
         if (_isGrounded && _isChasing)
         {
-            Transform wallChecker = _wallCheckDownPoint;
-            
-            RaycastHit2D hit = Physics2D.Linecast(wallChecker.position, _wallCheckUpPoint.position,
+            RaycastHit2D hit = Physics2D.Linecast(_wallCheckDownPoint.position, _wallCheckUpPoint.position,
                 1 << LayerMask.NameToLayer("Ground") 
                 | 1 << LayerMask.NameToLayer("PlatformToy")
                 | 1 << LayerMask.NameToLayer("MonsterizedTool"));
@@ -438,8 +436,7 @@ public class Corny : Character
             Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Pet"), LayerMask.NameToLayer("Trap"), true);
             _rigidbody2d.velocity = new Vector2(0, 0);
             StopCoroutine(_blink);
-            SpriteRenderer renderer = GetComponentInChildren<SpriteRenderer>();
-            renderer.enabled = true;
+            GetComponentInChildren<SpriteRenderer>().enabled = true;
             _anim.SetBool("Crying", true);
             _anim.SetBool("Die", true);
             _rigidbody2d.isKinematic = true;
@@ -503,8 +500,7 @@ public class Corny : Character
 
     public bool Approch()
     {
-        var targetBounds = target.GetComponent<BoxCollider2D>().bounds;
-        Vector3 targetPosition = targetBounds.center;
+        Vector3 targetPosition = target.GetComponent<BoxCollider2D>().bounds.center;
         Vector2 direction = new Vector2(targetPosition.x - _transform.position.x, targetPosition.y - _transform.position.y).normalized;
         _transform.localEulerAngles = 
             new Vector3(0, _facingLeft ? 0 : 180, 360 - Vector2.Angle(direction, _facingLeft ? Vector2.left : Vector2.right));

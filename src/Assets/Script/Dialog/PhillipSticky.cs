@@ -5,7 +5,7 @@ public class PhillipSticky : NPC {
     public Sticky _sticky;
     public int _indexOfQuest;
     protected int _count;
-    protected bool _check;
+    protected bool _wasReleased;
     protected bool _backPrevState;
     protected GameObject _functionHighlight;
     protected GameObject _jumpHighlight;
@@ -61,14 +61,14 @@ public class PhillipSticky : NPC {
         }
 
         if(_sticky._isPressure) {
-            if(_check) {
+            if(_wasReleased) {
                 _count++;
-                _check = false;
+                _wasReleased = false;
             }
             _functionHighlight.SetActive(false);
             _jumpHighlight.SetActive(true);
         } else {
-            _check = true;
+            _wasReleased = true;
             _functionHighlight.SetActive(true);
             _jumpHighlight.SetActive(false);
         }

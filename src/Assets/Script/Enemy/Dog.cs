@@ -58,8 +58,7 @@ public class Dog : Monster {
         }
 
         if (_anim.GetCurrentAnimatorStateInfo(0).IsName("Die")) {
-            Transform parent = _transform.parent;
-            parent.gameObject.SetActive(false);
+            _transform.parent.gameObject.SetActive(false);
             _dyingEffect.SetActive(false);
         }
     }
@@ -197,8 +196,7 @@ public class Dog : Monster {
                 bool canNotuse = false;
                 for (int j = 0; j < 4; j++) {
                     RaycastHit2D[] hits = null;
-                    Vector3 itemAngle = transform.eulerAngles;
-                    if (itemAngle.z.Equals(0)) {
+                    if (transform.eulerAngles.z.Equals(0)) {
                         hits = Physics2D.RaycastAll(new Vector2(rayBegin.x, rayBegin.y + spriteHalfSizeY / 3 * j + spriteHalfSizeY / 4), rayVector, distance, 1 << LayerMask.NameToLayer("Ground"));
                     } else if ((_direction.x < 0 && _direction.y < 0) || (_direction.x > 0 && _direction.y > 0)) {
                         hits = Physics2D.RaycastAll(new Vector2(rayBegin.x - spriteHalfSizeX / 4 * j * Mathf.Cos(transform.eulerAngles.z * Mathf.Deg2Rad), rayBegin.y + spriteHalfSizeY / 4 * j + Mathf.Abs(_direction.y) * Mathf.Sin(transform.eulerAngles.z * Mathf.Deg2Rad)), rayVector, distance, 1 << LayerMask.NameToLayer("Ground"));
@@ -229,12 +227,12 @@ public class Dog : Monster {
                     min = distance;
                     target = detectedObjects[i].gameObject;
                 } else if (min == distance) {
-                    bool tempBool = (detectedObjects [i].gameObject.transform.position.x - transform.position.x > 0) ? true : false;
-                    if (tempBool && _initDirection.x > 0 || !tempBool && _initDirection.x < 0) {
-                        tempBool = (target.transform.position.x - _transform.position.x > 0) ? true : false;
-                        if (tempBool && _initDirection.x > 0 || !tempBool && _initDirection.x < 0) {
-                            bool isNear = Random.Range(-1, 1) >= 0 ? true : false;
-                            if (isNear) {
+                    bool isOnRight = (detectedObjects [i].gameObject.transform.position.x - transform.position.x > 0) ? true : false;
+                    if (isOnRight && _initDirection.x > 0 || !isOnRight && _initDirection.x < 0) {
+                        isOnRight = (target.transform.position.x - _transform.position.x > 0) ? true : false;
+                        if (isOnRight && _initDirection.x > 0 || !isOnRight && _initDirection.x < 0) {
+                            bool pickThisOne = Random.Range(-1, 1) >= 0 ? true : false;
+                            if (pickThisOne) {
                                 distance = min;
                                 target = detectedObjects [i].gameObject;
                             }
@@ -243,10 +241,10 @@ public class Dog : Monster {
                             target = detectedObjects [i].gameObject;
                         }
                     } else {
-                        tempBool = (target.transform.position.x - _transform.position.x > 0) ? true : false;
-                        if (!(tempBool && _initDirection.x > 0 || !tempBool && _initDirection.x < 0)) {
-                            bool isNear = Random.Range(-1, 1) >= 0 ? true : false;
-                            if (isNear) {
+                        isOnRight = (target.transform.position.x - _transform.position.x > 0) ? true : false;
+                        if (!(isOnRight && _initDirection.x > 0 || !isOnRight && _initDirection.x < 0)) {
+                            bool pickThisOne = Random.Range(-1, 1) >= 0 ? true : false;
+                            if (pickThisOne) {
                                 distance = min;
                                 target = detectedObjects [i].gameObject;
                             }
@@ -326,13 +324,13 @@ public class Dog : Monster {
                 return false;
             }
         } else if (target.GetComponent<PlatformToy>() != null) {
-            float rotationZ;
+            float distanceX;
             if (itemSprite.sprite.bounds.center.Equals(Vector3.zero)) {
-                rotationZ = Mathf.Abs(target.transform.position.x - _transform.position.x);
+                distanceX = Mathf.Abs(target.transform.position.x - _transform.position.x);
                 float distanceY = Mathf.Abs(target.transform.position.y - _transform.position.y - (itemSprite.bounds.size.y / 2));
                 float halfSizeXSum = _spriteRenderer.bounds.size.x / 2 + itemSprite.bounds.size.x / 2;
                 float halfSizeYSum = _spriteRenderer.bounds.size.y / 2 + itemSprite.bounds.size.y / 2;
-                if (halfSizeXSum >= rotationZ && halfSizeYSum >= distanceY) {
+                if (halfSizeXSum >= distanceX && halfSizeYSum >= distanceY) {
                     TurnOffAudio();
                     _rigidbody2d.velocity = new Vector2(0, 0);
                     return true;
@@ -343,11 +341,11 @@ public class Dog : Monster {
                 return false;
             }
             
-            rotationZ = Mathf.Abs(target.transform.position.x - _transform.position.x);
+            distanceX = Mathf.Abs(target.transform.position.x - _transform.position.x);
             float myDistanceY = Mathf.Abs(target.transform.position.y - _transform.position.y);
             float myHalfSizeXSum = _spriteRenderer.bounds.size.x / 2 + itemSprite.bounds.size.x / 2;
             float myHalfSizeYSum = _spriteRenderer.bounds.size.y / 2 + itemSprite.bounds.size.y / 2;
-            if (myHalfSizeXSum >= rotationZ && myHalfSizeYSum >= myDistanceY) {
+            if (myHalfSizeXSum >= distanceX && myHalfSizeYSum >= myDistanceY) {
                 TurnOffAudio();
                 _rigidbody2d.velocity = new Vector2(0, 0);
                 return true;

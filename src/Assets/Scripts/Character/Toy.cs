@@ -280,14 +280,14 @@ public class Toy : Character {
         }
         else if (!_isGrounded)
         {
-            LayerMask temp_layer = (LayerMask)gameObject.layer;
+            LayerMask temp_layer = gameObject.layer;
             gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
 
             Vector2 position = (Vector2)_circleCollider.bounds.center - Vector2.up * _circleCollider.radius;
-            RaycastHit2D downSCast = Physics2D.Raycast(position, Vector2.down, 3.0f, 1 << LayerMask.NameToLayer("Toy"));
-            if (downSCast.collider != null)
+            RaycastHit2D downCenterCast = Physics2D.Raycast(position, Vector2.down, 3.0f, 1 << LayerMask.NameToLayer("Toy"));
+            if (downCenterCast.collider != null)
             {
-                if ((downSCast.collider.transform.name.Equals("Platform")) && Target_Stomp != null)
+                if ((downCenterCast.collider.transform.name.Equals("Platform")) && Target_Stomp != null)
                 {
                     StartCoroutine(Target_Stomp.FindStompToolOff());
                     Target_Stomp = null;
@@ -360,7 +360,7 @@ public class Toy : Character {
                     }
                 }
             }
-            gameObject.layer = (int)temp_layer;
+            gameObject.layer = temp_layer;
         }
     }
 
@@ -407,14 +407,14 @@ public class Toy : Character {
         }
         else if (!_isGrounded)
         {
-            LayerMask temp_layer = (LayerMask)gameObject.layer;
+            LayerMask temp_layer = gameObject.layer;
             gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
 
             Vector2 position = (Vector2)_circleCollider.bounds.center - Vector2.up * _circleCollider.radius;
-            RaycastHit2D downSCast = Physics2D.Raycast(position, Vector2.down, 3.0f, 1 << LayerMask.NameToLayer("Ground"));
-            if (downSCast.collider != null)
+            RaycastHit2D downCenterCast = Physics2D.Raycast(position, Vector2.down, 3.0f, 1 << LayerMask.NameToLayer("Ground"));
+            if (downCenterCast.collider != null)
             {
-                if ((downSCast.collider.transform.name.Equals("CanGroundedMap")) && Target_Map_Stomp != null)
+                if ((downCenterCast.collider.transform.name.Equals("CanGroundedMap")) && Target_Map_Stomp != null)
                 {
                     Target_Map_Stomp.GroundedMapOff();
                     Target_Map_Stomp = null;
@@ -487,7 +487,7 @@ public class Toy : Character {
                     }
                 }
             }
-            gameObject.layer = (int)temp_layer;
+            gameObject.layer = temp_layer;
         }
     }
 
@@ -520,9 +520,9 @@ public class Toy : Character {
 
                 if (_tempMother != null)
                 {
-                    float Dist = ((int)_transform.eulerAngles.y == (int)_tempMother.eulerAngles.y) ? _tempMother.eulerAngles.z : (360 - _tempMother.eulerAngles.z);
-                    Dist -= _transform.eulerAngles.z;
-                    _transform.Rotate(0, 0, Dist);
+                    float deltaZ = ((int)_transform.eulerAngles.y == (int)_tempMother.eulerAngles.y) ? _tempMother.eulerAngles.z : (360 - _tempMother.eulerAngles.z);
+                    deltaZ -= _transform.eulerAngles.z;
+                    _transform.Rotate(0, 0, deltaZ);
 
                     _transform.parent = _tempMother;
                     _tempMother = null;
@@ -556,7 +556,7 @@ public class Toy : Character {
             Tool_mother.transform.position = _transform.position;
 
             RaycastHit2D _hit;
-            LayerMask temp_layer = (LayerMask)gameObject.layer;
+            LayerMask temp_layer = gameObject.layer;
             gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
 
             int layer_filter = (1 << LayerMask.NameToLayer("Ground"))
@@ -657,8 +657,7 @@ public class Toy : Character {
         BorderOff();
         _boxCollider.size = new Vector2(box_size_pos_x, box_size_pos_y);
         _state = State.Possession;
-        SpriteRenderer temp_spr = _transform.GetChild(0).GetComponent<SpriteRenderer>();
-        temp_spr.sortingOrder += 17;
+        _transform.GetChild(0).GetComponent<SpriteRenderer>().sortingOrder += 17;
         gameObject.layer = LayerMask.NameToLayer(layer);
         _groundCheck.gameObject.layer = LayerMask.NameToLayer(layer);
 
@@ -675,8 +674,7 @@ public class Toy : Character {
     public virtual void NonToynizeSetting()
     {
         _transform.GetChild(0).FindChild("Stomp").gameObject.SetActive(false);
-        SpriteRenderer temp_spr = _transform.GetChild(0).GetComponent<SpriteRenderer>();
-        temp_spr.sortingOrder -= 17;
+        _transform.GetChild(0).GetComponent<SpriteRenderer>().sortingOrder -= 17;
         _transform.GetChild(0).GetComponent<SpriteRenderer>().enabled = true;
         mon_count = 0;
         if (BorderCheck()) BorderOff();
@@ -694,7 +692,7 @@ public class Toy : Character {
 
     public GameObject FindToolMother(ref Vector2 hitpoint)   //Possession(빙의) or monster 상태 시 이동 대상과의 부모관계를 새로설정하기 위해 확인
     {
-        LayerMask temp_layer = (LayerMask)gameObject.layer;
+        LayerMask temp_layer = gameObject.layer;
         gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
 
         Vector2 position = new Vector2(transform.position.x, _circleCollider.bounds.center.y);
@@ -876,9 +874,9 @@ public class Toy : Character {
 
         if (collision.gameObject.layer.Equals(LayerMask.NameToLayer("Ball")) && _state == State.Normal)
         {
-            float mop_dir = (_transform.position.x - collision.transform.position.x > 0) ? 1 : -1;
+            float awayFromBall = (_transform.position.x - collision.transform.position.x > 0) ? 1 : -1;
 
-            Vector2 ball_vel = MoveByBall(mop_dir);
+            Vector2 ball_vel = MoveByBall(awayFromBall);
 
             collision.GetComponent<Rigidbody2D>().velocity = ball_vel;
             collision.GetComponent<Rigidbody2D>().gravityScale = 3;
@@ -1086,7 +1084,7 @@ public class Toy : Character {
     {
         GroundedToolOff();
         yield return new WaitForSeconds(0.2f);
-        LayerMask temp_l = (LayerMask)gameObject.layer;
+        LayerMask temp_l = gameObject.layer;
         gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
 
         float height = (GetComponent<CircleCollider2D>().offset.y + GetComponent<CircleCollider2D>().radius) + 0.1f;
@@ -1112,7 +1110,7 @@ public class Toy : Character {
                 StartCoroutine(Cast.collider.GetComponent<Toy>().FindStompToolOff());
             }
         }
-        gameObject.layer = (int)temp_l;
+        gameObject.layer = temp_l;
     }
 
     public Toy FindStompToolOn()
@@ -1287,12 +1285,12 @@ public class Toy : Character {
                     if (_transform.position.x - phillip.position.x <= distance + 0.5f)
                     {
                         Move(0, 0, false, false);
-                        bool Fack = (_transform.position.x - phillip.position.x > 0) ? false : true;
-                        if ((Fack == false) && (_facingLeft == false))
+                        bool phillipOnRight = (_transform.position.x - phillip.position.x > 0) ? false : true;
+                        if ((phillipOnRight == false) && (_facingLeft == false))
                         {
                             Flip();
                         }
-                        else if ((Fack == true) && (_facingLeft == true))
+                        else if ((phillipOnRight == true) && (_facingLeft == true))
                         {
                             Flip();
                         }
@@ -1318,12 +1316,12 @@ public class Toy : Character {
                     if (phillip.position.x - _transform.position.x >= distance - 0.5f)
                     {
                         Move(0, 0, false, false);
-                        bool Fack = (_transform.position.x - phillip.position.x > 0) ? false : true;
-                        if ((Fack == false) && (_facingLeft == false))
+                        bool phillipOnRight = (_transform.position.x - phillip.position.x > 0) ? false : true;
+                        if ((phillipOnRight == false) && (_facingLeft == false))
                         {
                             Flip();
                         }
-                        else if ((Fack == true) && (_facingLeft == true))
+                        else if ((phillipOnRight == true) && (_facingLeft == true))
                         {
                             Flip();
                         }

@@ -193,14 +193,14 @@ public class Casper : Monster
                 }
                 else if(distance == distanceToToy)
                 {
-                    bool isToRight = (cols[i].gameObject.transform.position.x - _transform.position.x) > 0f ? true : false;
+                    bool isOnRight = (cols[i].gameObject.transform.position.x - _transform.position.x) > 0f ? true : false;
 
-                    if ((isToRight && _initDirection.x > 0)
-                        || (!isToRight && _initDirection.x < 0))
+                    if ((isOnRight && _initDirection.x > 0)
+                        || (!isOnRight && _initDirection.x < 0))
                     {
-                        isToRight = (target.transform.position.x - _transform.position.x) > 0f ? true : false;
-                        if((isToRight && _initDirection.x > 0
-                            || !isToRight && _initDirection.x < 0))
+                        isOnRight = (target.transform.position.x - _transform.position.x) > 0f ? true : false;
+                        if((isOnRight && _initDirection.x > 0
+                            || !isOnRight && _initDirection.x < 0))
                         {
                             bool random = UnityEngine.Random.Range(-1, 1) >= 0 ? true : false;
                             if(random)
@@ -218,9 +218,9 @@ public class Casper : Monster
                     }
                     else
                     {
-                        isToRight = (target.transform.position.x - _transform.position.x) > 0f ? true : false;
-                        if(!(isToRight && _initDirection.x > 0f
-                            || !isToRight && _initDirection.x < 0f))
+                        isOnRight = (target.transform.position.x - _transform.position.x) > 0f ? true : false;
+                        if(!(isOnRight && _initDirection.x > 0f
+                            || !isOnRight && _initDirection.x < 0f))
                         {
                             bool random = UnityEngine.Random.Range(-1, 1) >= 0 ? true : false;
                             if (random)
