@@ -16,7 +16,7 @@ public class Camera_Con_X : MonoBehaviour
     public Zoom ZoomBeforeLevel = Zoom.Normal;
     public bool LeftIsOriginSize;
 
-    private bool Enteranced;
+    private bool Entered;
 
     private GM _GM;
 
@@ -36,24 +36,24 @@ public class Camera_Con_X : MonoBehaviour
             {
                 if (LeftIsOriginSize)
                 {
-                    if (other.transform.position.x > transform.position.x && !Enteranced)
+                    if (other.transform.position.x > transform.position.x && !Entered)
                     {
-                        ControlCameraZoon((int)ZoomLevel, true);
+                        ControlCameraZoom((int)ZoomLevel, true);
                     }
-                    else if (other.transform.position.x < transform.position.x && Enteranced)
+                    else if (other.transform.position.x < transform.position.x && Entered)
                     {
-                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                        ControlCameraZoom((int)ZoomBeforeLevel, false);
                     }
                 }
                 else
                 {
-                    if (other.transform.position.x < transform.position.x && !Enteranced)
+                    if (other.transform.position.x < transform.position.x && !Entered)
                     {
-                        ControlCameraZoon((int)ZoomLevel, true);
+                        ControlCameraZoom((int)ZoomLevel, true);
                     }
-                    else if (other.transform.position.x > transform.position.x && Enteranced)
+                    else if (other.transform.position.x > transform.position.x && Entered)
                     {
-                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                        ControlCameraZoom((int)ZoomBeforeLevel, false);
                     }
                 }
             }
@@ -61,24 +61,24 @@ public class Camera_Con_X : MonoBehaviour
             {
                 if (LeftIsOriginSize)
                 {
-                    if (other.transform.position.x > transform.position.x && !Enteranced)
+                    if (other.transform.position.x > transform.position.x && !Entered)
                     {
-                        ControlCameraZoon((int)ZoomLevel, true);
+                        ControlCameraZoom((int)ZoomLevel, true);
                     }
-                    else if (other.transform.position.x < transform.position.x && Enteranced)
+                    else if (other.transform.position.x < transform.position.x && Entered)
                     {
-                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                        ControlCameraZoom((int)ZoomBeforeLevel, false);
                     }
                 }
                 else
                 {
-                    if (other.transform.position.x < transform.position.x && !Enteranced)
+                    if (other.transform.position.x < transform.position.x && !Entered)
                     {
-                        ControlCameraZoon((int)ZoomLevel, true);
+                        ControlCameraZoom((int)ZoomLevel, true);
                     }
-                    else if (other.transform.position.x > transform.position.x && Enteranced)
+                    else if (other.transform.position.x > transform.position.x && Entered)
                     {
-                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                        ControlCameraZoom((int)ZoomBeforeLevel, false);
                     }
                 }
             }
@@ -86,24 +86,24 @@ public class Camera_Con_X : MonoBehaviour
             {
                 if (LeftIsOriginSize)
                 {
-                    if (other.transform.position.x > transform.position.x && !Enteranced)
+                    if (other.transform.position.x > transform.position.x && !Entered)
                     {
-                        ControlCameraZoon((int)ZoomLevel, true);
+                        ControlCameraZoom((int)ZoomLevel, true);
                     }
-                    else if (other.transform.position.x < transform.position.x && Enteranced)
+                    else if (other.transform.position.x < transform.position.x && Entered)
                     {
-                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                        ControlCameraZoom((int)ZoomBeforeLevel, false);
                     }
                 }
                 else
                 {
-                    if (other.transform.position.x < transform.position.x && !Enteranced)
+                    if (other.transform.position.x < transform.position.x && !Entered)
                     {
-                        ControlCameraZoon((int)ZoomLevel, true);
+                        ControlCameraZoom((int)ZoomLevel, true);
                     }
-                    else if (other.transform.position.x > transform.position.x && Enteranced)
+                    else if (other.transform.position.x > transform.position.x && Entered)
                     {
-                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                        ControlCameraZoom((int)ZoomBeforeLevel, false);
                     }
                 }
             }
@@ -111,24 +111,24 @@ public class Camera_Con_X : MonoBehaviour
             {
                 if (LeftIsOriginSize)
                 {
-                    if (other.transform.position.x > transform.position.x && !Enteranced)
+                    if (other.transform.position.x > transform.position.x && !Entered)
                     {
-                        ControlCameraZoon((int)ZoomLevel, true);
+                        ControlCameraZoom((int)ZoomLevel, true);
                     }
-                    else if (other.transform.position.x < transform.position.x && Enteranced)
+                    else if (other.transform.position.x < transform.position.x && Entered)
                     {
-                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                        ControlCameraZoom((int)ZoomBeforeLevel, false);
                     }
                 }
                 else
                 {
-                    if (other.transform.position.x < transform.position.x && !Enteranced)
+                    if (other.transform.position.x < transform.position.x && !Entered)
                     {
-                        ControlCameraZoon((int)ZoomLevel, true);
+                        ControlCameraZoom((int)ZoomLevel, true);
                     }
-                    else if (other.transform.position.x > transform.position.x && Enteranced)
+                    else if (other.transform.position.x > transform.position.x && Entered)
                     {
-                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                        ControlCameraZoom((int)ZoomBeforeLevel, false);
                     }
                 }
             }
@@ -136,38 +136,38 @@ public class Camera_Con_X : MonoBehaviour
             {
                 if (LeftIsOriginSize)
                 {
-                    if (other.transform.position.x > transform.position.x && !Enteranced)
+                    if (other.transform.position.x > transform.position.x && !Entered)
                     {
-                        ControlCameraZoon((int)ZoomLevel, true);
+                        ControlCameraZoom((int)ZoomLevel, true);
                     }
-                    else if (other.transform.position.x < transform.position.x && Enteranced)
+                    else if (other.transform.position.x < transform.position.x && Entered)
                     {
-                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                        ControlCameraZoom((int)ZoomBeforeLevel, false);
                     }
                 }
                 else
                 {
-                    if (other.transform.position.x < transform.position.x && !Enteranced)
+                    if (other.transform.position.x < transform.position.x && !Entered)
                     {
-                        ControlCameraZoon((int)ZoomLevel, true);
+                        ControlCameraZoom((int)ZoomLevel, true);
                     }
-                    else if (other.transform.position.x > transform.position.x && Enteranced)
+                    else if (other.transform.position.x > transform.position.x && Entered)
                     {
-                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                        ControlCameraZoom((int)ZoomBeforeLevel, false);
                     }
                 }
             }
         }
     }
 
-    void ControlCameraZoon(int cameraLevel, bool isEnter)
+    void ControlCameraZoom(int cameraLevel, bool isEnter)
     {
         _GM.Camera_Level = cameraLevel;
-        Enteranced = isEnter;
+        Entered = isEnter;
 
         for (int i = 0; i < Other_Entrance.Length; i++)
         {
-            Other_Entrance[i].Enteranced = isEnter;
+            Other_Entrance[i].Entered = isEnter;
         }
     }
 }

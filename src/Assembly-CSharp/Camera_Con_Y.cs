@@ -16,7 +16,7 @@ public class Camera_Con_Y : MonoBehaviour
     public bool DownIsOriginSize;
     private GM _GM;
 
-    private bool Enteranced;
+    private bool Entered;
 
     public Camera_Con_Y[] Other_Entrance;
 
@@ -25,14 +25,14 @@ public class Camera_Con_Y : MonoBehaviour
         _GM = GameObject.Find("GM").GetComponent<GM>();
     }
 
-    void ControlCameraZoon(int cameraLevel, bool isEnter)
+    void ControlCameraZoom(int cameraLevel, bool isEnter)
     {
         _GM.Camera_Level = cameraLevel;
-        Enteranced = isEnter;
+        Entered = isEnter;
 
         for (int i = 0; i < Other_Entrance.Length; i++)
         {
-            Other_Entrance[i].Enteranced = isEnter;
+            Other_Entrance[i].Entered = isEnter;
         }
     }
 
@@ -45,24 +45,24 @@ public class Camera_Con_Y : MonoBehaviour
             {
                 if (DownIsOriginSize)
                 {
-                    if (other.transform.position.y + 1.3f > transform.position.y && !Enteranced)
+                    if (other.transform.position.y + 1.3f > transform.position.y && !Entered)
                     {
-                        ControlCameraZoon((int)ZoomLevel, true);
+                        ControlCameraZoom((int)ZoomLevel, true);
                     }
-                    else if (other.transform.position.y + 1.3f < transform.position.y && Enteranced)
+                    else if (other.transform.position.y + 1.3f < transform.position.y && Entered)
                     {
-                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                        ControlCameraZoom((int)ZoomBeforeLevel, false);
                     }
                 }
                 else
                 {
-                    if (other.transform.position.y + 1.3f < transform.position.y && !Enteranced)
+                    if (other.transform.position.y + 1.3f < transform.position.y && !Entered)
                     {
-                        ControlCameraZoon((int)ZoomLevel, true);
+                        ControlCameraZoom((int)ZoomLevel, true);
                     }
-                    else if (other.transform.position.y + 1.3f > transform.position.y && Enteranced)
+                    else if (other.transform.position.y + 1.3f > transform.position.y && Entered)
                     {
-                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                        ControlCameraZoom((int)ZoomBeforeLevel, false);
                     }
                 }
             }
@@ -70,24 +70,24 @@ public class Camera_Con_Y : MonoBehaviour
             {
                 if (DownIsOriginSize)
                 {
-                    if (other.transform.position.y + 1.3f > transform.position.y && !Enteranced)
+                    if (other.transform.position.y + 1.3f > transform.position.y && !Entered)
                     {
-                        ControlCameraZoon((int)ZoomLevel, true);
+                        ControlCameraZoom((int)ZoomLevel, true);
                     }
-                    else if (other.transform.position.y + 1.3f < transform.position.y && Enteranced)
+                    else if (other.transform.position.y + 1.3f < transform.position.y && Entered)
                     {
-                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                        ControlCameraZoom((int)ZoomBeforeLevel, false);
                     }
                 }
                 else
                 {
-                    if (other.transform.position.y + 1.3f < transform.position.y && !Enteranced)
+                    if (other.transform.position.y + 1.3f < transform.position.y && !Entered)
                     {
-                        ControlCameraZoon((int)ZoomLevel, true);
+                        ControlCameraZoom((int)ZoomLevel, true);
                     }
-                    else if (other.transform.position.y + 1.3f > transform.position.y && Enteranced)
+                    else if (other.transform.position.y + 1.3f > transform.position.y && Entered)
                     {
-                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                        ControlCameraZoom((int)ZoomBeforeLevel, false);
                     }
                 }
             }
@@ -95,24 +95,24 @@ public class Camera_Con_Y : MonoBehaviour
             {
                 if (DownIsOriginSize)
                 {
-                    if (other.transform.position.y + 1.3f > transform.position.y && !Enteranced)
+                    if (other.transform.position.y + 1.3f > transform.position.y && !Entered)
                     {
-                        ControlCameraZoon((int)ZoomLevel, true);
+                        ControlCameraZoom((int)ZoomLevel, true);
                     }
-                    else if (other.transform.position.y + 1.3f < transform.position.y && Enteranced)
+                    else if (other.transform.position.y + 1.3f < transform.position.y && Entered)
                     {
-                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                        ControlCameraZoom((int)ZoomBeforeLevel, false);
                     }
                 }
                 else
                 {
-                    if (other.transform.position.y + 1.3f < transform.position.y && !Enteranced)
+                    if (other.transform.position.y + 1.3f < transform.position.y && !Entered)
                     {
-                        ControlCameraZoon((int)ZoomLevel, true);
+                        ControlCameraZoom((int)ZoomLevel, true);
                     }
-                    else if (other.transform.position.y + 1.3f > transform.position.y && Enteranced)
+                    else if (other.transform.position.y + 1.3f > transform.position.y && Entered)
                     {
-                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                        ControlCameraZoom((int)ZoomBeforeLevel, false);
                     }
                 }
             }
@@ -120,24 +120,24 @@ public class Camera_Con_Y : MonoBehaviour
             {
                 if (DownIsOriginSize)
                 {
-                    if (other.transform.position.y + 1.3f > transform.position.y && !Enteranced)
+                    if (other.transform.position.y + 1.3f > transform.position.y && !Entered)
                     {
-                        ControlCameraZoon((int)ZoomLevel, true);
+                        ControlCameraZoom((int)ZoomLevel, true);
                     }
-                    else if (other.transform.position.y + 1.3f < transform.position.y && Enteranced)
+                    else if (other.transform.position.y + 1.3f < transform.position.y && Entered)
                     {
-                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                        ControlCameraZoom((int)ZoomBeforeLevel, false);
                     }
                 }
                 else
                 {
-                    if (other.transform.position.y + 1.3f < transform.position.y && !Enteranced)
+                    if (other.transform.position.y + 1.3f < transform.position.y && !Entered)
                     {
-                        ControlCameraZoon((int)ZoomLevel, true);
+                        ControlCameraZoom((int)ZoomLevel, true);
                     }
-                    else if (other.transform.position.y + 1.3f > transform.position.y && Enteranced)
+                    else if (other.transform.position.y + 1.3f > transform.position.y && Entered)
                     {
-                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                        ControlCameraZoom((int)ZoomBeforeLevel, false);
                     }
                 }
             }
@@ -145,24 +145,24 @@ public class Camera_Con_Y : MonoBehaviour
             {
                 if (DownIsOriginSize)
                 {
-                    if (other.transform.position.y + 1.3f > transform.position.y && !Enteranced)
+                    if (other.transform.position.y + 1.3f > transform.position.y && !Entered)
                     {
-                        ControlCameraZoon((int)ZoomLevel, true);
+                        ControlCameraZoom((int)ZoomLevel, true);
                     }
-                    else if (other.transform.position.y + 1.3f < transform.position.y && Enteranced)
+                    else if (other.transform.position.y + 1.3f < transform.position.y && Entered)
                     {
-                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                        ControlCameraZoom((int)ZoomBeforeLevel, false);
                     }
                 }
                 else
                 {
-                    if (other.transform.position.y + 1.3f < transform.position.y && !Enteranced)
+                    if (other.transform.position.y + 1.3f < transform.position.y && !Entered)
                     {
-                        ControlCameraZoon((int)ZoomLevel, true);
+                        ControlCameraZoom((int)ZoomLevel, true);
                     }
-                    else if (other.transform.position.y + 1.3f > transform.position.y && Enteranced)
+                    else if (other.transform.position.y + 1.3f > transform.position.y && Entered)
                     {
-                        ControlCameraZoon((int)ZoomBeforeLevel, false);
+                        ControlCameraZoom((int)ZoomBeforeLevel, false);
                     }
                 }
             }

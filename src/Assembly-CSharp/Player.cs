@@ -644,9 +644,9 @@ public class Player : Character
 			if (_blink != null) {
 				StopCoroutine (_blink);
 
-				Renderer[] rendererss = GetComponentsInChildren<SpriteRenderer> ();
+				Renderer[] renderers = GetComponentsInChildren<SpriteRenderer> ();
 
-				foreach (Renderer r in rendererss) {
+				foreach (Renderer r in renderers) {
 					r.enabled = true;
 				}
 			}
@@ -1173,9 +1173,9 @@ public class Player : Character
 		if (_blink != null) {
 			StopCoroutine (_blink);
 			
-			Renderer[] rendererss = GetComponentsInChildren<SpriteRenderer> ();
+			Renderer[] renderers = GetComponentsInChildren<SpriteRenderer> ();
 			
-			foreach (Renderer r in rendererss) {
+			foreach (Renderer r in renderers) {
 				r.enabled = true;
 			}
 		}

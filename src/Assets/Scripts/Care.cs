@@ -15,7 +15,7 @@ public class Care : NPC
 		{
 			if(PlayerPrefs.GetInt("WorryQuest", 0) == 0)
 			{
-				_worry.gameObject.SetActive(false);
+				_worry.SetActive(false);
 				gameObject.SetActive(false);
 			}
 		}

@@ -209,9 +209,9 @@ public class CornyController : MonoBehaviour
                 _posGroundScript.SetFixedCheck(true);
             }
             // 이펙트 주기
-            for (int i = 0; i < _effects.FindChild("Fanfare Effect").transform.childCount; i++)
+            for (int i = 0; i < _effects.FindChild("Fanfare Effect").childCount; i++)
             {
-                _effects.FindChild("Fanfare Effect").transform.GetChild(i).gameObject.GetComponent<ParticleSystem>().Play();
+                _effects.FindChild("Fanfare Effect").GetChild(i).gameObject.GetComponent<ParticleSystem>().Play();
             }
         }
         else
@@ -242,7 +242,7 @@ public class CornyController : MonoBehaviour
             { // 장난감화 대상이 장난감 툴인 경우
                 InitializeToynizeTarget();
                 ToynizeToy();
-                TranslateToynizeTartget();
+                TranslateToynizeTarget();
                 OnSpriteRendererOfTargetChild();
                 yield return null;
                 OnToynizeEffect();
@@ -484,7 +484,7 @@ public class CornyController : MonoBehaviour
     }
 
     /** 코니가 타겟과 겹쳐 보일 수 있기 때문에 살짝 아래로 이동 **/
-    protected void TranslateToynizeTartget()
+    protected void TranslateToynizeTarget()
     {
         if (_toynizeTarget.name.Equals("Cart"))
         {
@@ -577,11 +577,11 @@ public class CornyController : MonoBehaviour
     {
         for (int i = 0; i < _toynizeTarget.transform.GetChild(0).childCount; i++)
         {
-            GameObject temp = _toynizeTarget.transform.GetChild(0).GetChild(i).gameObject;
-            if (!_toynizeTarget.name.Equals("Cart") && !temp.name.Equals("CeilingCheck") && !temp.name.Equals("GroundCheck")
-                    && !temp.name.Equals("Stomp") && !temp.name.Equals("Center") && !temp.name.Equals("Platform") && !temp.name.Equals("MonsterizedCheck") && !temp.name.Equals("Pivot"))
+            GameObject child = _toynizeTarget.transform.GetChild(0).GetChild(i).gameObject;
+            if (!_toynizeTarget.name.Equals("Cart") && !child.name.Equals("CeilingCheck") && !child.name.Equals("GroundCheck")
+                    && !child.name.Equals("Stomp") && !child.name.Equals("Center") && !child.name.Equals("Platform") && !child.name.Equals("MonsterizedCheck") && !child.name.Equals("Pivot"))
             {
-                temp.GetComponent<SpriteRenderer>().enabled = true;
+                child.GetComponent<SpriteRenderer>().enabled = true;
             }
         }
     }
@@ -591,11 +591,11 @@ public class CornyController : MonoBehaviour
     {
         for (int i = 0; i < _toynizeTarget.transform.GetChild(0).childCount; i++)
         {
-            GameObject temp = _toynizeTarget.transform.GetChild(0).GetChild(i).gameObject;
-            if (!_toynizeTarget.name.Equals("Cart") && !temp.name.Equals("CeilingCheck") && !temp.name.Equals("GroundCheck")
-                    && !temp.name.Equals("Stomp") && !temp.name.Equals("Center") && !temp.name.Equals("Platform") && !temp.name.Equals("MonsterizedCheck") && !temp.name.Equals("Pivot"))
+            GameObject child = _toynizeTarget.transform.GetChild(0).GetChild(i).gameObject;
+            if (!_toynizeTarget.name.Equals("Cart") && !child.name.Equals("CeilingCheck") && !child.name.Equals("GroundCheck")
+                    && !child.name.Equals("Stomp") && !child.name.Equals("Center") && !child.name.Equals("Platform") && !child.name.Equals("MonsterizedCheck") && !child.name.Equals("Pivot"))
             {
-                temp.GetComponent<SpriteRenderer>().enabled = false;
+                child.GetComponent<SpriteRenderer>().enabled = false;
             }
         }
     }

@@ -58,7 +58,7 @@ public class GM : MonoBehaviour
     Camera _mainCamera;
 
     //Get Stage Name
-    System.Text.StringBuilder sb;
+    StringBuilder sb;
 
     //Gameover Effect Sound
     public AudioClip _gameoverEffectSound;
@@ -204,14 +204,14 @@ public class GM : MonoBehaviour
 
     public GameObject Compare()
     {
-        int c = 0;
+        int borderCount = 0;
         //당길 수 있는 장난감 찾기
         for (int i = 0; i < tools.GetLength(0); ++i)
         {
             if (tools[i].GetComponent<Toy>().BorderCheck() == true)
             {
-                BorderArray[c] = tools[i];
-                c++;
+                BorderArray[borderCount] = tools[i];
+                borderCount++;
             }
             else
             {
@@ -221,12 +221,12 @@ public class GM : MonoBehaviour
 
         GameObject target = BorderArray[0];
         //당길 수 있는 장난감 중 가장 가까운 장난감 찾기
-        for (int i = 0; i < c; ++i)
+        for (int i = 0; i < borderCount; ++i)
         {
             float Dis_Player_Target =
-                Vector2.Distance(target.transform.FindChild("Center").transform.position, _player._center.position);
+                Vector2.Distance(target.transform.FindChild("Center").position, _player._center.position);
             float Dis_Player_BorderArray =
-                Vector2.Distance(BorderArray[i].transform.FindChild("Center").transform.position, _player._center.position);
+                Vector2.Distance(BorderArray[i].transform.FindChild("Center").position, _player._center.position);
             if (Dis_Player_Target > Dis_Player_BorderArray)
                 target = BorderArray[i];
         }
@@ -236,20 +236,18 @@ public class GM : MonoBehaviour
             return null;
         if (target.GetComponent<Toy>().OrderInLayer_Con == 0)
         {
-            SpriteRenderer _tar = target.transform.GetChild(0).GetComponent<SpriteRenderer>();
-            _tar.sortingOrder += 17;
+            target.transform.GetChild(0).GetComponent<SpriteRenderer>().sortingOrder += 17;
             target.GetComponent<Toy>().OrderInLayer_Con = 1;
             if (!LeanTween.isTweening(target.transform.GetChild(0).gameObject))
                 LeanTween.scale(target.transform.GetChild(0).gameObject, new Vector3(1.3f, 1.3f, 1f), 0.15f).setLoopPingPong(1);
         }
 
         //가장 가까운 장난감을 제외한 다른 장난감들은 원래의 레이어 순서로 전환
-        for (int i = 0; i < c; ++i)
+        for (int i = 0; i < borderCount; ++i)
         {
             if (BorderArray[i] != target && BorderArray[i].GetComponent<Toy>().OrderInLayer_Con == 1)
             {
-                SpriteRenderer _tar = BorderArray[i].transform.GetChild(0).GetComponent<SpriteRenderer>();
-                _tar.sortingOrder -= 17;
+                BorderArray[i].transform.GetChild(0).GetComponent<SpriteRenderer>().sortingOrder -= 17;
                 BorderArray[i].GetComponent<Toy>().OrderInLayer_Con = 0;
             }
         }
@@ -274,14 +272,14 @@ public class GM : MonoBehaviour
         if (_bgm != null)
             _bgm.GetComponent<AudioSource>().volume = _music;
 
-        _player._transform.parent.transform.FindChild("Effects").FindChild("Toynize Effect").gameObject.SetActive(true);
+        _player._transform.parent.FindChild("Effects").FindChild("Toynize Effect").gameObject.SetActive(true);
         GameObject[] _effectSounds = FindObjectsOfType<GameObject>();
         foreach (GameObject _effect in _effectSounds)
         {
             if (_effect.activeInHierarchy && _effect.GetComponent<AudioSource>() != null && !_effect.name.Equals("BGM_Controller"))
                 _effect.GetComponent<AudioSource>().volume = _effectSound;
         }
-        _player._transform.parent.transform.FindChild("Effects").FindChild("Toynize Effect").gameObject.SetActive(false);
+        _player._transform.parent.FindChild("Effects").FindChild("Toynize Effect").gameObject.SetActive(false);
     }
 
     public void OnOptionBtnClick()
@@ -426,9 +424,9 @@ public class GM : MonoBehaviour
         _mainCamera.transform.FindChild("FadeOutAlpha").gameObject.GetComponent<Animation>().Play();
     }
 
-    public void ChangeTutorialImage(string text, bool check, NPC.Speaker speaker = default(NPC.Speaker))
+    public void ChangeTutorialImage(string text, bool show, NPC.Speaker speaker = default(NPC.Speaker))
     {
-        if (check)
+        if (show)
         {
             _tutorialWindow.SetActive(true);
             Text _talk = _tutorialWindow.transform.FindChild("Talk").GetComponent<Text>();
@@ -486,8 +484,8 @@ public class GM : MonoBehaviour
         {
             deActiveChild[i].gameObject.SetActive(false);
         }
-        title.gameObject.SetActive(true);
-        subject.gameObject.SetActive(true);
+        title.SetActive(true);
+        subject.SetActive(true);
         Invoke("OffDailyRecord", 3);
     }
 
@@ -517,15 +515,14 @@ public class GM : MonoBehaviour
         _dailyRecordWindow.SetActive(false);
     }
 
-    IEnumerator Loading(int episodeName, int stageName)
+    IEnumerator Loading(int episodeNumber, int stageNumber)
     {
         AdsManager.Instance.ShowBannerAds();
         _loadingWindow.SetActive(true);
-        _loadingWindow.transform.FindChild("Stage Number").GetChild(stageName - 1).gameObject.SetActive(true);
-        sb = new System.Text.StringBuilder();
-        sb.AppendFormat("Ep{0}_stage{1}", episodeName, stageName);
+        _loadingWindow.transform.FindChild("Stage Number").GetChild(stageNumber - 1).gameObject.SetActive(true);
+        sb = new StringBuilder();
+        sb.AppendFormat("Ep{0}_stage{1}", episodeNumber, stageNumber);
 
-        float currentTime = Time.time;
         AsyncOperation scene = SceneManager.LoadSceneAsync(sb.ToString(), LoadSceneMode.Single);
         scene.allowSceneActivation = false;
 

@@ -8,7 +8,7 @@ public class GameOverUIManager : MonoBehaviour
 {
     public GameObject _loadingWindow;
 
-    System.Text.StringBuilder sb;
+    StringBuilder sb;
     
 
     public void OnQuitBtnClick()
@@ -83,15 +83,14 @@ public class GameOverUIManager : MonoBehaviour
         StartCoroutine(Loading(ep, stage));
     }
 
-    IEnumerator Loading(int episodeName, int stageName)
+    IEnumerator Loading(int episodeNumber, int stageNumber)
     {
         AdsManager.Instance.ShowBannerAds();
         _loadingWindow.SetActive(true);
-        _loadingWindow.transform.FindChild("Stage Number").GetChild(stageName - 1).gameObject.SetActive(true);
-        sb = new System.Text.StringBuilder();
-        sb.AppendFormat("Ep{0}_stage{1}", episodeName, stageName);
+        _loadingWindow.transform.FindChild("Stage Number").GetChild(stageNumber - 1).gameObject.SetActive(true);
+        sb = new StringBuilder();
+        sb.AppendFormat("Ep{0}_stage{1}", episodeNumber, stageNumber);
 
-        float currentTime = Time.time;
         AsyncOperation scene = SceneManager.LoadSceneAsync(sb.ToString(), LoadSceneMode.Single);
         scene.allowSceneActivation = false;
 

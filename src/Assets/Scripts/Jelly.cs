@@ -83,9 +83,7 @@ public class Jelly : MonoBehaviour
     {
         if (Cannot_Eat == false)
         {
-            _currentTransform.position = new Vector2(
-                _startPosition.x,
-                _startPosition.y) +
+            _currentTransform.position = _startPosition +
             Vector2.up * (_moveRange * Mathf.Sin((_startRadian + Time.timeSinceLevelLoad) * _moveSpeed));
         }
     }

@@ -20,16 +20,16 @@ public class MonsterGroundCheck : MonoBehaviour
     /// <param name="collider">2d 콜라이더</param>
     protected void OnTriggerStay2D(Collider2D collider)
 	{
-		int mask = collider.gameObject.layer;
-		bool check = mask.Equals(LayerMask.NameToLayer("Ground")) && !collider.CompareTag("FerrisWheel");
+		int layer = collider.gameObject.layer;
+		bool canWalk = layer.Equals(LayerMask.NameToLayer("Ground")) && !collider.CompareTag("FerrisWheel");
 
-		if(!check)
+		if(!canWalk)
 			return;
 
 		Vector2 center = _circleCollider.bounds.center;
 		Vector2 closestPoint = collider.bounds.ClosestPoint(center);
 
-		if(check && Vector2.Distance(center, closestPoint) <= _circleCollider.radius + 0.1f)
+		if(canWalk && Vector2.Distance(center, closestPoint) <= _circleCollider.radius + 0.1f)
 		{
 			_monster._isGrounded = true;
 			_monster._isFalling = false;
@@ -39,10 +39,10 @@ public class MonsterGroundCheck : MonoBehaviour
 
 	protected void OnTriggerExit2D(Collider2D collider)
 	{
-		int mask = collider.gameObject.layer;
-		bool check = mask.Equals(LayerMask.NameToLayer("Ground")) || mask.Equals(LayerMask.NameToLayer("Toy"));
+		int layer = collider.gameObject.layer;
+		bool canWalk = layer.Equals(LayerMask.NameToLayer("Ground")) || layer.Equals(LayerMask.NameToLayer("Toy"));
 
-		if(check)
+		if(canWalk)
 		{
 			_monster._isGrounded = false;
 			_monster._isFalling = true;

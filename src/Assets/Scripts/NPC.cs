@@ -218,7 +218,7 @@ public class NPC : Character
 
 		if(_greeting && _corny != null && (_corny._state== CornyController.State.Idle))
 		{
-			StartCoroutine(_corny.gameObject.transform.GetChild(0).GetComponent<Corny>().PlayGreeting());
+			StartCoroutine(_corny.transform.GetChild(0).GetComponent<Corny>().PlayGreeting());
 		}
 		_player._playingTutorial = false;
 		_isPlayingTutorial = true;

@@ -131,7 +131,7 @@ public class OptionUIManager : MonoBehaviour
                 _BGMController = GameObject.Find("BGM_Controller").GetComponent<AudioSource>();
             }
 
-            _BGMController.GetComponent<AudioSource>().clip = null;
+            _BGMController.clip = null;
         }
 
         GM._checkPointPosition = Vector3.zero;
@@ -197,19 +197,18 @@ public class OptionUIManager : MonoBehaviour
         Camera.main.GetComponent<MainCamera>().DownMovingCamera(this.gameObject);
     }
 
-    IEnumerator Loading(int episodeName, int stageName)
+    IEnumerator Loading(int episodeNumber, int stageNumber)
     {
         // 배너 광고 노출
         AdsManager.Instance.ShowBannerAds();
 
         _loadingWindow.SetActive(true);
 
-        _loadingWindow.transform.FindChild("Stage Number").GetChild(stageName - 1).gameObject.SetActive(true);
+        _loadingWindow.transform.FindChild("Stage Number").GetChild(stageNumber - 1).gameObject.SetActive(true);
 
         sb = new System.Text.StringBuilder();
-        sb.AppendFormat("Ep{0}_stage{1}", episodeName, stageName);
+        sb.AppendFormat("Ep{0}_stage{1}", episodeNumber, stageNumber);
 
-        float currentTime = Time.time;
         AsyncOperation scene = SceneManager.LoadSceneAsync(sb.ToString(), LoadSceneMode.Single);
         scene.allowSceneActivation = false;
 

@@ -57,10 +57,10 @@ public class Phillip : NPC
 
 	protected override bool Quest()
 	{
-		float playerXPostion = _player.transform.position.x;
-		float phillipXPosition = _arrow.transform.position.x;
+		float playerXPosition = _player.transform.position.x;
+		float arrowXPosition = _arrow.transform.position.x;
 
-		if(Mathf.Abs(playerXPostion - phillipXPosition) <= 0.2f)
+		if(Mathf.Abs(playerXPosition - arrowXPosition) <= 0.2f)
 		{
 			_arrow.SetActive(false);
 			return true;

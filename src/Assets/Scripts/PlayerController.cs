@@ -243,8 +243,8 @@ public class PlayerController : MonoBehaviour {
 				_posGroundScript.SetFixedCheck(true);
 			}
 
-			for(int i = 0; i < _effects.FindChild("Fanfare Effect").transform.childCount; i++){
-				_effects.FindChild("Fanfare Effect").transform.GetChild(i).gameObject.GetComponent<ParticleSystem>().Play();
+			for(int i = 0; i < _effects.FindChild("Fanfare Effect").childCount; i++){
+				_effects.FindChild("Fanfare Effect").GetChild(i).gameObject.GetComponent<ParticleSystem>().Play();
 			}
 		}
 		else{
@@ -287,7 +287,7 @@ public class PlayerController : MonoBehaviour {
 				InitializeToynizeTarget();
 				// 재질, 인형화 상태 정보 변경
 				ToynizeToy();
-				TranslateToynizeTartget();
+				TranslateToynizeTarget();
 
 				// 플레이어 캐릭터 비활성화
 				OnSpriteRendererOfTargetChild();
@@ -412,7 +412,7 @@ public class PlayerController : MonoBehaviour {
 			transform.SetParent(GameObject.Find("PreLoadPlayer").transform);
 		}
 	}
-	protected void TranslateToynizeTartget(){
+	protected void TranslateToynizeTarget(){
 		// 인형화 된 대상으로 이동
 		if(_toynizeTarget.name.Equals("Cart")){
 			transform.Translate(new Vector3(0, -0.7f, 0));
@@ -640,7 +640,7 @@ public class PlayerController : MonoBehaviour {
 		Transform toynizeEffects = _toynizeTarget.transform.FindChild("Player Toynize Effect");
 		toynizeEffects.gameObject.SetActive(false);
 		toynizeEffects.SetParent(_effects);
-		toynizeEffects.transform.localPosition = Vector3.zero;
+		toynizeEffects.localPosition = Vector3.zero;
 	}
 	protected void OffSpriteRendererOfTargetChild(){
 		for(int i = 0; i < _toynizeTarget.transform.GetChild(0).childCount; i++){
@@ -665,7 +665,7 @@ public class PlayerController : MonoBehaviour {
 	private bool HeadCollision(){
 
 		BoxCollider2D col = _toynizeTarget.GetComponent<BoxCollider2D>();
-		Vector2 pos = (Vector2)col.bounds.center;
+		Vector2 pos = col.bounds.center;
 
 		RaycastHit2D hit = Physics2D.Raycast(pos, Vector2.up, col.size.y * 0.8f, 1<<LayerMask.NameToLayer("Ground") | 1<<LayerMask.NameToLayer("SpiderWeb"));
 
@@ -679,32 +679,32 @@ public class PlayerController : MonoBehaviour {
 	}
 
 
-	public void GameClear(Transform transform, string callFunction, bool isNextState){
+	public void GameClear(Transform stageClear, string callFunction, bool isNextState){
 		if(_state == State.ToolPos || _state == State.GroundPos){
 			NonPos();
 		}
 
 		_state = State.Wait;
 		if(callFunction.Equals("WalkToStageClear")){
-			StartCoroutine(_player.WalkToStageClear(transform));
+			StartCoroutine(_player.WalkToStageClear(stageClear));
 		}
 		else if(callFunction.Equals("WalkToNextStage")){
-			StartCoroutine(_player.WalkToNextStage(transform, isNextState));
+			StartCoroutine(_player.WalkToNextStage(stageClear, isNextState));
 		}
 	}
-	public void GameClear(Transform transform){
+	public void GameClear(Transform stageClear){
 		_state = State.Wait;
-		StartCoroutine(_player.WalkToNextStage(transform));
+		StartCoroutine(_player.WalkToNextStage(stageClear));
 	}
 
-	public void Tutorial(Transform phillipTranform, float distance, bool facingCheck){
+	public void Tutorial(Transform phillip, float distance, bool facingCheck){
 		_rigidbody2d.velocity = Vector2.zero;
 
 		if(_state == State.ToolPos){
-			StartCoroutine(_toolScript.WalkToPhillip(phillipTranform, distance, facingCheck));
+			StartCoroutine(_toolScript.WalkToPhillip(phillip, distance, facingCheck));
 		}
 		else{
-			StartCoroutine(_player.WalkToPhillip(phillipTranform, distance, facingCheck));
+			StartCoroutine(_player.WalkToPhillip(phillip, distance, facingCheck));
 		}
 		_state = State.Wait;
 	}

@@ -265,7 +265,7 @@ public class StageClear : MonoBehaviour
         }
     }
 
-    bool SkipScoring(Transform _targetTranform, int score)
+    bool SkipScoring(Transform _targetTransform, int score)
     {
         if (Input.anyKeyDown)
         {
@@ -274,9 +274,9 @@ public class StageClear : MonoBehaviour
 
             char[] _splitScore = score.ToString().ToCharArray();
 
-            for(int i = 0; i < _targetTranform.childCount; i++)
+            for(int i = 0; i < _targetTransform.childCount; i++)
             {
-                Text _text = _targetTranform.GetChild(i).GetComponent<Text>();
+                Text _text = _targetTransform.GetChild(i).GetComponent<Text>();
 
                 if(_splitScore.Length > i)
                 {
@@ -295,15 +295,15 @@ public class StageClear : MonoBehaviour
     }
 
     // 점수 계산
-    IEnumerator Scoring(Transform _targetTranform, int score)
+    IEnumerator Scoring(Transform _targetTransform, int score)
     {
         char[] _splitScore = score.ToString().ToCharArray();
 
-        for (int i = 0; i < _targetTranform.childCount; i++)
+        for (int i = 0; i < _targetTransform.childCount; i++)
         {
-            Text _text = _targetTranform.GetChild(i).GetComponent<Text>();
+            Text _text = _targetTransform.GetChild(i).GetComponent<Text>();
 
-            _slotScore = SlotScore(_targetTranform, i);
+            _slotScore = SlotScore(_targetTransform, i);
             StartCoroutine(_slotScore);
             yield return new WaitForSeconds(_timer);
             StopCoroutine(_slotScore);
@@ -320,13 +320,13 @@ public class StageClear : MonoBehaviour
     }
 
     // 점수판 계산
-    IEnumerator SlotScore(Transform _targetTranform, int index)
+    IEnumerator SlotScore(Transform _targetTransform, int index)
     {
         while(true)
         {
-            for(int i = index; i < _targetTranform.childCount; i++)
+            for(int i = index; i < _targetTransform.childCount; i++)
             {
-                Text _text = _targetTranform.GetChild(i).GetComponent<Text>();
+                Text _text = _targetTransform.GetChild(i).GetComponent<Text>();
 
                 int _randomIndex = Random.Range(0, 10);
 

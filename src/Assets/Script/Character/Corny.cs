@@ -262,7 +262,7 @@ public class Corny : Character
                 direction = hit.collider != null ? getDirectionVector(new Vector2(direction.x, 0), hit) : new Vector2(direction.x, 0);
                 
                 Walk(direction);
-                ContatctWall();
+                ContactWall();
             }
             // in case of Falling
             else if (_isAirControl)
@@ -302,7 +302,7 @@ public class Corny : Character
         }
         if (jump && !_isJumpCoroutineRunning) 
         { 
-            _jump = StartCoroutine(JumpCorutine()); 
+            _jump = StartCoroutine(JumpCoroutine()); 
         }
     }
 
@@ -323,7 +323,7 @@ public class Corny : Character
         else if (direction.x > 0 && _facingLeft) Flip();
     }
 
-    protected IEnumerator JumpCorutine()
+    protected IEnumerator JumpCoroutine()
     {
         _isJumpCoroutineRunning = true;
         if (_isGrounded)
@@ -377,7 +377,7 @@ public class Corny : Character
         
     }
 
-    protected void ContatctWall()
+    protected void ContactWall()
     {
         if (_isGrounded && _isChasing)
         {

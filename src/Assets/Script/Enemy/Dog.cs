@@ -122,7 +122,7 @@ public class Dog : Monster {
         _rigidbody2d.velocity = (direction.x == 0) ? Vector2.zero : new Vector2 (direction.x * _walkSpeed, direction.y * _walkSpeed);
         
         float distance = Vector2.Distance (_initPosition, _transform.position);
-        if (_isContackWall) {
+        if (_isContactWall) {
             _totalDistance = (_isShuttle) ? _complement : (direction.x > 0) ? rightX + _complement : leftX + _complement;
         } else if (!_totalDistance.Equals (leftX + rightX + _complement)){
             _totalDistance = (direction.x > 0) ? rightX : leftX;
@@ -133,7 +133,7 @@ public class Dog : Monster {
             _complement = Mathf.Abs(distance - _totalDistance);
             _initPosition = new Vector2 (_transform.position.x, _transform.position.y);
             _totalDistance = leftX + rightX + _complement;
-            _isContackWall = false;
+            _isContactWall = false;
             _isShuttle = true;
         }
 
@@ -275,19 +275,19 @@ public class Dog : Monster {
             return false;
         }
         
-        Vector2 direciton = (target.transform.position.x - transform.position.x > 0) ? new Vector2(1, 0) : new Vector2(-1, 0);
+        Vector2 direction = (target.transform.position.x - transform.position.x > 0) ? new Vector2(1, 0) : new Vector2(-1, 0);
         Vector2 lineCastPos = new Vector2(_transform.position.x, _transform.position.y + 2.5f);
         RaycastHit2D hit = Physics2D.Linecast(lineCastPos, _groundCheck.position, 1 << LayerMask.NameToLayer("Ground"));
-        direciton = getDirectionVector(new Vector2(direciton.x, 0), hit);
-        _anim.SetFloat("Run", Mathf.Abs(direciton.x));
+        direction = getDirectionVector(new Vector2(direction.x, 0), hit);
+        _anim.SetFloat("Run", Mathf.Abs(direction.x));
 
-        if (direciton.x == 0) {
-            direciton = (target.transform.position.x - _transform.position.x > 0) ? new Vector2(1, 0) : new Vector2(-1, 0);
+        if (direction.x == 0) {
+            direction = (target.transform.position.x - _transform.position.x > 0) ? new Vector2(1, 0) : new Vector2(-1, 0);
         }
 
-        if (direciton.x < 0 && !_facingLeft) {
+        if (direction.x < 0 && !_facingLeft) {
             Flip ();
-        } else if (direciton.x > 0 && _facingLeft) {
+        } else if (direction.x > 0 && _facingLeft) {
             Flip ();
         }
             
@@ -320,7 +320,7 @@ public class Dog : Monster {
                     return true;
                 }
 
-                _rigidbody2d.velocity = new Vector2(direciton.x * _walkSpeed, direciton.y * _walkSpeed);
+                _rigidbody2d.velocity = new Vector2(direction.x * _walkSpeed, direction.y * _walkSpeed);
                 return false;
             }
         } else if (target.GetComponent<PlatformToy>() != null) {
@@ -336,8 +336,8 @@ public class Dog : Monster {
                     return true;
                 }
 
-                _anim.SetFloat("Run", Mathf.Abs(direciton.x));
-                _rigidbody2d.velocity = new Vector2(direciton.x * _walkSpeed, direciton.y * _walkSpeed);
+                _anim.SetFloat("Run", Mathf.Abs(direction.x));
+                _rigidbody2d.velocity = new Vector2(direction.x * _walkSpeed, direction.y * _walkSpeed);
                 return false;
             }
             
@@ -351,8 +351,8 @@ public class Dog : Monster {
                 return true;
             }
 
-            _anim.SetFloat("Run", Mathf.Abs(direciton.x));
-            _rigidbody2d.velocity = new Vector2(direciton.x * _walkSpeed, direciton.y * _walkSpeed);
+            _anim.SetFloat("Run", Mathf.Abs(direction.x));
+            _rigidbody2d.velocity = new Vector2(direction.x * _walkSpeed, direction.y * _walkSpeed);
             return false;
         }
         return false;
@@ -371,7 +371,7 @@ public class Dog : Monster {
         _direction = -_direction;
         _initDirection = -_initDirection;
 
-        _isContackWall = true;
+        _isContactWall = true;
         _initPosition = new Vector2(_transform.position.x + 0.3f * _initDirection.x, _transform.position.y);
 
         Flip();

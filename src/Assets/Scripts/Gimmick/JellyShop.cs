@@ -61,7 +61,7 @@ public class JellyShop : MonoBehaviour
                     {
                         if (!Jelly_Pool.GetChild(i).gameObject.activeInHierarchy && !Jelly_Pool.GetChild(i).GetComponent<Jelly>()._isEaten)
                         {
-                            Jelly_Pool.GetChild(i).transform.position = transform.position;
+                            Jelly_Pool.GetChild(i).position = transform.position;
                             Jelly_Pool.GetChild(i).gameObject.SetActive(true);
                             break;
                         }

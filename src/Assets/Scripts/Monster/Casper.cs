@@ -58,7 +58,7 @@ public class Casper : Monster
 
         float distance = Vector2.Distance(_initPosition, _transform.position);
 
-        if(_isContackWall)
+        if(_isContactWall)
         {
             _totalDistance = topY + bottomY;
         }
@@ -75,7 +75,7 @@ public class Casper : Monster
 
             _initPosition = new Vector2(_transform.position.x, _transform.position.y);
             _totalDistance = topY + bottomY + _complement;
-            _isContackWall = false;
+            _isContactWall = false;
             _isShuttle = true;
         }
     }
@@ -375,7 +375,7 @@ public class Casper : Monster
     {
         float distance = Vector2.Distance(_initPosition, _transform.position);
 
-        _isContackWall = true;
+        _isContactWall = true;
         _complement = Mathf.Abs(distance - _totalDistance);
         _initDirection = -_initDirection;
         _initPosition = new Vector2(_transform.position.x, _transform.position.y + (0.3f * _initDirection.y));

@@ -34,7 +34,7 @@ public class Monster : Character
 	/// <summary>
 	/// 벽부딪힘 여부 확인
 	/// </summary>
-	protected bool _isContackWall;
+	protected bool _isContactWall;
 	/// <summary>
 	/// 몬스터 왕복 이동에 이용하는 변수
 	/// </summary>
@@ -150,10 +150,10 @@ public class Monster : Character
 	/// <summary>
 	/// 진행 방향 초기화
 	/// </summary>
-	/// <param name="diretion">진행 방향</param>
-	public void SetDirection(Vector2 diretion)
+	/// <param name="direction">진행 방향</param>
+	public void SetDirection(Vector2 direction)
 	{
-		_initDirection = diretion;
+		_initDirection = direction;
 	}
 	
 	/// <summary>

@@ -291,7 +291,7 @@ public class MonsterController : MonoBehaviour {
 				ToynizeToy ();
 
 				// 몬스터화 타겟 오브젝트 위치 이동.
-				TranslateToynizeTartget ();
+				TranslateToynizeTarget ();
 
 				// 몬스터가 가진 오브젝트의 자식에게 스프라이트 확인.
 				OnSpriteRendererOfTargetChild ();
@@ -354,7 +354,7 @@ public class MonsterController : MonoBehaviour {
 	/// <summary>
 	/// 몬스터화 타겟 오브젝트 위치 평행 이동.
 	/// </summary>
-	protected void TranslateToynizeTartget() {
+	protected void TranslateToynizeTarget() {
 		transform.Translate (0f, -_toolScript.ground_distance, 0f);
 	}
 

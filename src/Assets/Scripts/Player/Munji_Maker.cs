@@ -32,8 +32,8 @@ public class Munji_Maker : MonoBehaviour
             LeanTween.scale(Munji_Left.GetChild(i).gameObject, new Vector3(4, 4, 4), 0.2f);
             LeanTween.scale(Munji_Right.GetChild(i).gameObject, new Vector3(4, 4, 4), 0.2f);
 
-            LeanTween.move(Munji_Left.GetChild(i).gameObject, new Vector3(Munji_Left.transform.GetChild(i).position.x - 8, Munji_Left.transform.GetChild(i).position.y - 4, 0), 1f);
-            LeanTween.move(Munji_Right.GetChild(i).gameObject, new Vector3(Munji_Right.transform.GetChild(i).position.x + 8, Munji_Right.transform.GetChild(i).position.y - 4, 0), 1f);
+            LeanTween.move(Munji_Left.GetChild(i).gameObject, new Vector3(Munji_Left.GetChild(i).position.x - 8, Munji_Left.GetChild(i).position.y - 4, 0), 1f);
+            LeanTween.move(Munji_Right.GetChild(i).gameObject, new Vector3(Munji_Right.GetChild(i).position.x + 8, Munji_Right.GetChild(i).position.y - 4, 0), 1f);
 
             LeanTween.alpha(Munji_Left.GetChild(i).gameObject, 0, 0.5f).setDelay(0.5f);
             LeanTween.alpha(Munji_Right.GetChild(i).gameObject, 0, 0.5f).setDelay(0.5f);

@@ -26,8 +26,7 @@ public class PlayerGroundCheck : MonoBehaviour
         if (_player._anim.GetBool("Jump"))
             return;
 
-        int id = collider2d.gameObject.layer;
-		bool layerCheck = id.Equals(LayerMask.NameToLayer("Ground")) && !collider2d.CompareTag("FerrisWheel") && !collider2d.CompareTag("PlatformToy");
+		bool layerCheck = collider2d.gameObject.layer.Equals(LayerMask.NameToLayer("Ground")) && !collider2d.CompareTag("FerrisWheel") && !collider2d.CompareTag("PlatformToy");
 
 		if (!layerCheck)
 			return;
@@ -56,10 +55,10 @@ public class PlayerGroundCheck : MonoBehaviour
 	protected void OnTriggerExit2D(Collider2D collider2d)
 	{
         // Ground 또는 플랫폼 여부 검사
-        RaycastHit2D hits = Physics2D.Linecast(_circleCollider.bounds.center, transform.position, (1 << LayerMask.NameToLayer("Ground")) | (1 << LayerMask.NameToLayer("Platform")));
+        RaycastHit2D hit = Physics2D.Linecast(_circleCollider.bounds.center, transform.position, (1 << LayerMask.NameToLayer("Ground")) | (1 << LayerMask.NameToLayer("Platform")));
 
         // Ground, 플랫폼 아무것도 없을 때
-        if (hits.collider == null)
+        if (hit.collider == null)
         {
             _player._anim.SetBool("Ground", false);
             _player._isGrounded = false;

@@ -15,9 +15,9 @@ public class PlayerStomp : MonoBehaviour
 
 	protected void OnTriggerStay2D(Collider2D collider2d)
 	{
-		if (collider2d.gameObject.transform.parent == null) return;
+		if (collider2d.transform.parent == null) return;
 
-		if (collider2d.gameObject.transform.parent.gameObject.layer.Equals(LayerMask.NameToLayer("Monster")))
+		if (collider2d.transform.parent.gameObject.layer.Equals(LayerMask.NameToLayer("Monster")))
 		{
 			// 몬스터이면
 			if (collider2d.gameObject.layer.Equals(LayerMask.NameToLayer("Monster")) && !collider2d.gameObject.CompareTag("Obstacle"))

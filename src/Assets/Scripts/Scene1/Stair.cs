@@ -16,14 +16,14 @@ public class Stair : Map {
 
     public AudioSource _audioSource;
 
-    private float starttime;
-    private bool NoEnable;
+    private float _blinkTime;
+    private bool _isPressBShown;
 
     private bool canplay = true;
 
-    private bool Start_PressB;
+    private bool _isPressBBlinking;
 
-    private bool DoorCon;
+    private bool _isDoorOpening;
 
     private float _verticalAxis;
     private JoyStick _joystick;
@@ -47,27 +47,27 @@ public class Stair : Map {
 
     void Update()
     {
-        if (DoorCon)
+        if (_isDoorOpening)
         {
-            if (Door.transform.eulerAngles.y < 290)
+            if (Door.eulerAngles.y < 290)
             {
                 Door.Rotate(0, 120 * Time.deltaTime, 0);
             }
         }
 
-        if (Start_PressB)
+        if (_isPressBBlinking)
         {
-            starttime += Time.deltaTime;
-            if(starttime > 0.3f && !NoEnable)
+            _blinkTime += Time.deltaTime;
+            if(_blinkTime > 0.3f && !_isPressBShown)
             {
                 PressB.SetActive(true);
-                NoEnable = true;
+                _isPressBShown = true;
             }
-            if(starttime > 0.6f)
+            if(_blinkTime > 0.6f)
             {
                 PressB.SetActive(false);
-                starttime = 0;
-                NoEnable = false;
+                _blinkTime = 0;
+                _isPressBShown = false;
             }
         }
 
@@ -89,19 +89,19 @@ public class Stair : Map {
         {
             if(canplay)
             {
-                Start_PressB = true;
+                _isPressBBlinking = true;
             }
             if (collision.GetComponent<Player>() != null)
             {
                 if (_verticalAxis > 0 && canplay == true)
                 {
-                    Start_PressB = false;
+                    _isPressBBlinking = false;
                     PressB.SetActive(false);
                     collision.GetComponent<Player>()._rigidbody2d.velocity = Vector2.zero;
                     collision.GetComponent<Animator>().SetFloat("Run", 0);
                     canplay = false;
                     Target = collision.transform;
-                    StartCoroutine(DoRun1());
+                    StartCoroutine(EnterDoorAsPlayer());
                     _audioSource.Play();
                     collision.transform.parent.GetComponent<PlayerController>()._state
                             = PlayerController.State.Wait;
@@ -111,13 +111,13 @@ public class Stair : Map {
             {
                 if (_verticalAxis > 0 && canplay == true)
                 {
-                    Start_PressB = false;
+                    _isPressBBlinking = false;
                     PressB.SetActive(false);
                     collision.GetComponent<Toy>()._rigidbody2d.velocity = Vector2.zero;
                     collision.transform.GetChild(0).GetComponent<Animator>().SetFloat("Run", 0);
                     canplay = false;
                     Target = collision.transform;
-                    StartCoroutine(DoRun2());
+                    StartCoroutine(EnterDoorAsToy());
                     _audioSource.Play();
                     collision.transform.parent.GetComponent<PlayerController>()._state
                         = PlayerController.State.Wait;
@@ -131,7 +131,7 @@ public class Stair : Map {
     {
         if (other.gameObject.layer.Equals(LayerMask.NameToLayer("Default")) && !other.name.Equals("GroundCheck"))
         {
-            Start_PressB = true;
+            _isPressBBlinking = true;
         }
     }
 
@@ -139,7 +139,7 @@ public class Stair : Map {
     {
         if (other.gameObject.layer.Equals(LayerMask.NameToLayer("Default")) && !other.name.Equals("GroundCheck"))
         {
-            Start_PressB = false;
+            _isPressBBlinking = false;
         }
         if (PressB != null)
         {
@@ -147,10 +147,10 @@ public class Stair : Map {
         }
     }
 
-    IEnumerator DoRun1()
+    IEnumerator EnterDoorAsPlayer()
     {
 
-        Vector2 doorCenter = Door_Center.transform.position;
+        Vector2 doorCenter = Door_Center.position;
         while (true)
         {
             if (transform.localScale.x > 0)
@@ -180,9 +180,9 @@ public class Stair : Map {
                 }
             }
         }
-        DoorCon = true;
+        _isDoorOpening = true;
         yield return new WaitForSeconds(1);
-        DoorCon = false;
+        _isDoorOpening = false;
         while (true)
         {
             if (Mathf.Abs(doorCenter.x - Target.position.x) <= 0.1f)
@@ -231,10 +231,10 @@ public class Stair : Map {
         Teleport();
     }
 
-    IEnumerator DoRun2()
+    IEnumerator EnterDoorAsToy()
     {
 
-        Vector2 doorCenter = Door_Center.transform.position;
+        Vector2 doorCenter = Door_Center.position;
         while (true)
         {
             if (transform.localScale.x > 0)
@@ -264,9 +264,9 @@ public class Stair : Map {
                 }
             }
         }
-        DoorCon = true;
+        _isDoorOpening = true;
         yield return new WaitForSeconds(1);
-        DoorCon = false;
+        _isDoorOpening = false;
         while (true)
         {
             if (Mathf.Abs(doorCenter.x - Target.position.x) <= 0.1f)

@@ -23,7 +23,7 @@ public class WallPaperRepeat : MonoBehaviour
             for (int j = 0; j < numberX; ++j)
             {
                 generatePoint.Translate(WallPaper.GetComponent<SpriteRenderer>().sprite.bounds.extents.x, 0, 0);
-                GameObject clone = Object.Instantiate(WallPaper, generatePoint.position, generatePoint.rotation) as GameObject;
+                GameObject clone = Object.Instantiate(WallPaper, generatePoint.position, generatePoint.rotation);
                 clone.transform.parent = Clones;
                 generatePoint.Translate(WallPaper.GetComponent<SpriteRenderer>().sprite.bounds.extents.x,0,0);
             }

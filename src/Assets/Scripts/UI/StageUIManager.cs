@@ -48,24 +48,24 @@ public class StageUIManager : MonoBehaviour
         _amountOfJelly.text = PlayerPrefs.GetInt("TotalJelly").ToString();
     }
 
-    public void OnStageBtnClick(int stageName)
+    public void OnStageBtnClick(int stageNumber)
     {
-        StartCoroutine(Loading(stageName));
+        StartCoroutine(Loading(stageNumber));
     }
 
     void InitStageState()
     {
-        int currentStateNumber = 0;
+        int clearedStageCount = 0;
 
         for (int i = 0; i < _amountOfStage; i++)
         {
             sb = new StringBuilder();
             sb.AppendFormat("Ep{0}_stage{1}", _episode, i + 1);
-            string playerPrefs = PlayerPrefs.GetString(sb.ToString(), "F_0");
+            string record = PlayerPrefs.GetString(sb.ToString(), "F_0");
 
-            if (!playerPrefs.Equals("F_0"))
+            if (!record.Equals("F_0"))
             {
-                string[] state = playerPrefs.Split('_');
+                string[] state = record.Split('_');
 
                 _stages[i].FindChild("Clear").gameObject.SetActive(true);
                 _stages[i].FindChild("Lock").gameObject.SetActive(false);
@@ -88,27 +88,26 @@ public class StageUIManager : MonoBehaviour
                     _stages[i].FindChild("Bulbs").GetChild(j).gameObject.SetActive(true);
                 }
 
-                currentStateNumber++;
+                clearedStageCount++;
             }
         }
 
-        if (currentStateNumber != _amountOfStage)
+        if (clearedStageCount != _amountOfStage)
         {
-            _stages[currentStateNumber].FindChild("Open").gameObject.SetActive(true);
-            _stages[currentStateNumber].FindChild("Lock").gameObject.SetActive(false);
+            _stages[clearedStageCount].FindChild("Open").gameObject.SetActive(true);
+            _stages[clearedStageCount].FindChild("Lock").gameObject.SetActive(false);
         }
     }
 
-    IEnumerator Loading(int stageName)
+    IEnumerator Loading(int stageNumber)
     {
         AdsManager.Instance.ShowBannerAds();
         _loadingWindow.SetActive(true);
-        _loadingWindow.transform.FindChild("Stage Number").GetChild(stageName - 1).gameObject.SetActive(true);
+        _loadingWindow.transform.FindChild("Stage Number").GetChild(stageNumber - 1).gameObject.SetActive(true);
 
         sb = new StringBuilder();
-        sb.AppendFormat("Ep{0}_stage{1}", _episode, stageName);
+        sb.AppendFormat("Ep{0}_stage{1}", _episode, stageNumber);
 
-        float currentTime = Time.time;
         AsyncOperation scene
             = SceneManager.LoadSceneAsync(sb.ToString(), LoadSceneMode.Single);
         scene.allowSceneActivation = false;

@@ -12,7 +12,7 @@ public class NonToynizeArea : MonoBehaviour {
     void OnTriggerEnter2D(Collider2D collider)
     {
         Transform parent = collider.transform.parent;
-        if (parent != null && parent.gameObject.name.Equals("Player"))
+        if (parent != null && parent.name.Equals("Player"))
         {
             _toynizeButton.SetActive(false);
         }
@@ -21,7 +21,7 @@ public class NonToynizeArea : MonoBehaviour {
     void OnTriggerExit2D(Collider2D collider)
     {
         Transform parent = collider.transform.parent;
-        if (parent != null && parent.gameObject.name.Equals("Player"))
+        if (parent != null && parent.name.Equals("Player"))
         {
             _toynizeButton.SetActive(true);
         }

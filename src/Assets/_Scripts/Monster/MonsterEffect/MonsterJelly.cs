@@ -9,7 +9,7 @@ public class MonsterJelly : MonoBehaviour {
         {
             if (Jelly_Pool.GetChild(i).gameObject.activeInHierarchy == false && Jelly_Pool.GetChild(i).GetComponent<Jelly>()._isEaten == false)
             {
-                Jelly_Pool.GetChild(i).transform.position = position;
+                Jelly_Pool.GetChild(i).position = position;
                 Jelly_Pool.GetChild(i).gameObject.SetActive(true);
                 break;
             }
