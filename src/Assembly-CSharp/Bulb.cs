@@ -38,12 +38,12 @@ public class Bulb : MonoBehaviour
             && !collision.gameObject.layer.Equals(LayerMask.NameToLayer("PlatformToy")))
             return;
 
-        bool isCheckPointObj =
+        bool isPlayerOrPetToy =
             (collision.transform.parent != null && collision.transform.parent.GetComponent<PlayerController>() != null) ||
             (collision.gameObject.layer.Equals(LayerMask.NameToLayer("Pet"))
                 && (collision.GetComponent<Toy>() != null || collision.GetComponent<PlatformToy>() != null));
 
-        if (isCheckPointObj == false) return;
+        if (isPlayerOrPetToy == false) return;
 
 
         if (_check)

@@ -210,24 +210,24 @@ public class Player : Character
 		if(_isGrounded && !_anim.GetBool("Die"))
 		{
 			Vector3 circleCenter = _circleCollider.bounds.center;
-			Vector3 circleGroundCheckCenter = _groundCheckBoxCollider.bounds.center;
-			Vector3 circleGroundCheckMin = _groundCheckBoxCollider.bounds.min;
-			Vector3 circleGroundCheckMax = _groundCheckBoxCollider.bounds.max;
+			Vector3 groundCheckCenter = _groundCheckBoxCollider.bounds.center;
+			Vector3 groundCheckMin = _groundCheckBoxCollider.bounds.min;
+			Vector3 groundCheckMax = _groundCheckBoxCollider.bounds.max;
 
 			RaycastHit2D checkHit1 = 
-			Physics2D.Linecast(circleCenter,circleGroundCheckCenter,1<<LayerMask.NameToLayer("Ground") | 
+			Physics2D.Linecast(circleCenter,groundCheckCenter,1<<LayerMask.NameToLayer("Ground") | 
 			                   1<<LayerMask.NameToLayer("PlatformToy") | 
 			                   1<<LayerMask.NameToLayer("Platform") | 
 			                   1<<LayerMask.NameToLayer("MonsterPlatform"));
 
 			RaycastHit2D checkHit2 = 
-			Physics2D.Linecast(circleCenter,circleGroundCheckMin,1<<LayerMask.NameToLayer("Ground") | 
+			Physics2D.Linecast(circleCenter,groundCheckMin,1<<LayerMask.NameToLayer("Ground") | 
 			                   1<<LayerMask.NameToLayer("PlatformToy") | 
 			                   1<<LayerMask.NameToLayer("Platform") | 
 			                   1<<LayerMask.NameToLayer("MonsterPlatform"));
 
 			RaycastHit2D checkHit3 = 
-			Physics2D.Linecast(circleCenter,circleGroundCheckMax,1<<LayerMask.NameToLayer("Ground") | 
+			Physics2D.Linecast(circleCenter,groundCheckMax,1<<LayerMask.NameToLayer("Ground") | 
 			                   1<<LayerMask.NameToLayer("PlatformToy") | 
 			                   1<<LayerMask.NameToLayer("Platform") | 
 			                   1<<LayerMask.NameToLayer("MonsterPlatform"));
@@ -485,10 +485,10 @@ public class Player : Character
 
 	protected void OnCollisionEnter2D(Collision2D collision)
 	{
-		Vector2 target = new Vector2(_transform.position.x,_transform.position.y + 2.5f);
+		Vector2 aboveHead = new Vector2(_transform.position.x,_transform.position.y + 2.5f);
 		
 		RaycastHit2D checkHit = 
-			Physics2D.Linecast(target,_ceilingCheck.position,1 << LayerMask.NameToLayer("Ground") | 
+			Physics2D.Linecast(aboveHead,_ceilingCheck.position,1 << LayerMask.NameToLayer("Ground") | 
 			                   1 << LayerMask.NameToLayer("PlatformToy") | 
 			                   1 << LayerMask.NameToLayer("Toy") | 
 			                   1 << LayerMask.NameToLayer("MonsterizedTool"));
@@ -522,7 +522,7 @@ public class Player : Character
 		}
 	}
 
-	public void Move(float direction, float direction2, bool jump = false)
+	public void Move(float direction, float verticalDirection, bool jump = false)
 	{
 		//다치면 직후에는 움직이지 못함
 		if(_isDamaged)
@@ -625,9 +625,9 @@ public class Player : Character
 	public void Jump()
 	{
 		//Jump
-		Vector2 target = new Vector2(_transform.position.x, _transform.position.y + 2.5f);
+		Vector2 aboveHead = new Vector2(_transform.position.x, _transform.position.y + 2.5f);
 		RaycastHit2D checkHit = 
-		Physics2D.Linecast(target,_ceilingCheck.position,1 << LayerMask.NameToLayer("Ground") | 
+		Physics2D.Linecast(aboveHead,_ceilingCheck.position,1 << LayerMask.NameToLayer("Ground") | 
 		                   									 1 << LayerMask.NameToLayer("PlatformToy") | 
 		                   									 1 << LayerMask.NameToLayer("Toy") | 
 		                   									 1 << LayerMask.NameToLayer("MonsterizedTool"));
@@ -761,8 +761,7 @@ public class Player : Character
 				StopCoroutine(_blink);
 			}
 
-			SpriteRenderer renderer = GetComponentInChildren<SpriteRenderer>();
-			renderer.enabled = true;
+			GetComponentInChildren<SpriteRenderer>().enabled = true;
 			
 			_anim.SetBool("Damaged",false);
 			_anim.SetBool("Crying",true);
@@ -805,7 +804,7 @@ public class Player : Character
 	}
 
 	//다치면 팅겨 나가면서 깜빡임
-	public IEnumerator Blink(float delay)
+	public IEnumerator Blink(float duration)
 	{
 		_startJumpTimer = Time.time;
 		
@@ -823,7 +822,7 @@ public class Player : Character
 			{
 				r.enabled = true;
 			}
-		}while(Mathf.Abs(_startJumpTimer - _currentJumpTimer) < delay);
+		}while(Mathf.Abs(_startJumpTimer - _currentJumpTimer) < duration);
 	}
 
 	//다칠 위험이 있는 곳에 있다면
@@ -970,13 +969,13 @@ public class Player : Character
 					{
 						Move(0,0,false);
 						
-						bool direction = _transform.position.x - phillip.position.x >= 0 ? false : true;
+						bool phillipOnRight = _transform.position.x - phillip.position.x >= 0 ? false : true;
 						
-						if(!direction && !_facingLeft)
+						if(!phillipOnRight && !_facingLeft)
 						{
 							Flip();
 						}
-						else if(direction  && _facingLeft)
+						else if(phillipOnRight  && _facingLeft)
 						{
 							Flip();
 						}
@@ -1006,13 +1005,13 @@ public class Player : Character
 
 						Move(0,0,false);
 						
-						bool direction = _transform.position.x - phillip.position.x >= 0 ? false : true;
+						bool phillipOnRight = _transform.position.x - phillip.position.x >= 0 ? false : true;
 						
-						if(!direction && !_facingLeft)
+						if(!phillipOnRight && !_facingLeft)
 						{
 							Flip();
 						}
-						else if(direction  && _facingLeft)
+						else if(phillipOnRight  && _facingLeft)
 						{
 							Flip();
 						}

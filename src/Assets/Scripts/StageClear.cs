@@ -45,7 +45,7 @@ public class StageClear : MonoBehaviour
         if (_goToBoard)
         {
             Vector2 _cameraPos = Camera.main.transform.position;
-            Vector2 _boardDir = (new Vector2(this.transform.position.x + 1.5f, this.transform.position.y) - new Vector2(_cameraPos.x, _cameraPos.y)).normalized;
+            Vector2 _boardDir = (new Vector2(this.transform.position.x + 1.5f, this.transform.position.y) - _cameraPos).normalized;
 
             if (Vector2.Distance(_cameraPos, this.transform.position + Vector3.right * 1.5f) >= 0.1f)
             {
@@ -55,7 +55,7 @@ public class StageClear : MonoBehaviour
         else if (_goToPlayer)
         {
             Vector2 _cameraPos = Camera.main.transform.position;
-            Vector2 _playerDir = (new Vector2(_player.transform.position.x, _player.transform.position.y + 2.5f) - new Vector2(_cameraPos.x, _cameraPos.y)).normalized;
+            Vector2 _playerDir = (new Vector2(_player.transform.position.x, _player.transform.position.y + 2.5f) - _cameraPos).normalized;
 
             if (Vector2.Distance(_cameraPos, new Vector2(_player.transform.position.x, _player.transform.position.y + 2.5f)) >= 0.1f)
             {
@@ -328,9 +328,9 @@ public class StageClear : MonoBehaviour
             {
                 Text _text = _targetTransform.GetChild(i).GetComponent<Text>();
 
-                int _randomIndex = Random.Range(0, 10);
+                int _randomDigit = Random.Range(0, 10);
 
-                _text.text = _randomIndex.ToString();
+                _text.text = _randomDigit.ToString();
             }
             yield return null;
         }

@@ -908,7 +908,7 @@ public class Toy : Character {
         }
     }
 
-    public virtual void Move(float direction, float direction2, bool jump, bool fire = false)
+    public virtual void Move(float direction, float verticalDirection, bool jump, bool fire = false)
     {
         if (_isDamaged) return;
 

@@ -192,7 +192,7 @@ public class Monster : Character
 				{
 					Collider2D[] monsters = Physics2D.OverlapCircleAll(_transform.position, _detectRadius, 1 << LayerMask.NameToLayer("Monster"));
 					Monster monster;
-					int index = monsters.Length;
+					int selfIndex = monsters.Length;
 					for(int i = 0; i < monsters.Length; i++)
 					{
 						if(gameObject != monsters[i].gameObject)
@@ -201,25 +201,25 @@ public class Monster : Character
 							
 							if(GetTarget() == monster.GetTarget())
 							{
-								float dis1 = Vector2.Distance(monster.transform.position, target.transform.position);
-								float dis2 = Vector2.Distance(_transform.position, target.transform.position);
+								float otherDistance = Vector2.Distance(monster.transform.position, target.transform.position);
+								float myDistance = Vector2.Distance(_transform.position, target.transform.position);
 								
-								if(dis2 < dis1)
+								if(myDistance < otherDistance)
 								{
 									_anim.SetBool("Notice", true);
 									monster.SetTarget(null);
 									monster._anim.SetBool("Notice", false);
 									return true;
 								}
-								else if(dis2 > dis1)
+								else if(myDistance > otherDistance)
 								{
 									_anim.SetBool("Notice", false);
 									target = null;
 									return false;
 								}
-								else if(dis2 == dis1)
+								else if(myDistance == otherDistance)
 								{
-									if(index < i)
+									if(selfIndex < i)
 									{
 										_anim.SetBool("Notice", true);
 										monster.SetTarget(null);
@@ -237,7 +237,7 @@ public class Monster : Character
 						}
 						else                                                           
 						{
-							index = i;
+							selfIndex = i;
 						}
 					}
 					_anim.SetBool("Notice", true);

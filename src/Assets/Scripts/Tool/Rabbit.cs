@@ -25,7 +25,7 @@ public class Rabbit : Toy
 	/// </summary>
 	/// <param name="direction">좌우 방향을 나타내며, 각각 -1.0f, 1.0f을 받는다.</param>
 	/// <param name="jump">공중에서 다시 Jump하기 위해 Jump key down Event가 일어났을 때 사용된다.</param>
-	public override void Move(float direction, float direction2, bool jump, bool fire)
+	public override void Move(float direction, float verticalDirection, bool jump, bool fire)
 	{
 		if (_isDamaged)
 		{
@@ -84,8 +84,8 @@ public class Rabbit : Toy
 	/// </summary>
 	public override void Jump()
 	{
-		Vector2 center = new Vector2 (transform.position.x, transform.position.y + 3.0f);
-		RaycastHit2D hit = Physics2D.Linecast(center, _ceilingCheck.position, 1 << LayerMask.NameToLayer("Ground"));
+		Vector2 aboveHead = new Vector2 (transform.position.x, transform.position.y + 3.0f);
+		RaycastHit2D hit = Physics2D.Linecast(aboveHead, _ceilingCheck.position, 1 << LayerMask.NameToLayer("Ground"));
 		
 		if (hit.collider != null && !hit.collider.isTrigger && !(hit.transform.parent != null && hit.transform.parent.name.Equals("JellyShop")))
 		{

@@ -156,7 +156,7 @@ public class Sticky : Toy {
 	/// </summary>
 	/// <param name="direction">Direction.</param>
 	/// <param name="jump">If set to <c>true</c> jump.</param>
-	public override void Move(float direction, float direction2, bool jump, bool fire)
+	public override void Move(float direction, float verticalDirection, bool jump, bool fire)
 	{
 		if (_isDamaged)
 		{

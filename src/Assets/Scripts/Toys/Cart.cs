@@ -320,7 +320,7 @@ public class Cart : Toy
         }
     }
 
-    public override void Move(float direction, float direction2, bool jump, bool fire)
+    public override void Move(float direction, float verticalDirection, bool jump, bool fire)
     {
         //움직임
         if (_isDamaged)

@@ -39,8 +39,7 @@ public class CartNonToynize : Character
         }
         else
         {
-            Vector2 vector = _boxCollider.bounds.center;
-            RaycastHit2D hit = Physics2D.Linecast(vector, _cart._groundCheck.position, 1 << LayerMask.NameToLayer("Ground")
+            RaycastHit2D hit = Physics2D.Linecast(_boxCollider.bounds.center, _cart._groundCheck.position, 1 << LayerMask.NameToLayer("Ground")
                 | 1 << LayerMask.NameToLayer("Platform") | 1 << LayerMask.NameToLayer("MonsterPlatform"));
             float tempDir = _facingLeft ? -1 : 1;
             if (hit.collider != null)

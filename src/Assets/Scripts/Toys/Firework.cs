@@ -66,7 +66,7 @@ public class Firework : Toy {
             StartCoroutine(Bomb());
     }
 
-    public override void Move(float direction, float direction2, bool jump, bool fire)
+    public override void Move(float direction, float verticalDirection, bool jump, bool fire)
     {
         if (_isPreShoot)
         {
@@ -119,19 +119,19 @@ public class Firework : Toy {
 
     private IEnumerator FireWorkAnimation()
     {
-        Vector3 target = new Vector3(0, 0, 3);
-        Vector3 target2 = new Vector3(0, 0, -3);
+        Vector3 tiltLeft = new Vector3(0, 0, 3);
+        Vector3 tiltRight = new Vector3(0, 0, -3);
 
-        LeanTween.rotate(gameObject, target / 2, 0.1f).setId(0);
+        LeanTween.rotate(gameObject, tiltLeft / 2, 0.1f).setId(0);
         yield return new WaitForSeconds(0.05f);
         for (int i = 0; i < 16; i++)
         {
-            LeanTween.rotate(gameObject, target2, 0.1f).setId(1);
+            LeanTween.rotate(gameObject, tiltRight, 0.1f).setId(1);
             yield return new WaitForSeconds(0.05f);
-            LeanTween.rotate(gameObject, target, 0.1f).setId(2);
+            LeanTween.rotate(gameObject, tiltLeft, 0.1f).setId(2);
             yield return new WaitForSeconds(0.05f);
         }
-        LeanTween.rotate(gameObject, target2 / 2, 0.05f).setId(3);
+        LeanTween.rotate(gameObject, tiltRight / 2, 0.05f).setId(3);
         yield return new WaitForSeconds(0.05f);
     }
 

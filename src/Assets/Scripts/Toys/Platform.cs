@@ -265,20 +265,20 @@ public class Platform : MonoBehaviour
 
     private void CollisionStayGroundedTool(Collider2D toy)
     {
-        Toy temp = toy.GetComponent<Toy>();
-        if (temp == null)
+        Toy toyScript = toy.GetComponent<Toy>();
+        if (toyScript == null)
             return;
-        if (temp.GroundedTool != null && temp.GroundedTool.Equals(this.gameObject))
+        if (toyScript.GroundedTool != null && toyScript.GroundedTool.Equals(this.gameObject))
             return;
 
-        RaycastHit2D hit = Physics2D.Linecast(temp.Border.transform.position, temp._groundCheck.position, 1 << LayerMask.NameToLayer("Ground"));
-        if (hit.collider == null && temp._anim.GetBool("Jump") == false)
+        RaycastHit2D hit = Physics2D.Linecast(toyScript.Border.transform.position, toyScript._groundCheck.position, 1 << LayerMask.NameToLayer("Ground"));
+        if (hit.collider == null && toyScript._anim.GetBool("Jump") == false)
         {
-            temp._isGrounded = true;
-            temp._isAirControl = false;
-            temp._isFalling = false;
-            temp._anim.SetBool("Ground", true);
-            temp._rigidbody2d.gravityScale = temp.name.Equals("Cart") ? 3f : 0f;
+            toyScript._isGrounded = true;
+            toyScript._isAirControl = false;
+            toyScript._isFalling = false;
+            toyScript._anim.SetBool("Ground", true);
+            toyScript._rigidbody2d.gravityScale = toyScript.name.Equals("Cart") ? 3f : 0f;
             if (Mathf.Abs(_transform.position.y - _boxCollider.bounds.ClosestPoint(toy.transform.position).y) < 0.01f)
             {
                 DetachParent(toy.transform.parent);
@@ -294,19 +294,19 @@ public class Platform : MonoBehaviour
 
     private void CollisionExitGroundedTool(GameObject toy)
     {
-        Toy temp = toy.GetComponent<Toy>();
-        if (temp == null)
+        Toy toyScript = toy.GetComponent<Toy>();
+        if (toyScript == null)
             return;
-        if (temp.GroundedTool != null && temp.GroundedTool.Equals(this.gameObject))
+        if (toyScript.GroundedTool != null && toyScript.GroundedTool.Equals(this.gameObject))
             return;
-        RaycastHit2D hit = Physics2D.Linecast(temp.Border.transform.position, temp._groundCheck.position, 1 << LayerMask.NameToLayer("Platform") | 1 << LayerMask.NameToLayer("MonsterPlatform"));
-        if (hit.collider == null || temp._anim.GetBool("Jump") == true)
+        RaycastHit2D hit = Physics2D.Linecast(toyScript.Border.transform.position, toyScript._groundCheck.position, 1 << LayerMask.NameToLayer("Platform") | 1 << LayerMask.NameToLayer("MonsterPlatform"));
+        if (hit.collider == null || toyScript._anim.GetBool("Jump") == true)
         {
-            temp._anim.SetBool("Ground", false);
-            temp._isGrounded = false;
-            temp._isAirControl = true;
-            temp._isJumpKeyDown = false;
-            temp._rigidbody2d.gravityScale = 3f;
+            toyScript._anim.SetBool("Ground", false);
+            toyScript._isGrounded = false;
+            toyScript._isAirControl = true;
+            toyScript._isJumpKeyDown = false;
+            toyScript._rigidbody2d.gravityScale = 3f;
             DetachParent(toy.transform.parent);
         }
     }

@@ -20,7 +20,7 @@ public class Tenny : Toy {
 		}
 	}
 
-	public override void Move(float direction, float direction2, bool jump, bool fire){
+	public override void Move(float direction, float verticalDirection, bool jump, bool fire){
 		if( _isDamaged ){
 			return;
 		}
@@ -60,8 +60,8 @@ public class Tenny : Toy {
 			}
 		}
 
-		if( direction2 != 0 && direction == 0 && _isAirControl == false ){
-			ShotAngle (direction2);
+		if( verticalDirection != 0 && direction == 0 && _isAirControl == false ){
+			ShotAngle (verticalDirection);
 		}
 		if( jump ){
 			Jump();
